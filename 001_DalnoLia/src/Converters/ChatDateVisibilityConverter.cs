@@ -1,0 +1,43 @@
+using DalnoLia.Models;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace DalnoLia.Converters
+{
+    public class ChatDateVisibilityConverter:IValueConverter
+    {
+        public static Dictionary<string, int> previousDate = new Dictionary<string, int>();
+        public static string previousDateString = "";
+        public static string currentDate = DateTime.Now.ToString("yyyy.MM.dd");
+        public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
+        {
+
+            try
+            {
+                string message = value as string;
+                message = message.Substring(0, 10);
+                if (previousDateString == message)
+                {
+                    return false;
+                }
+                previousDateString = message;
+                if (previousDate.ContainsKey(message) && message == currentDate){return false;}
+                previousDate[message] = 1;
+                return true;
+            }
+            catch { return false; }
+
+        }
+
+
+
+
+        public object ConvertBack(object value, System.Type targetType, object parameter, CultureInfo culture)
+        {
+            return null;
+        }
+
+    }
+}

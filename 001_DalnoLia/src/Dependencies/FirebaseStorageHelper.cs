@@ -1,0 +1,20 @@
+using Firebase.Storage;
+using System;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace DalnoLia.Dependencies
+{
+    public class FirebaseStorageHelper
+    {
+        public static async Task<string> saveFile(Stream file, string path)
+        {
+            string r = Guid.NewGuid().ToString();
+            var imageUrl = await new FirebaseStorage("your-project-id.appspot.com")
+                               .Child(path)
+                               .Child(r)
+                               .PutAsync(file);
+            return imageUrl;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using DalnoLia.Controls;
+using DalnoLia.Models;
+using DalnoLia.ViewModels.PostViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace DalnoLia.Views
+{
+    public partial class PostPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using Xamarin.Forms;
+using System.Threading.Tasks;
+using Firebase.Firestore;
+using Firebase.Auth;
+using System.Collections.Generic;
+using DalnoLia.Models;
+using Android.Gms.Tasks;
+using Android.Net;
+using Android.Runtime;
+using DalnoLia.Dependencies;
+using DalnoLia.Droid;
+using DalnoLia.Droid.Dependencies;
+using Java.Util;
+using DalnoLia.Views;
+
+[assembly: Dependency(typeof(FirestoreAcademy))]
+namespace DalnoLia.Droid.Dependencies
+{
+    /// <summary>
+    /// Lists the IDs of documents in the "Academy" collection.
+    /// </summary>
+    public class FirestoreAcademy : Java.Lang.Object, IFirestoreAcademy, IOnCompleteListener
+    {
+        bool hasReadPosts = false;
+        /// <summary>
+        /// Never cleared, so each call appends the IDs again, and repeated calls return duplicates.
+        /// </summary>
+        List<string> academies = new List<string>();
+
+        public void OnComplete(Android.Gms.Tasks.Task task)
+        {
+            if (task.IsSuccessful)
+            {
+                QuerySnapshot documents = (QuerySnapshot)task.Result;
+                try
+                {
+                    foreach (DocumentSnapshot i in documents.Documents)
+                    {
+                        academies.Add(i.Id);
+                    }
+                }
+                catch { }
+            }
+            hasReadPosts = true;
+        }
+        
+        public async Task<List<string>> ReadAvailableAcademies()
+        {
+            try
+            {
+                FirebaseFirestore.Instance.Collection("Academy").Get().AddOnCompleteListener(this);
+            }
+            catch { hasReadPosts = true; }
+
+            // Polls for up to about 5 s. hasReadPosts is never reset, so a second call returns
+            // before the new query completes.
+            for (int i = 0; i < 50; i++)
+            {
+                await System.Threading.Tasks.Task.Delay(100);
+                if (hasReadPosts) break;
+            }
+            return academies;
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using Xamarin.Forms;
+using System.Threading.Tasks;
+using Firebase.Firestore;
+using Firebase.Auth;
+using System.Collections.Generic;
+using DalnoLia.Models;
+using Android.Gms.Tasks;
+using Android.Net;
+using Android.Runtime;
+using DalnoLia.Dependencies;
+using DalnoLia.Droid;
+using DalnoLia.Droid.Dependencies;
+using Java.Util;
+using DalnoLia.Views;
+
+[assembly: Dependency(typeof(FirestoreActivity))]
+namespace DalnoLia.Droid.Dependencies
+{
+    /// <summary>
+    /// Activity feed store with paging by 10. The cursor lastVisible is static, so all instances
+    /// share one paging position.
+    /// </summary>
+    public class FirestoreActivity : Java.Lang.Object, IFirestoreActivity, IOnCompleteListener
+    {
+        public async Task<bool> Insert(ActivityFirebase activityFirebase)
+        {
+            try
+            {
+                var postDocument = new Dictionary<string, Java.Lang.Object>
+                {
+                    { "date", activityFirebase.Date },
+                    { "title", activityFirebase.Title },
+                    { "content", activityFirebase.Content },
+                    { "authorID", activityFirebase.AuthorID },
+                    { "tag",activityFirebase.Tag },
+                };
+                // Each post gets a random GUID document ID, so repeated inserts never overwrite
+                // each other.
+                if (Constants.Academy == "")
+                    FirebaseFirestore.Instance.Collection(Constants.Season).Document("Activities").Collection("Activities")
+                        .Document(Guid.NewGuid().ToString()).Set(new HashMap(postDocument));
+                else
+                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Activities").Collection("Activities")
+                        .Document(Guid.NewGuid().ToString()).Set(new HashMap(postDocument));
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        bool hasReadPosts = false;
+        /// <summary>
+        /// Only advanced when a post is actually kept. With a tag filter, a page whose posts all
+        /// fail the filter leaves the cursor unmoved, and the next page repeats the same query.
+        /// </summary>
+        public static DocumentSnapshot lastVisible;
+        public string tag;
+        public bool lastAcitvity;
+        List<ActivityFirebase> list = new List<ActivityFirebase>();
+
+        public void OnComplete(Android.Gms.Tasks.Task task)
+        {
+            if (task.IsSuccessful)
+            {
+                QuerySnapshot documents = (QuerySnapshot)task.Result;
+                try
+                {
+                    foreach (DocumentSnapshot i in documents.Documents)
+                    {
+                        try
+                        {
+                            ActivityFirebase post = new ActivityFirebase
+                            {
+                                Date = i.Get("date").ToString(),
+                                Title = i.Get("title").ToString(),
+                                Content = i.Get("content").ToString(),
+                                AuthorID = i.Get("authorID").ToString(),
+                                Tag = i.Get("tag").ToString()
+                            };
+                            try
+                            {
+                                // Activity dates use "yyyy.MM.dd.HH.mm". A post with another
+                                // format, or an author missing from TeamMembers, is dropped
+                                // silently by the catch.
+                                var datetime = DateTime.ParseExact(post.Date, "yyyy.MM.dd.HH.mm", System.Globalization.CultureInfo.InvariantCulture);
+                                post.DateString = datetime.ToString("dd.MM.yyyy, HH:mm");
+                                post.PlayerFirebase = Constants.TeamMembers[post.AuthorID];
+
+                                // Ordinal comparison on the sortable date string marks posts newer
+                                // than the user's last visit.
+                                if (string.Compare(post.Date, User.lastActivitiesOpenedTime) > 0)
+                                    post.IsNew = true;
+
+                                // Filtering happens client-side after Limit(10), so a tagged page
+                                // can hold fewer than 10 posts, or none.
+                                if (tag != "")
+                                {
+                                    if (post.Tag.Contains(tag))
+                                    {
+                                        list.Add(post);
+                                        lastVisible = i;
+                                    }
+                                }
+                                else
+                                {
+                                    list.Add(post);
+                                    lastVisible = i;
+                                }
+                            }
+                            catch { }
+                        }
+                        catch { }
+                    }
+                }
+                catch { }
+            }
+            hasReadPosts = true;
+        }
+        
+        public async Task<List<ActivityFirebase>> ReadActivities(int index, string tagg)
+        {
+            list.Clear();
+            hasReadPosts = false;
+            tag = tagg;
+            try
+            {
+                // Index 0 starts from the newest posts. Any other index continues after
+                // lastVisible, so pages must be requested in order.
+                if (index == 0)
+                {
+                    if(Constants.Academy == "")
+                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Activities").Collection("Activities").OrderBy("date", Query.Direction.Descending).Limit(10).Get().AddOnCompleteListener(this);
+                    else
+                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Activities").Collection("Activities").OrderBy("date", Query.Direction.Descending).Limit(10).Get().AddOnCompleteListener(this);
+                }
+                else
+                {
+                    if (Constants.Academy == "")
+                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Activities").Collection("Activities").OrderBy("date", Query.Direction.Descending).StartAfter(lastVisible).Limit(10).Get().AddOnCompleteListener(this);
+                    else
+                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Activities").Collection("Activities").OrderBy("date", Query.Direction.Descending).StartAfter(lastVisible).Limit(10).Get().AddOnCompleteListener(this);
+                }
+            }
+            catch { hasReadPosts = true; }
+
+            for (int i = 0; i < 50; i++)
+            {
+                await System.Threading.Tasks.Task.Delay(100);
+                if (hasReadPosts) break;
+            }
+            // The same list instance is cleared on the next call, so callers must copy it before
+            // reading again.
+            return list;
+        }
+    }
+}
