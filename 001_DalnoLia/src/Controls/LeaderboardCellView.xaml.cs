@@ -21,7 +21,6 @@ namespace DalnoLia.Controls
         public LeaderboardCellView()
         {
             InitializeComponent();
-            BindingContext = SingleCell;
         }
 
         public LeaderboardCell SingleCell

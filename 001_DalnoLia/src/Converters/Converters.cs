@@ -4,7 +4,6 @@ using System.Globalization;
 using DalnoLia.Models;
 using Rg.Plugins.Popup.Animations;
 using DalnoLia.Helpers;
-using DalnoLia.Pages;
 using Xamarin.Forms.Internals;
 
 namespace DalnoLia.Converters

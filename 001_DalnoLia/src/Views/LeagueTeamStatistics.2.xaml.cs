@@ -1,8 +1,5 @@
-using DalnoLia.Constant;
 using DalnoLia.Controls;
 using DalnoLia.Models;
-using DalnoLia.Services.Firestore;
-using DalnoLia.Services.Prediction;
 using Microcharts;
 using SkiaSharp;
 using Xamarin.Forms;

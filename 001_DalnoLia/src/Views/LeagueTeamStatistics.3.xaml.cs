@@ -7,6 +7,8 @@ namespace DalnoLia.Views
     {
         private sealed partial class MonthMatchesTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 // Disabled so the row's label and card do not take input.

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlayerDetailsPage : ContentPage
     {
         /// <summary>
@@ -144,7 +143,7 @@ namespace DalnoLia.Views
                 // Each item in PlayerEvents is rendered with its own template, so the number of
                 // icons follows the length of that list. An empty or null list leaves the strip
                 // blank.
-                BindableLayout.SetItemTemplate(PlayerEventsStack, new DataTemplate(LoadPlayerEventTemplate));
+                BindableLayout.SetItemTemplate(PlayerEventsStack, LoadDataTemplate());
 
                 PlayerEventsScrollView.Content = PlayerEventsStack;
                 grid.Children.Add(PlayerEventsScrollView);

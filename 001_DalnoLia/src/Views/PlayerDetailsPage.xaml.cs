@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using DalnoLia.Dependencies;
 using DalnoLia.Models;
-using DalnoLia.Views.GameViews;
 using Microcharts;
 using Microcharts.Forms;
 using Rg.Plugins.Popup.Extensions;
@@ -17,6 +16,90 @@ namespace DalnoLia.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PlayerDetailsPage : ContentPage
 	{
+		PlayerFirebase playerFirebase;
+		bool loadedMatches;
+
+		List<TrainingFirebase> AllPresents;
+		List<TrainingFirebase> AllAbsents;
+		List<TrainingFirebase> AllUndefinieds;
+		ObservableCollection<TrainingFirebase> Presents;
+		ObservableCollection<TrainingFirebase> Absents;
+		ObservableCollection<TrainingFirebase> Undefinieds;
+		int numberToTake = 10;
+		int presentsTrainingsIndex;
+		int absentsTrainingsIndex;
+		int undefiniedTrainingsIndex;
+		bool canLoadPresent;
+		bool canLoadAbsent;
+		bool canLoadUndefinied;
+		bool loadedAllPresents;
+		bool loadedAllAbsents;
+		bool loadedAllUndefinied;
+
+		public Command OpenTrainingsDetails { get; set; }
+		public Command OpenMatchDetailsCommand { get; set; }
+
+		public PlayerDetailsPage(PlayerFirebase playerFirebase)
+		{
+			InitializeComponent();
+			this.playerFirebase = playerFirebase;
+			OpenTrainingsDetails = new Command(async (parametr) =>
+			{
+				await Navigation.PushModalAsync(new TrainingDetailsPage(parametr as TrainingFirebase), !App.isAndroid);
+			});
+			BindingContext = this;
+
+			// Guests and fans get the tab strip without trainings.
+			ViewForTheFans.IsVisible = User.ID == "None" || User.fanFirebase != null;
+			ViewForThePlayers.IsVisible = !ViewForTheFans.IsVisible;
+			BindableLayout.SetItemTemplate(ListOfTrainings, TrainingItemTemplate);
+			BindableLayout.SetItemTemplate(ListOfMatches, CreateMatchTemplate());
+
+			SetPlayerStatistics();
+			GetTrainings(true);
+		}
+
+		/// <summary>
+		/// Shows the player's card and totals. The bars give the share of the played league
+		/// matches: in the match squad, in the starting line-up, minutes of all minutes, from the
+		/// bench.
+		/// </summary>
+		private void SetPlayerStatistics()
+		{
+			Name.Text = playerFirebase.Name1;
+			Surname.Text = playerFirebase.Name2;
+			Number.Text = playerFirebase.Number;
+			Position.Text = playerFirebase.Position switch
+			{
+				"Goalkeeper" => "Bramkarz",
+				"Defender" => "Obrońca",
+				"Midfielder" => "Pomocnik",
+				"Attacker" => "Napastnik",
+				_ => "Brak pozycji"
+			};
+			PlayerImage.Image = playerFirebase.Image;
+
+			int matches = playerFirebase.MatchesSet.Count;
+			int fromBench = matches - playerFirebase.NumberOfMatchesInSquad;
+			NumberOfMatches.Text = matches.ToString();
+			NumberOfMatchesInSquad.Text = playerFirebase.NumberOfMatchesInSquad.ToString();
+			NumberOfMinutes.Text = playerFirebase.NumberOfMinutes.ToString();
+			NumberOfMatchesFromBench.Text = fromBench.ToString();
+			NumberOfGoals.Text = playerFirebase.NumberOfGoals.ToString();
+			NumberOfAssists.Text = playerFirebase.NumberOfAssists.ToString();
+			NumberOfYellowCards.Text = playerFirebase.NumberOfYellowCards.ToString();
+			NumberOfRedCards.Text = playerFirebase.NumberOfRedCards.ToString();
+
+			int leagueMatches = Constants.TeamMatches.Count(x => x.HostGoals != -1 && x.GuestGoals != -1 && x.MatchType == Constants.MainLeague);
+			if (leagueMatches != 0)
+			{
+				NumberOfMatchesProgressBar.Progress = (int)((float)matches / leagueMatches * 100);
+				NumberOfMatchesInSquadProgressBar.Progress = (int)((float)playerFirebase.NumberOfMatchesInSquad / leagueMatches * 100);
+				NumberOfMinutesProgressBar.Progress = (int)((float)playerFirebase.NumberOfMinutes / (leagueMatches * 90) * 100);
+				NumberOfMatchesFromBenchProgressBar.Progress = (int)((float)fromBench / leagueMatches * 100);
+			}
+		}
+
 		/// <summary>
 		/// Builds the league match list for this player and recomputes goals, cards, squad
 		/// appearances and minutes, then writes those totals back through FirestorePlayer. Runs
@@ -559,6 +642,40 @@ namespace DalnoLia.Views
 			ChoosenPeriodButton.Text = "Zastosuj";
 			ToPlaceholder.IsVisible = false;
 			DatePickerTo.TextColor = Color.FromHex("#555555");
+		}
+
+		private void Statistics_Tapped(object sender, EventArgs e)
+		{
+			ShowTab(StatisticsView);
+			SetPlayerStatistics();
+		}
+
+		private void Trainings_Tapped(object sender, EventArgs e)
+		{
+			ShowTab(TrainingsView);
+		}
+
+		private void Matches_Tapped(object sender, EventArgs e)
+		{
+			ShowTab(MatchesView);
+			SetPlayerMatches();
+		}
+
+		/// <summary>
+		/// Shows one of the three views and marks its label in both tab strips.
+		/// </summary>
+		private void ShowTab(Grid view)
+		{
+			StatisticsView.IsVisible = view == StatisticsView;
+			TrainingsView.IsVisible = view == TrainingsView;
+			MatchesView.IsVisible = view == MatchesView;
+
+			StatisticsBoxView.Opacity = StatisticsBoxView2.Opacity = StatisticsView.IsVisible ? 1 : 0;
+			StatisticsLabel.FontFamily = StatisticsLabel2.FontFamily = StatisticsView.IsVisible ? "MainFontBold" : "MainFont";
+			TrainingsBoxView.Opacity = TrainingsView.IsVisible ? 1 : 0;
+			TrainingsLabel.FontFamily = TrainingsView.IsVisible ? "MainFontBold" : "MainFont";
+			MatchesBoxView.Opacity = MatchesBoxView2.Opacity = MatchesView.IsVisible ? 1 : 0;
+			MatchesLabel.FontFamily = MatchesLabel2.FontFamily = MatchesView.IsVisible ? "MainFontBold" : "MainFont";
 		}
 	}
 }

@@ -10,6 +10,29 @@ namespace DalnoLia.Views
 {
     public partial class TeamPage : ContentPage
     {
+        private TeamPage TeamPg;
+        private ListView PlayersList;
+        private Label AllLabel;
+        private Label GoalkeepersLabel;
+        private Label DefendersLabel;
+        private Label MidfieldersLabel;
+        private Label AttackersLabel;
+        private ActivityIndicator Loading;
+
+        /// <summary>
+        /// Builds one row of the player list from the template in TeamPage.3.
+        /// </summary>
+        private sealed class em
+        {
+            internal TeamPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                return root.LoadDataTemplate().CreateContent();
+            }
+        }
+
         /// <summary>
         /// Builds the squad page in code; row 2 stacks the list and spinner.
         /// </summary>
@@ -19,6 +42,10 @@ namespace DalnoLia.Views
             var pageColor = Color.FromHex("#FAFAFA");
 
             TeamPg = this;
+            // The row template finds the page by this name, as it would in a XAML page.
+            var nameScope = new Xamarin.Forms.Internals.NameScope();
+            nameScope.RegisterName("TeamPg", this);
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
 
             Resources = new ResourceDictionary
             {
@@ -47,6 +74,9 @@ namespace DalnoLia.Views
                 Source = Constants.MainTeamLogo
             };
             Grid.SetColumn(logo, 0);
+            var menuTap = new TapGestureRecognizer();
+            menuTap.Tapped += Menu_Tapped;
+            logo.GestureRecognizers.Add(menuTap);
             titleGrid.Children.Add(logo);
 
             var titleLabel = new Label

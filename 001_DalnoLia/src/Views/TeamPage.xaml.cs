@@ -1,7 +1,5 @@
 using DalnoLia.Helpers;
 using DalnoLia.Models;
-using DalnoLia.Views.PopupPages;
-using DalnoLia.ViewsModels.Bases;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
@@ -23,6 +21,12 @@ namespace DalnoLia.Views
         {
             InitializeComponent();
             Commands();
+            // AdminPlayerPage sends this after a member is added, changed or removed.
+            MessagingCenter.Subscribe<object>(Application.Current, "ReloadTeamView", (sender) =>
+            {
+                SetFontsFamily("MainFontBold");
+                GetPlayersFromTheDatabase();
+            });
             // The page is its own binding context, so the XAML can bind to
             // OpenPlayerDetailsPageCommand.
             BindingContext = this; //Konieczne żeby umożliwić dostęp do poleceń z powiązania
