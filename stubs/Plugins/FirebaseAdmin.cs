@@ -1,0 +1,81 @@
+// Stands in for FirebaseAdmin (App, Messaging): a plain push server that keeps each message sent in its outbox.
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Google.Apis.Auth.OAuth2;
+
+namespace FirebaseAdmin
+{
+    public class AppOptions
+    {
+        public GoogleCredential Credential { get; set; }
+    }
+
+    public class FirebaseApp
+    {
+        private FirebaseApp(AppOptions options)
+        {
+            Options = options;
+        }
+
+        public static FirebaseApp DefaultInstance { get; private set; }
+
+        public AppOptions Options { get; }
+
+        public static FirebaseApp Create(AppOptions options)
+        {
+            lock (typeof(FirebaseApp))
+            {
+                if (DefaultInstance != null)
+                {
+                    throw new ArgumentException("The default FirebaseApp already exists.");
+                }
+                DefaultInstance = new FirebaseApp(options);
+                return DefaultInstance;
+            }
+        }
+    }
+}
+
+namespace FirebaseAdmin.Messaging
+{
+    public class Notification
+    {
+        public string Title { get; set; }
+
+        public string Body { get; set; }
+    }
+
+    public class Message
+    {
+        public Notification Notification { get; set; }
+
+        public string Topic { get; set; }
+    }
+
+    public class FirebaseMessaging
+    {
+        // The push server is there whether or not this process has created its app with a working key.
+        public static FirebaseMessaging DefaultInstance { get; } = new FirebaseMessaging();
+
+        // The messages the server has accepted, in order.
+        public static List<Message> Outbox { get; } = new List<Message>();
+
+        private static int count;
+
+        public Task<string> SendAsync(Message message)
+        {
+            var topic = message.Topic?.StartsWith("/topics/") == true ? message.Topic.Substring(8) : message.Topic;
+            if (string.IsNullOrEmpty(topic) || !Regex.IsMatch(topic, "^[a-zA-Z0-9-_.~%]+$"))
+            {
+                throw new ArgumentException("Malformed topic name.");
+            }
+            lock (Outbox)
+            {
+                Outbox.Add(message);
+                return Task.FromResult("projects/dalnolia/messages/" + ++count);
+            }
+        }
+    }
+}
