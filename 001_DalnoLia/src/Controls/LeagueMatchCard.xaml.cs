@@ -1,4 +1,3 @@
-using FFImageLoading.Work;
 using DalnoLia.Helpers;
 using DalnoLia.Models;
 using Xamarin.Forms;

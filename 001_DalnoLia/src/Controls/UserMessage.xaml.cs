@@ -1,4 +1,3 @@
-using CircularProgressBar;
 using FFImageLoading.Forms;
 using DalnoLia.Helpers;
 using DalnoLia.Models;

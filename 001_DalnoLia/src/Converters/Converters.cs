@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using System.Globalization;
 using DalnoLia.Models;
-using Rg.Plugins.Popup.Animations;
 using DalnoLia.Helpers;
 using Xamarin.Forms.Internals;
 
