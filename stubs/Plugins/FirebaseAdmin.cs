@@ -56,8 +56,10 @@ namespace FirebaseAdmin.Messaging
 
     public class FirebaseMessaging
     {
-        // The push server is there whether or not this process has created its app with a working key.
-        public static FirebaseMessaging DefaultInstance { get; } = new FirebaseMessaging();
+        // Like the real one, there is no messaging instance until the app was created with working credentials.
+        public static FirebaseMessaging DefaultInstance => FirebaseApp.DefaultInstance == null ? null : instance;
+
+        private static readonly FirebaseMessaging instance = new FirebaseMessaging();
 
         // The messages the server has accepted, in order.
         public static List<Message> Outbox { get; } = new List<Message>();
