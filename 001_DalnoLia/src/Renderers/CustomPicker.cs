@@ -7,7 +7,6 @@ namespace DalnoLia.Renderers
     {
         public static readonly BindableProperty SelectedIndexChangedCommandProperty =
             BindableProperty.Create(nameof(SelectedIndexChangedCommand), typeof(int?), typeof(CustomPicker), null);
-        public event EventHandler SelectedIndexChanged;
 
 
 
