@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using DalnoLia.Helpers;
 using DalnoLia.Models;
+using DalnoLia.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -27,6 +28,60 @@ namespace DalnoLia.Tests
             Assert.Equal("VS", HelpFunctions.ConvertScore(new TeamMatchFirebase { HostGoals = 1, GuestGoals = -1 }));
             Assert.Equal("1:3", HelpFunctions.ConvertScore(null, new MatchFirebase { HostGoals = 1, GuestGoals = 3 }));
             Assert.Equal("VS", HelpFunctions.ConvertScore(null, new MatchFirebase { HostGoals = -1, GuestGoals = -1 }));
+        }
+    }
+
+    public class MatchEventTests
+    {
+        [Fact]
+        public void EventsAreStoredAsTypeIdMinute_AndStatusItemsShowTheirText()
+        {
+            var goal = new MatchEvent("p1", "Jan Kowalski", 34, "Gol");
+            var opponentGoal = new MatchEvent("Opponent", "Adam Nowak", 80, "Gol");
+            Assert.Equal("Gol|p1(34)", goal.MelnevikFirebaseString);
+            Assert.Equal("Gol|Adam Nowak(80)", opponentGoal.OpponentFirebaseString);
+            Assert.Equal("34'", goal.ShortContent);
+            Assert.NotEqual("", goal.Image);
+
+            var bench = new MatchEvent("p1", "Jan Kowalski", 0, "Na ławce");
+            Assert.Equal("Na ławce", bench.ShortContent);
+            Assert.Equal("", bench.Image);
+        }
+    }
+
+    public class FlyoutMenuViewModelTests
+    {
+        [Fact]
+        public void InitialSetup_FillsSeasonsWithTheCurrentSelected_AndOffersActivitiesOnlyToMembersInTheLatestSeason()
+        {
+            Constants.Seasons = new System.Collections.Generic.List<string> { "2023_2024", "2022_2023" };
+            Constants.TheLatestSeason = "2023_2024";
+            Constants.Season = "2022_2023";
+            User.ID = "p1";
+            User.fanFirebase = null;
+            var viewModel = new FlyoutMenuViewModel();
+
+            viewModel.InitialSetup();
+            Assert.Equal(new[] { "2023/2024", "2022/2023" }, viewModel.SeasonPicker.ItemsSource);
+            Assert.Equal("2022/2023", viewModel.SeasonPicker.SelectedItem);
+            Assert.False(viewModel.ActivitiesNav);
+
+            Constants.Season = "2023_2024";
+            viewModel.InitialSetup();
+            Assert.True(viewModel.ActivitiesNav);
+
+            User.ID = "None";
+            viewModel.InitialSetup();
+            Assert.False(viewModel.ActivitiesNav);
+        }
+
+        [Fact]
+        public void ChangeImageInSideNavigationColor_ColoursTheTabsInMenuOrder()
+        {
+            var viewModel = new FlyoutMenuViewModel();
+            viewModel.ChangeImageInSideNavigationColor("#111111", "#111111", "#FF0000", "#111111", "#111111");
+            Assert.Equal(Color.FromHex("#FF0000"), viewModel.MatchesColor);
+            Assert.Equal(Color.FromHex("#111111"), viewModel.HomeColor);
         }
     }
 
