@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using DalnoLia.Models;
 using System.Collections.ObjectModel;
 using System.Linq;
-using DalnoLia.Database;
 
 namespace DalnoLia.Views
 {

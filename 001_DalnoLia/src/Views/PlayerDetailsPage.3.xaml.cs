@@ -1,5 +1,4 @@
 using DalnoLia.Models;
-using DalnoLia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

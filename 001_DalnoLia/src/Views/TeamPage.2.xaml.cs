@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 using DalnoLia.Converters;
 using DalnoLia.Models;
-using DalnoLia.ViewModels;
 
 namespace DalnoLia.Views
 {
@@ -43,7 +42,7 @@ namespace DalnoLia.Views
 
             TeamPg = this;
             // The row template finds the page by this name, as it would in a XAML page.
-            var nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
             nameScope.RegisterName("TeamPg", this);
             Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
 
