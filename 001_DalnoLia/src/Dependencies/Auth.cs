@@ -2,14 +2,12 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DalnoLia.Models;
-using DalnoLia.UserControls;
 using Plugin.GoogleClient;
 using Plugin.FacebookClient;
 using Xamarin.Forms;
 using Newtonsoft.Json;
 using DalnoLia.Views;
 using System.Net.Http;
-using DalnoLia.Views.SubpagesOfMainPage;
 
 namespace DalnoLia.Dependencies
 {
