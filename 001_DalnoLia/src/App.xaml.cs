@@ -1,4 +1,3 @@
-using DalnoLia.Services;
 using DalnoLia.Views;
 
 using Xamarin.Forms;
@@ -8,7 +7,6 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using FFImageLoading;
 using Rg.Plugins.Popup.Pages;
-using CircularProgressBar;
 
 namespace DalnoLia
 {
