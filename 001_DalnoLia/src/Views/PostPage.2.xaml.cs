@@ -1,6 +1,5 @@
 using DalnoLia.Controls;
 using DalnoLia.Models;
-using DalnoLia.ViewModels.PostViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -12,7 +12,6 @@ using FFImageLoading;
 using DalnoLia.Controls;
 using System.Globalization;
 using System.Threading.Tasks;
-using DalnoLia.ViewModel;
 using DalnoLia.Renderers;
 
 namespace DalnoLia.Views

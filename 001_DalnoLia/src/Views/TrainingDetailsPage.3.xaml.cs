@@ -21,20 +21,6 @@ namespace DalnoLia.Views
 
     public partial class TrainingDetailsPage : ContentPage
     {
-        /// <summary>
-        /// Members marked present for this session; as an ObservableCollection, adding or removing
-        /// a player raises change notifications so bound lists refresh without being reassigned.
-        /// </summary>
-        public ObservableCollection<PlayerFirebase> PresentPlayers { get; set; } = new ObservableCollection<PlayerFirebase> { };
-        /// <summary>
-        /// Members who have not yet marked attendance, kept apart from present and absent.
-        /// </summary>
-        public ObservableCollection<PlayerFirebase> UndefiniedPlayers { get; set; } = new ObservableCollection<PlayerFirebase> { };
-        public ObservableCollection<PlayerFirebase> AbsentPlayers { get; set; } = new ObservableCollection<PlayerFirebase> { };
-        /// <summary>
-        /// Bound command for posting to the session's message thread.
-        /// </summary>
-        public Command SendMessageCommand { get; set; }
 
     }
 }

@@ -1,7 +1,5 @@
 using DalnoLia.Controls;
 using DalnoLia.Models;
-using DalnoLia.Services;
-using DalnoLia.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,29 +8,6 @@ namespace DalnoLia.Views
 {
     public partial class TrainingDetailsPage : ContentPage
     {
-        TrainingDetailsViewModel viewModel;
-
-        async void AbsentAdminEdited_Clicked(object sender, EventArgs e)
-        {
-            Xamarin.Forms.Button root = (Xamarin.Forms.Button)sender;
-            // Acts on the item bound to TrainingDetails, not the button's CommandParameter, so
-            // every row's button marks the same record.
-            Setup_Obecnosci tmp = TrainingDetails.BindingContext as Setup_Obecnosci;
-            await FirebaseHelper.MarkPresenceAbsent(tmp.DokumentID, tmp.KluczID);
-            // Reassigning the same object re-applies the context so bindings on TrainingDetails
-            // re-read it after the write.
-            TrainingDetails.BindingContext = tmp;
-            viewModel.UpdateDocument();
-        }
-
-        /// <summary>
-        /// Every size below is picked per idiom, e.g. a font of 12 on phone and 21 on tablet.
-        /// </summary>
-        static T ByIdiom<T>(T phone, T tablet)
-        {
-            return Device.Idiom == TargetIdiom.Tablet ? tablet : phone;
-        }
-
         View CreatePresenceItemView()
         {
             object presenceVisibility;

@@ -8,7 +8,6 @@ using DalnoLia.Controls;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TrainingDetailsPage : ContentPage
     {
         public TrainingDetailsPage()

@@ -1,10 +1,7 @@
 using Firebase.Database;
 using Firebase.Database.Query;
 using DalnoLia.Controls;
-using DalnoLia.CustomModal;
 using DalnoLia.Models;
-using DalnoLia.Services;
-using DalnoLia.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -12,10 +9,9 @@ using Device = Xamarin.Forms.Device;
 
 namespace DalnoLia.Views
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Views/SideMenuViews/TrainingsViews/TrainingDetailsPage.xaml")]
     public partial class TrainingDetailsPage : ContentPage
     {
-        private DataTemplate CreatePresenceItemTemplate()
+        private DataTemplate CreateAbsentPresenceItemTemplate()
         {
             // This factory runs once per realized row, so each row gets its own controls and its
             // own Clicked subscription.

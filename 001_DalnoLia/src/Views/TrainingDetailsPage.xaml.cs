@@ -13,10 +13,20 @@ namespace DalnoLia.Views
 {
     public partial class TrainingDetailsPage : ContentPage
     {
+        /// <summary>
+        /// Members marked present for this session; as an ObservableCollection, adding or removing
+        /// a player raises change notifications so bound lists refresh without being reassigned.
+        /// </summary>
         public ObservableCollection<PlayerFirebase> PresentPlayers { get => _presentPlayers; set { _presentPlayers = value; OnPropertyChanged("PresentPlayers"); } }
+        /// <summary>
+        /// Members who have not yet marked attendance, kept apart from present and absent.
+        /// </summary>
         public ObservableCollection<PlayerFirebase> UndefiniedPlayers { get => _undefiniedPlayers; set { _undefiniedPlayers = value; OnPropertyChanged("UndefiniedPlayers"); } }
         public ObservableCollection<PlayerFirebase> AbsentPlayers { get => _absentPlayers; set { _absentPlayers = value; OnPropertyChanged("AbsentPlayers"); } }
         public Command ChangePresenceCommand { get; set; }
+        /// <summary>
+        /// Bound command for posting to the session's message thread.
+        /// </summary>
         public Command SendMessageCommand { get; set; }
         private ObservableCollection<PlayerFirebase> _presentPlayers { get; set; } = new ObservableCollection<PlayerFirebase>();
         private ObservableCollection<PlayerFirebase> _undefiniedPlayers { get; set; } = new ObservableCollection<PlayerFirebase>();
@@ -35,6 +45,11 @@ namespace DalnoLia.Views
         public TrainingDetailsPage(TrainingFirebase training)
         {
             InitializeComponent();
+            // Each presence list has its own row: a present player can be marked absent, an
+            // absent one present, and an undecided one either.
+            BindableLayout.SetItemTemplate(ListOfPresentPlayers, new DataTemplate(CreatePresenceItemView));
+            BindableLayout.SetItemTemplate(ListOfUndefiniedPlayers, CreatePresenceItemTemplate());
+            BindableLayout.SetItemTemplate(ListOfAbsentPlayers, CreateAbsentPresenceItemTemplate());
             // The picker and label default to today; LoadTrainingData replaces them for an
             // existing training.
             TrainingDate.Date = DateTime.Today; DateLabel.Text = DateTime.Today.ToString("dd MMMM");
