@@ -135,7 +135,7 @@ namespace DalnoLia.Views
                 int i = 1;
                 if(lastMessages.Count == 1)
                 {
-                    Converters.ChatDateVisibilityConverter.previousDateString = "";
+                    Converters.PrivateChatDateVisibilityConverter.previousDateString = "";
                 }
                 foreach (var messageFirebase in lastMessages)
                 {
