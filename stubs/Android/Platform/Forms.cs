@@ -1,0 +1,196 @@
+// Stand-in for Xamarin.Forms.Platform.Android's Forms.Init: installs headless platform services for a phone.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.OS;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+
+namespace Xamarin.Forms
+{
+    public static class Forms
+    {
+        public static bool IsInitialized { get; private set; }
+
+        // The device's app folder: DALNOLIA_DEVICE_DIR if set, else a folder in the temp folder.
+        internal static string AppFolder
+        {
+            get
+            {
+                var folder = Environment.GetEnvironmentVariable("DALNOLIA_DEVICE_DIR");
+                if (string.IsNullOrEmpty(folder))
+                {
+                    folder = Path.Combine(Path.GetTempPath(), "DalnoLia.Device");
+                }
+                Directory.CreateDirectory(folder);
+                return folder;
+            }
+        }
+
+        public static void Init(Context activity, Bundle bundle)
+        {
+            MainLooper.Prepare();
+            if (IsInitialized)
+            {
+                return;
+            }
+            Device.PlatformServices = new AndroidPlatformServices();
+            Device.Info = new AndroidDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            Device.SetFlags(new List<string>());
+            DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
+            DependencyService.Register<IDeserializer, Deserializer>();
+            Registrar.RegisterAll(new[] { typeof(HandlerAttribute), typeof(ExportFontAttribute) });
+            IsInitialized = true;
+        }
+
+        class AndroidDeviceInfo : DeviceInfo
+        {
+            public override Size PixelScreenSize => new Size(1080, 1920);
+
+            public override Size ScaledScreenSize => new Size(360, 640);
+
+            public override double ScalingFactor => 3;
+        }
+
+        // Animations end at once: nothing draws here.
+        class AndroidTicker : Ticker
+        {
+            public override bool SystemEnabled => false;
+
+            protected override void EnableTimer() => Device.BeginInvokeOnMainThread(SendFinish);
+
+            protected override void DisableTimer()
+            {
+            }
+        }
+
+        class ResourcesProvider : ISystemResourcesProvider
+        {
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        // Application.Properties, kept in the app folder as the device keeps them.
+        class Deserializer : IDeserializer
+        {
+            static string PropertyStore => Path.Combine(AppFolder, "PropertyStore.forms");
+
+            public Task<IDictionary<string, object>> DeserializePropertiesAsync()
+            {
+                IDictionary<string, object> properties = null;
+                if (File.Exists(PropertyStore))
+                {
+                    using (var stream = File.OpenRead(PropertyStore))
+                    {
+                        properties = (IDictionary<string, object>)new DataContractSerializer(typeof(Dictionary<string, object>)).ReadObject(stream);
+                    }
+                }
+                return Task.FromResult(properties);
+            }
+
+            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+            {
+                using (var stream = File.Create(PropertyStore))
+                {
+                    new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, new Dictionary<string, object>(properties));
+                }
+                return Task.CompletedTask;
+            }
+        }
+
+        class AndroidPlatformServices : IPlatformServices
+        {
+            static readonly HttpClient http = new HttpClient();
+            static readonly HashSet<Timer> timers = new HashSet<Timer>();
+
+            public bool IsInvokeRequired => !MainLooper.IsMainThread;
+
+            public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+            public string RuntimePlatform => Device.Android;
+
+            public void BeginInvokeOnMainThread(Action action) => MainLooper.Instance.Post(_ => action(), null);
+
+            public Ticker CreateTicker() => new AndroidTicker();
+
+            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+
+            public string GetHash(string input)
+            {
+                using (var md5 = MD5.Create())
+                {
+                    return Convert.ToHexString(md5.ComputeHash(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
+                }
+            }
+
+            public string GetMD5Hash(string input) => GetHash(input);
+
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+            {
+                switch (size)
+                {
+                    case NamedSize.Micro:
+                        return 10;
+                    case NamedSize.Medium:
+                        return 17;
+                    case NamedSize.Large:
+                        return 22;
+                    case NamedSize.Body:
+                    case NamedSize.Subtitle:
+                        return 16;
+                    case NamedSize.Caption:
+                        return 12;
+                    case NamedSize.Header:
+                        return 96;
+                    case NamedSize.Title:
+                        return 24;
+                    default:
+                        return 14;
+                }
+            }
+
+            public Color GetNamedColor(string name) => Color.Default;
+
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
+
+            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this device.");
+
+            public void OpenUriAction(Uri uri) => Xamarin.Forms.Platform.Android.Platform.Print("open", uri.ToString());
+
+            public void StartTimer(TimeSpan interval, Func<bool> callback)
+            {
+                Timer timer = null;
+                timer = new Timer(_ => BeginInvokeOnMainThread(() =>
+                {
+                    if (callback())
+                    {
+                        timer.Change(interval, Timeout.InfiniteTimeSpan);
+                        return;
+                    }
+                    lock (timers)
+                    {
+                        timers.Remove(timer);
+                    }
+                    timer.Dispose();
+                }));
+                lock (timers)
+                {
+                    timers.Add(timer);
+                }
+                timer.Change(interval, Timeout.InfiniteTimeSpan);
+            }
+
+            public void QuitApplication() => MainLooper.Quit();
+
+            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+        }
+    }
+}

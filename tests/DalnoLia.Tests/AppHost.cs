@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Input;
+using Android.App;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DalnoLia.Tests
+{
+    // Starts the app as examples/AndroidHost does (device folder, Firestore seed, activity, PerformCreate on the
+    // main thread) and drives it there: each call runs on the main thread and returns when the app is idle.
+    public sealed class AppHost
+    {
+        static Thread mainThread;
+
+        public static string RepoFile(params string[] path)
+        {
+            var folder = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(folder, "DalnoLia.sln")))
+            {
+                folder = Path.GetDirectoryName(folder);
+            }
+            return Path.Combine(new[] { folder }.Concat(path).ToArray());
+        }
+
+        // A fresh device (empty app folder) unless one is given, to restart the app on it.
+        public static AppHost Start<TActivity>(string seed = null, string deviceDir = null) where TActivity : Activity, new()
+        {
+            deviceDir ??= Directory.CreateTempSubdirectory("dalnolia-device").FullName;
+            Environment.SetEnvironmentVariable("DALNOLIA_DEVICE_DIR", deviceDir);
+            Environment.SetEnvironmentVariable("DALNOLIA_FIRESTORE", seed ?? RepoFile("stubs", "Android", "firestore-seed.json"));
+            if (mainThread == null)
+            {
+                mainThread = new Thread(Platform.Loop) { IsBackground = true, Name = "main" };
+                mainThread.Start();
+            }
+            lock (Platform.Log)
+            {
+                Platform.Log.Clear();
+            }
+            lock (Platform.Alerts)
+            {
+                Platform.Alerts.Clear();
+            }
+            Platform.Answers.Clear();
+            var host = new AppHost { DeviceDir = deviceDir };
+            host.Run(() => new TActivity().PerformCreate(null));
+            return host;
+        }
+
+        public string DeviceDir { get; private set; }
+
+        public List<string> Log
+        {
+            get
+            {
+                lock (Platform.Log)
+                {
+                    return Platform.Log.ToList();
+                }
+            }
+        }
+
+        public List<string> Alerts
+        {
+            get
+            {
+                lock (Platform.Alerts)
+                {
+                    return Platform.Alerts.ToList();
+                }
+            }
+        }
+
+        public void Run(Action action) => Platform.Run(action);
+
+        public T Run<T>(Func<T> func)
+        {
+            T result = default;
+            Platform.Run(() => result = func());
+            return result;
+        }
+
+        // The buttons the user taps (or the text typed) in the next dialogs.
+        public void Answer(params string[] answers)
+        {
+            foreach (var answer in answers)
+            {
+                Platform.Answers.Enqueue(answer);
+            }
+        }
+
+        public Page CurrentPage => Run(Top);
+
+        // A control of the current page by its x:Name (or the field of a page built in code).
+        public T Find<T>(string name) where T : class => Run(() => Lookup<T>(name));
+
+        public void Type(string name, string text) => Run(() => Lookup<InputView>(name).Text = text);
+
+        public void Tap(string name) => Run(() => Press(Lookup<View>(name)));
+
+        public void Tap(View view) => Run(() => Press(view));
+
+        public void Execute(ICommand command, object parameter = null) => Run(() => command.Execute(parameter));
+    
+        static Page Top()
+        {
+            var main = Application.Current.MainPage;
+            return main.Navigation.ModalStack.LastOrDefault()
+                ?? (main as Shell)?.CurrentPage
+                ?? main.Navigation.NavigationStack.LastOrDefault()
+                ?? main;
+        }
+
+        static T Lookup<T>(string name) where T : class
+        {
+            var page = Top();
+            var found = NameScope.GetNameScope(page)?.FindByName(name) ?? page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(page);
+            return found as T ?? throw new InvalidOperationException($"{page.GetType().Name} has no {typeof(T).Name} {name}");
+        }
+
+        // Clicks a button, or fires the tap gestures of a view, as a finger does.
+        static void Press(View view)
+        {
+            switch (view)
+            {
+                case Button button:
+                    button.SendClicked();
+                    break;
+                case ImageButton button:
+                    button.SendClicked();
+                    break;
+                default:
+                    var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                    if (taps.Count == 0)
+                    {
+                        throw new InvalidOperationException(view.GetType().Name + " has no tap gesture");
+                    }
+                    taps.ForEach(t => t.SendTapped(view));
+                    break;
+            }
+        }
+    }
+}
