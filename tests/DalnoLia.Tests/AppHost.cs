@@ -100,12 +100,15 @@ namespace DalnoLia.Tests
 
         public Page CurrentPage => Run(Top);
 
-        // A control of the current page by its x:Name (or the field of a page built in code).
-        public T Find<T>(string name) where T : class => Run(() => Lookup<T>(name));
+        // The Shell's flyout content (the side menu).
+        public Element Flyout => Run(() => (Element)((IShellController)Shell.Current).FlyoutContent);
+
+        // A control by its x:Name (or the field of a page built in code), on the current page unless a scope is given.
+        public T Find<T>(string name, Element scope = null) where T : class => Run(() => Lookup<T>(name, scope));
 
         public void Type(string name, string text) => Run(() => Lookup<InputView>(name).Text = text);
 
-        public void Tap(string name) => Run(() => Press(Lookup<View>(name)));
+        public void Tap(string name, Element scope = null) => Run(() => Press(Lookup<View>(name, scope)));
 
         public void Tap(View view) => Run(() => Press(view));
 
@@ -120,11 +123,11 @@ namespace DalnoLia.Tests
                 ?? main;
         }
 
-        static T Lookup<T>(string name) where T : class
+        static T Lookup<T>(string name, Element scope = null) where T : class
         {
-            var page = Top();
-            var found = NameScope.GetNameScope(page)?.FindByName(name) ?? page.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(page);
-            return found as T ?? throw new InvalidOperationException($"{page.GetType().Name} has no {typeof(T).Name} {name}");
+            scope ??= Top();
+            var found = NameScope.GetNameScope(scope)?.FindByName(name) ?? scope.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(scope);
+            return found as T ?? throw new InvalidOperationException($"{scope.GetType().Name} has no {typeof(T).Name} {name}");
         }
 
         // Clicks a button, or fires the tap gestures of a view, as a finger does.

@@ -73,6 +73,10 @@ namespace Xamarin.Forms.Platform.Android
         // Runs an action on the main thread and waits until the app is idle again; rethrows what the action threw.
         public static void Run(Action action, int timeoutSeconds = 20)
         {
+            if (MainLooper.IsMainThread)
+            {
+                throw new InvalidOperationException("Run waits for the main thread, so it cannot be called on it.");
+            }
             Exception error = null;
             MainLooper.Instance.Post(_ =>
             {
@@ -187,6 +191,10 @@ namespace Xamarin.Forms.Platform.Android
             var page = stack[stack.Count - 1];
             stack.RemoveAt(stack.Count - 1);
             page.SendDisappearing();
+            if (stack == pushed)
+            {
+                page.Parent = null;
+            }
             Top?.SendAppearing();
             return Task.FromResult(page);
         }
