@@ -12,6 +12,44 @@ namespace DalnoLia.Droid {
 		static Resource() {
 			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 		}
+		
+		public partial class Drawable {
+			
+			static Drawable() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			// aapt resource value: 0x7F080000
+			public const int logo = 2131230720;
+			
+			// aapt resource value: 0x7F080001
+			public const int logoanim = 2131230721;
+			
+			private Drawable() {
+			}
+		}
+		
+		public partial class Layout {
+			
+			static Layout() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			// aapt resource value: 0x7F0C0000
+			public const int Tabbar = 2131492864;
+			
+			// aapt resource value: 0x7F0C0001
+			public const int Toolbar = 2131492865;
+			
+			private Layout() {
+			}
+		}
+		
+		public partial class Style {
+			
+			// aapt resource value: 0x7F100000
+			public const int MainTheme = 2131755008;
+		}
 	}
 	
 }

@@ -14,7 +14,7 @@ using DalnoLia.Droid.Dependencies;
 using Java.Util;
 using DalnoLia.Views;
 
-[assembly: Dependency(typeof(FirestoreAcademy))]
+[assembly: Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreAcademy))]
 namespace DalnoLia.Droid.Dependencies
 {
     /// <summary>
@@ -61,6 +61,45 @@ namespace DalnoLia.Droid.Dependencies
                 if (hasReadPosts) break;
             }
             return academies;
+        }
+
+        /// <summary>
+        /// Writes the academy document Constants.Academy: its last-added times and its seasons, as
+        /// FirestoreNotifications reads them.
+        /// </summary>
+        public async Task<bool> Insert()
+        {
+            try
+            {
+                var academyDocument = new Dictionary<string, Java.Lang.Object>
+                {
+                    { "LastActivityTime", LastAddedTimes.LastActivityTime },
+                    { "LastMessagesTime", LastAddedTimes.LastMessagesTime },
+                    { "LastPostTime", LastAddedTimes.LastPostTime },
+                    { "LastTeamMatchTime", LastAddedTimes.LastTeamMatchTime },
+                    { "LastTrainigTime", LastAddedTimes.LastTrainigTime },
+                    { "Seasons", string.Join("§", Constants.Seasons) + '§' }
+                };
+                FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Set(new HashMap(academyDocument));
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public async Task<bool> Delete()
+        {
+            try
+            {
+                FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Delete();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
     }
 }

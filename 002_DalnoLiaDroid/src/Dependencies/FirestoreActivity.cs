@@ -14,7 +14,7 @@ using DalnoLia.Droid.Dependencies;
 using Java.Util;
 using DalnoLia.Views;
 
-[assembly: Dependency(typeof(FirestoreActivity))]
+[assembly: Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreActivity))]
 namespace DalnoLia.Droid.Dependencies
 {
     /// <summary>

@@ -7,6 +7,7 @@ using Java.Util;
 using DalnoLia.Dependencies;
 using DalnoLia.Models;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreFan))]
 namespace DalnoLia.Droid.Dependencies
 {
     public class FirestoreFan : Java.Lang.Object, IFirestoreFan, IOnCompleteListener

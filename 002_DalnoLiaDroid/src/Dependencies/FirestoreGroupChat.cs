@@ -8,6 +8,7 @@ using Java.Util;
 using DalnoLia.Dependencies;
 using DalnoLia.Models;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreGroupChat))]
 namespace DalnoLia.Droid.Dependencies
 {
     public class FirestoreGroupChat : Java.Lang.Object, IFirestoreGroupChats, IOnCompleteListener

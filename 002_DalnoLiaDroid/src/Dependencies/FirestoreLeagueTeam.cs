@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Task = System.Threading.Tasks.Task;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreLeagueTeam))]
 namespace DalnoLia.Droid.Dependencies
 {
     public class FirestoreLeagueTeam : Java.Lang.Object, IFirestoreLeagueTeam, IOnCompleteListener

@@ -9,6 +9,7 @@ using DalnoLia.Models;
 using DalnoLia.Views;
 using Java.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreMatch))]
 namespace DalnoLia.Droid.Dependencies
 {
     public class FirestoreMatch : Java.Lang.Object, IFirestoreMatch, IOnCompleteListener

@@ -15,7 +15,7 @@ using DalnoLia.Droid.Dependencies;
 using Java.Util;
 using DalnoLia.Views;
 
-[assembly: Dependency(typeof(FirestoreNotifications))]
+[assembly: Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreNotifications))]
 namespace DalnoLia.Droid.Dependencies
 {
     /// <summary>

@@ -10,6 +10,7 @@ using DalnoLia.Models;
 using Java.Util;
 using DalnoLia.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestorePlayer))]
 namespace DalnoLia.Droid.Dependencies
 {
     public class FirestorePlayer : Java.Lang.Object, IFirestorePlayer, IOnCompleteListener

@@ -8,6 +8,7 @@ using DalnoLia.Dependencies;
 using DalnoLia.Models;
 using Task = System.Threading.Tasks.Task;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestorePost))]
 namespace DalnoLia.Droid.Dependencies
 {
     /// <summary>

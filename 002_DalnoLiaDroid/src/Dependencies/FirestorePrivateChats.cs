@@ -13,7 +13,7 @@ using DalnoLia.Droid.Dependencies;
 using System.Linq;
 using System.Globalization;
 
-[assembly: Xamarin.Forms.Dependency(typeof(FirestorePrivateChats))]
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestorePrivateChats))]
 namespace DalnoLia.Droid.Dependencies
 {
     /// <summary>

@@ -9,6 +9,7 @@ using DalnoLia.Dependencies;
 using DalnoLia.Models;
 using Task = System.Threading.Tasks.Task;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreTeamMatch))]
 namespace DalnoLia.Droid.Dependencies
 {
     public class FirestoreTeamMatch : Java.Lang.Object, IFirestoreTeamMatch, IOnCompleteListener

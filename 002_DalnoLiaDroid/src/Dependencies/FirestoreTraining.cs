@@ -15,7 +15,7 @@ using DalnoLia.Droid.Dependencies;
 using Java.Util;
 using DalnoLia.Views;
 
-[assembly: Dependency(typeof(FirestoreTraining))]
+[assembly: Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreTraining))]
 namespace DalnoLia.Droid.Dependencies
 {
     /// <summary>
