@@ -13,9 +13,14 @@ namespace Rg.Plugins.Popup
         {
         }
 
-        // No popup page sits over the activity here, so the back press goes on to the activity's own handler.
+        // A back press closes the top popup page; with none open it goes on to the activity's own handler.
         public static bool SendBackPressed(Action backPressedHandler = null)
         {
+            if (Services.PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                Services.PopupNavigation.Instance.PopAsync();
+                return true;
+            }
             backPressedHandler?.Invoke();
             return false;
         }
