@@ -15,8 +15,8 @@ using Color = Android.Graphics.Color;
 
 [assembly: ExportRenderer(typeof(Entry), typeof(CustomEntryRenderer))]
 [assembly: ExportRenderer(typeof(Picker), typeof(CustomPickerRenderer))]
-[assembly: ExportRenderer(typeof(CustomEditor), typeof(CustomEditorRenderer))]
-[assembly: ExportRenderer(typeof(EditorStandard), typeof(CustomEditorRenderer2))]
+[assembly: ExportRenderer(typeof(DalnoLia.Renderers.CustomEditor), typeof(CustomEditorRenderer))]
+[assembly: ExportRenderer(typeof(DalnoLia.Renderers.CustomEditor2), typeof(CustomEditorRenderer2))]
 [assembly: ExportRenderer(typeof(Xamarin.Forms.TimePicker), typeof(CustomTimePickerRenderer))]
 [assembly: ExportRenderer(typeof(SearchBar), typeof(CustomSearchBarRenderer))]
 [assembly: ExportRenderer(typeof(SearchBar), typeof(CustomSearchBarRenderer2))]
