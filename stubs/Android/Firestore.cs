@@ -371,6 +371,8 @@ namespace Firebase.Firestore
 
         public string Id { get; }
 
+        public bool Exists() => Fields != null;
+
         // The field's value, or null for a missing field or document.
         public Java.Lang.Object Get(string field) => Fields != null && Fields.TryGetValue(field, out var value) && value != null ? new Java.Lang.Object(value) : null;
     }

@@ -24,7 +24,7 @@ namespace DalnoLia.Droid.Dependencies
     {
         bool hasReadPosts = false;
         /// <summary>
-        /// Never cleared, so each call appends the IDs again, and repeated calls return duplicates.
+        /// A new list for each call, so repeated calls return each ID once.
         /// </summary>
         List<string> academies = new List<string>();
 
@@ -47,6 +47,7 @@ namespace DalnoLia.Droid.Dependencies
         
         public async Task<List<string>> ReadAvailableAcademies()
         {
+            academies = new List<string>();
             try
             {
                 FirebaseFirestore.Instance.Collection("Academy").Get().AddOnCompleteListener(this);

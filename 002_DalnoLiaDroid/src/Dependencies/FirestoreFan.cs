@@ -37,7 +37,7 @@ namespace DalnoLia.Droid.Dependencies
 
         public void OnComplete(Android.Gms.Tasks.Task task)
         {
-            if (task.IsSuccessful)
+            if (task.IsSuccessful && ((DocumentSnapshot)task.Result).Exists())
             {
                 DocumentSnapshot document = (DocumentSnapshot)task.Result;
                 var entity = new FanFirebase()
