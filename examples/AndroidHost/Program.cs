@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading;
+using Android.App;
 using DalnoLia.Droid;
 using Xamarin.Forms.Platform.Android;
 
@@ -27,7 +28,7 @@ namespace AndroidHost
 
         public static void Main()
         {
-            Start(Path.Combine(RepoFolder, "stubs", "Android", "firestore-seed.json"));
+            Start(Path.Combine(RepoFolder, "stubs", "Android", "firestore-seed.json"), new MainActivity());
             new Thread(() =>
             {
                 Console.ReadLine();
@@ -38,11 +39,11 @@ namespace AndroidHost
         }
 
         // On the main thread: what a device does when the launcher icon is tapped.
-        public static void Start(string seed)
+        public static void Start(string seed, Activity activity)
         {
             ServeLeague(Path.Combine(RepoFolder, "stubs", "league"));
             Environment.SetEnvironmentVariable("DALNOLIA_FIRESTORE", seed);
-            new MainActivity().PerformCreate(null);
+            activity.PerformCreate(null);
         }
 
         // The league website: stubs/league on the address the seed names.
@@ -54,7 +55,15 @@ namespace AndroidHost
             }
             league = new HttpListener();
             league.Prefixes.Add("http://127.0.0.1:5180/");
-            league.Start();
+            try
+            {
+                league.Start();
+            }
+            catch (HttpListenerException ex)
+            {
+                Console.WriteLine("league: " + ex.Message);
+                return;
+            }
             new Thread(() =>
             {
                 while (league.IsListening)

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Input;
 using Android.App;
+using AndroidHost;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -18,22 +19,13 @@ namespace DalnoLia.Tests
     {
         static Thread mainThread;
 
-        public static string RepoFile(params string[] path)
-        {
-            var folder = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(folder, "DalnoLia.sln")))
-            {
-                folder = Path.GetDirectoryName(folder);
-            }
-            return Path.Combine(new[] { folder }.Concat(path).ToArray());
-        }
+        public static string RepoFile(params string[] path) => Path.Combine(new[] { Program.RepoFolder }.Concat(path).ToArray());
 
         // A fresh device (empty app folder) unless one is given, to restart the app on it.
         public static AppHost Start<TActivity>(string seed = null, string deviceDir = null) where TActivity : Activity, new()
         {
             deviceDir ??= Directory.CreateTempSubdirectory("dalnolia-device").FullName;
             Environment.SetEnvironmentVariable("DALNOLIA_DEVICE_DIR", deviceDir);
-            Environment.SetEnvironmentVariable("DALNOLIA_FIRESTORE", seed ?? RepoFile("stubs", "Android", "firestore-seed.json"));
             if (mainThread == null)
             {
                 mainThread = new Thread(Platform.Loop) { IsBackground = true, Name = "main" };
@@ -49,7 +41,7 @@ namespace DalnoLia.Tests
             }
             Platform.Answers.Clear();
             var host = new AppHost { DeviceDir = deviceDir };
-            host.Run(() => new TActivity().PerformCreate(null));
+            host.Run(() => Program.Start(seed ?? RepoFile("stubs", "Android", "firestore-seed.json"), new TActivity()));
             return host;
         }
 
