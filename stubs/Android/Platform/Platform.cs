@@ -126,7 +126,8 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             application.PageAppearing -= OnPageAppearing;
-            root?.SendDisappearing();
+            Top?.SendDisappearing();
+            root = null;
         }
 
         void OnPageAppearing(object sender, Page page) => Shown(page);
