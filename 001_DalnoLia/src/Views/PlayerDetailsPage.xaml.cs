@@ -43,10 +43,6 @@ namespace DalnoLia.Views
 		{
 			InitializeComponent();
 			this.playerFirebase = playerFirebase;
-			OpenTrainingsDetails = new Command(async (parametr) =>
-			{
-				await Navigation.PushModalAsync(new TrainingDetailsPage(parametr as TrainingFirebase), !App.isAndroid);
-			});
 			BindingContext = this;
 
 			// Guests and fans get the tab strip without trainings.
