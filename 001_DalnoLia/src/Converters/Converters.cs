@@ -2,9 +2,7 @@ using System;
 using Xamarin.Forms;
 using System.Globalization;
 using DalnoLia.Models;
-using Rg.Plugins.Popup.Animations;
 using DalnoLia.Helpers;
-using DalnoLia.Pages;
 using Xamarin.Forms.Internals;
 
 namespace DalnoLia.Converters
