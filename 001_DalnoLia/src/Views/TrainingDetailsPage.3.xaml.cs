@@ -4,8 +4,6 @@ using Xamarin.Forms.Xaml;
 using Microcharts;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using Rg.Plugins.Popup.Extensions;
-using CircularProgressBar;
 using Microsoft.AppCenter.Analytics;
 using Firebase.Database;
 using Firebase.Database.Query;

@@ -1,4 +1,3 @@
-using FFImageLoading.Transformations;
 using DalnoLia.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
