@@ -211,7 +211,7 @@ namespace DalnoLia.Views
 
             var postsList = new StackLayout();
             postsList.SetBinding(BindableLayout.ItemsSourceProperty, "Posts");
-            BindableLayout.SetItemTemplate(postsList, new DataTemplate(LoadPostTemplate));
+            BindableLayout.SetItemTemplate(postsList, new DataTemplate(LoadDataTemplate));
             PostsLayout.Children.Add(postsList);
             contentStack.Children.Add(PostsLayout);
 

@@ -18,6 +18,7 @@ namespace DalnoLia.Views
 
         public Command OpenPostPageCommand { get; set; }
         public Command OpenMatchDetailsCommand { get; set; }
+        public string FbInvite { get; set; }
 
         PostFirebase _postFirebase = new PostFirebase();
         public PostFirebase TheLatestPost {

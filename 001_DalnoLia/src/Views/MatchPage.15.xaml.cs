@@ -12,14 +12,8 @@ using static DalnoLia.Helpers.GeneralHelpers;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchPage : ContentPage
     {
-        public MatchPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row shown for each player. The factory runs once per row, so every row gets
         /// its own views and tap gesture.

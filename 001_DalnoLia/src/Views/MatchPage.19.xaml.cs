@@ -14,14 +14,8 @@ using FBDatabaseService = DalnoLia.Services.FirebaseDatabaseService;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchPage : ContentPage
     {
-        public MatchPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreatePresenceItemTemplate()
         {
             return new DataTemplate(LoadPresenceItem);

@@ -13,7 +13,6 @@ using DalnoLia.Converters;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchPage : ContentPage
     {
 
@@ -27,25 +26,14 @@ namespace DalnoLia.Views
         public Dictionary<int, Player> ospa_bench = new Dictionary<int, Player> { };
         public Dictionary<int, Player> selectedPlayersHome = new Dictionary<int, Player> { };
         public Dictionary<int, Player> selectedPlayersOspa = new Dictionary<int, Player> { };
-
-        public Match match;
         public bool transfer = true;
         public ObservableCollection<Player> players1 = new ObservableCollection<Player>();
         public ObservableCollection<Player> players2 = new ObservableCollection<Player>();
 
-        public Dictionary<int,AppPlayer> live_players = new Dictionary<int,AppPlayer> { };
-        public ObservableCollection<AppPlayer> app_Players = new ObservableCollection<AppPlayer>();
-        public ObservableCollection<AppPlayer> home_Players = new ObservableCollection<AppPlayer>();
-        public ObservableCollection<AppPlayer> away_Players = new ObservableCollection<AppPlayer>();
         public Player selectedPlayer = null;
-        public Dictionary<string, Match> matches = new Dictionary<string, Match>();
-        public Dictionary<string, MyTeam> squad = new Dictionary<string, MyTeam>();
 
         public Dictionary<string, Player> search_list = new Dictionary<string, Player>();
         public List<Player> squad_search_list = new List<Player>();
-
-        public Response<MyTeam> userSquadResponse;
-        public Response<MatchDb> responseMatch;
 
         public Dictionary<int, Player> home_team = new Dictionary<int, Player> { };
         public Dictionary<int, Player> away_team = new Dictionary<int, Player> { };

@@ -7,46 +7,13 @@ using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchPage : ContentPage
     {
-        private Match myPlayings;
-        /// <summary>
-        /// This is re-read on every access and yields null when the BindingContext is not a
-        /// MatchesViewTest.
-        /// </summary>
-        private MatchesViewTest _viewModel => this.BindingContext as MatchesViewTest;
-
-        public MatchPage()
-        {
-            InitializeComponent();
-
-            GetSetMatch();
-
-            // Falls back to the view model's selected event only when GetSetMatch left no match
-            // set.
-            if (myPlayings == null)
-                myPlayings = _viewModel.selectedEvent;
-
-            // Score controls are shown only for referees; otherwise they keep their XAML
-            // visibility.
-            if (_viewModel.checkIfIsReferee() == true)
-            {
-                SetRefereeLayout();
-            }
-        }
-
         private void GetSetMatch()
         {
         }
 
-        private void SetRefereeLayout()
-        {
-           DayAndTime.IncrementAndDecrement.IsVisible = true;
-           RefereeButtonLayout.IsVisible = true;
-        }
-
-        private DataTemplate CreatePlayerTemplate()
+        private DataTemplate CreateEventPlayerTemplate()
         {
             // The factory runs once per row, so every cell gets its own layout, image, label and
             // tap recognizer.

@@ -7,15 +7,9 @@ using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MatchPage : ContentPage
 	{
-		public MatchPage()
-		{
-			InitializeComponent();
-		}
-
-		private DataTemplate CreatePlayerTemplate()
+		private DataTemplate CreateSubstitutePlayerTemplate()
 		{
 			// The factory runs once for each cell created, so every row gets its own layout, tap
 			// recognizer and handler subscription.

@@ -10,7 +10,6 @@ using System.Timers;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchPage : ContentPage
     {
         public Command SendMessageCommand { get; set; }

@@ -27,7 +27,34 @@ public partial class MatchPage : ContentPage
 	ObservableCollection<PlayerFirebase> _presentPlayers { get; set; } = [];
 	ObservableCollection<PlayerFirebase> _undefiniedPlayers { get; set; } = [];
 	ObservableCollection<PlayerFirebase> _absentPlayers { get; set; } = [];
+	private HashSet<Player> AllPlayersInEditedMatch = [];
+	private List<PlayerOnThePitch> playersOnThePitch;
+	public ObservableCollection<Player> Squad => _squad;
+	public ObservableCollection<Player> Bench => _bench;
+	public ObservableCollection<MatchEvent> HostEvents { get => _hostEvents; set => _hostEvents = value; }
+	public ObservableCollection<MatchEvent> GuestEvents { get => _guestEvents; set => _guestEvents = value; }
+	public ObservableCollection<PlayerFirebase> PresentPlayers => _presentPlayers;
+	public ObservableCollection<PlayerFirebase> AbsentPlayers => _absentPlayers;
+	public ObservableCollection<PlayerFirebase> UndefiniedPlayers
+	{
+		get => _undefiniedPlayers;
+		set
+		{
+			_undefiniedPlayers = value;
+			OnPropertyChanged();
+		}
+	}
 #endregion
+	private TeamMatchFirebase teamMatchFirebase;
+	private PlayerFirebase SelectedPlayerPresence;
+	private PlayerOnThePitch playerOnThePitch;
+	private Label SelectedPlayerEventLabel, SelectedTypeEventLabel, GetInPlayer, GetOutPlayer;
+	private DateTime DateTimee;
+	private string matchID, newDay, newDay2, matchUrl;
+	private bool addANewMatch, pageWasOpened, loadedPresenceList, editor, savedChanges, autoFilling;
+	private bool commentsMessagesOpened, preparationsMessagesOpened, addingNotToThePitch;
+	public Command ChangePresenceCommand { get; set; }
+	public Command OpenPlayerDetailsPageCommand { get; set; }
 	private bool addingPlayerToTheSquad = true;
 	private string PlayedFuture = "Rozegrany";
 	private string previousDay = "";
@@ -42,6 +69,7 @@ public partial class MatchPage : ContentPage
 	{
 		InitializeComponent();
 		Commands();
+		PlayersAvailabeForEvents = _playersAvailabeForEvents;
 
 		if (addANewMatch)
 		{
@@ -74,6 +102,32 @@ public partial class MatchPage : ContentPage
 		HostTeamPicker.ItemsSource = hostGuesttemp;
 		GuestTeamPicker.ItemsSource = hostGuesttemp;
 		playersOnThePitch = new() { pos1, pos2, pos3, pos4, pos5, pos6, pos7, pos8, pos9, pos10, pos11, pos12, pos13, pos14, pos15, pos16, pos17, pos18, pos19, pos20, pos21 };
+		// The lists of the page take the row templates built in code.
+		BindableLayout.SetItemTemplate(HostEventsLayout, new DataTemplate(() => new dp { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(GuestEventsLayout, new DataTemplate(() => new MatchEventTemplate { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(SquadLayout, CreatePlayerTemplate());
+		BindableLayout.SetItemTemplate(BenchLayout, CreatePlayerTemplate());
+		BindableLayout.SetItemTemplate(ListOfPresentPlayers, new DataTemplate(() => new dv { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(ListOfUndefiniedPlayers, CreatePresenceItemTemplate());
+		BindableLayout.SetItemTemplate(ListOfAbsentPlayers, CreateAbsentPresenceItemTemplate());
+		PlayersToBeChoosen.ItemTemplate = CreatePlayerChoiceTemplate();
+		PlayersForEvents.ItemTemplate = CreateEventPlayerTemplate();
+		PlayersForSubstitute.ItemTemplate = CreateSubstitutePlayerTemplate();
+	}
+
+	private sealed partial class dp
+	{
+		internal MatchPage root;
+	}
+
+	private sealed partial class MatchEventTemplate
+	{
+		internal MatchPage root;
+	}
+
+	private sealed partial class dv
+	{
+		internal MatchPage root;
 	}
 
 	void Commands()
@@ -239,6 +293,7 @@ public partial class MatchPage : ContentPage
 
 	protected async override void OnAppearing()
 	{
+		base.OnAppearing();
         // Setup runs only on the first appearance; returning from a modal page keeps the loaded
         // data and any edits.
         if (!pageWasOpened)

@@ -5,7 +5,7 @@ namespace DalnoLia.Views
 {
     public partial class MatchesPage : ContentPage
     {
-        private sealed partial class MatchItemTemplate
+        private sealed partial class FutureMatchesTemplate
         {
             /// <summary>
             /// Builds one list entry: a month heading above a tappable match card. Each binding

@@ -5,11 +5,23 @@ using Lottie.Forms;
 using DalnoLia.Controls;
 using DalnoLia.Converters;
 using DalnoLia.Models;
+using Xamarin.Forms.Internals;
 
 namespace DalnoLia.Views
 {
     public partial class MatchesPage : ContentPage
     {
+        private MatchesPage MatchViewPage;
+        private Grid ResultsScrollView, MatchesScrollView;
+        private ScrollView PastMatchesScrollView, FutureMatchesScrollView;
+        private Label TheRestOfTheResults, TheRestOfTheMatches, MatchesLabel, ResultsLabel;
+        private StackLayout ListOfResults, ListOfMatches, NoPastMatches, NoFutureMatches;
+        private AnimationView NoPastMatchesAnim, NoFutureMatchesAnim;
+        private PancakeView MatchesSwitcher;
+        private BoxView MatchesBoxView, ResultsBoxView;
+        private ActivityIndicator Loading;
+        private DataTemplate ItemTemplate;
+
         /// <summary>
         /// Builds the page in code; both tabs start hidden with the loading indicator showing in
         /// row 2.
@@ -19,6 +31,10 @@ namespace DalnoLia.Views
             var openTeamMatchConverter = new OpenTeamMatchConverter();
 
             MatchViewPage = this;
+            // The name scope lets the row templates find the page by name, as an x:Name would.
+            var nameScope = new NameScope();
+            nameScope.RegisterName(nameof(MatchViewPage), this);
+            NameScope.SetNameScope(this, nameScope);
 
             Resources = new ResourceDictionary
             {
@@ -337,5 +353,29 @@ namespace DalnoLia.Views
         /// conversion.
         /// </summary>
         private static T PhoneOrTablet<T>(T phone, T tablet) => new OnIdiom<T> { Phone = phone, Tablet = tablet };
+
+        /// <summary>
+        /// A row of the played matches: the item template that CreateDataTemplate builds once.
+        /// </summary>
+        private sealed class PastMatchesTemplate
+        {
+            internal MatchesPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                if (root.ItemTemplate == null)
+                {
+                    root.CreateDataTemplate();
+                }
+                return root.ItemTemplate.CreateContent();
+            }
+        }
+
+        private sealed partial class FutureMatchesTemplate
+        {
+            internal MatchesPage root;
+            internal object[] parentValues;
+        }
     }
 }

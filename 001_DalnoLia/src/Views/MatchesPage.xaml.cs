@@ -44,7 +44,6 @@ namespace DalnoLia.Views
             }
         }
 
-        public Command OpenMatchDetailsCommand { get; set; }
         public Command AddAMatchCommand { get; set; }
 
         public MatchesPage()
