@@ -1,5 +1,4 @@
 using DalnoLia.Models;
-using DalnoLia.Models.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.ObjectModel;

@@ -3,9 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using DalnoLia.Models;
-using DalnoLia.Models.Custom;
-using DalnoLia.Models.Stats;
-using DalnoLia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

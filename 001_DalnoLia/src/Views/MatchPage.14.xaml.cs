@@ -1,11 +1,6 @@
 using DalnoLia.Models;
-using DalnoLia.Services;
-using DalnoLia.ViewModels;
-using DalnoLia.Views.Chats;
-using DalnoLia.Views.Profiles;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DalnoLia.MainPage;
 using FFImageLoading.Forms;
 
 namespace DalnoLia.Views

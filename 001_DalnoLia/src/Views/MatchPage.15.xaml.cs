@@ -3,12 +3,9 @@ using FFImageLoading.Forms;
 using DalnoLia.Controls;
 using DalnoLia.Helpers;
 using DalnoLia.Models;
-using DalnoLia.ViewModels.MainPageViewModels.MatchesViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using static DalnoLia.Helpers.GeneralHelpers;
 
 namespace DalnoLia.Views
 {

@@ -1,16 +1,11 @@
 using FFImageLoading;
-using FFImageLoading.Config;
 using FFImageLoading.Forms;
 using DalnoLia.Controls;
 using DalnoLia.Helpers;
 using DalnoLia.Models;
-using DalnoLia.Models.MatchesModels;
-using DalnoLia.Services;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FBAuthenticationService = DalnoLia.Services.FirebaseAuthenticationService;
-using FBDatabaseService = DalnoLia.Services.FirebaseDatabaseService;
 
 namespace DalnoLia.Views
 {

@@ -1,12 +1,8 @@
 using FFImageLoading.Forms;
-using FFImageLoading.Transformations;
 using DalnoLia.Controls;
 using DalnoLia.Converters;
 using DalnoLia.Models;
-using DalnoLia.Popups;
 using DalnoLia.Renderers;
-using DalnoLia.ViewModels;
-using DalnoLia.Views.MainViews.TeamViews;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.ImageResizer;

@@ -9,11 +9,8 @@ using DalnoLia.Controls;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using FFImageLoading;
-using FFImageLoading.Transformations;
-using DalnoLia.Services;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
-using DalnoLia.Views.PopupWorkflow.MatchReportPopup;
 
 namespace DalnoLia.Views
 {

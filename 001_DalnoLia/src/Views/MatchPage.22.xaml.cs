@@ -7,7 +7,6 @@ using Xamarin.Essentials;
 using HtmlAgilityPack;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using DalnoLia.Services;
 using DalnoLia.Controls;
 using DalnoLia.Converters;
 

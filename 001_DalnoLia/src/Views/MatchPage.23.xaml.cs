@@ -1,7 +1,5 @@
 using DalnoLia.Controls;
 using DalnoLia.Models;
-using DalnoLia.Services;
-using DalnoLia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,3 @@
-using DalnoLia.Controllers;
 using DalnoLia.Controls;
 using DalnoLia.Models;
 using Rg.Plugins.Popup.Extensions;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using FFImageLoading;
-using FFImageLoading.Transformations;
-using FFImageLoading.Work;
 using DalnoLia.Dependencies;
 using DalnoLia.Models;
 using DalnoLia.Renderers;
@@ -14,7 +12,6 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static DalnoLia.RandomValues;
 
 namespace DalnoLia.Views
 {

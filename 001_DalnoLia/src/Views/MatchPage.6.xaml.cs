@@ -6,7 +6,6 @@ using DalnoLia.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DalnoLia.Models;
-using DalnoLia.ServicesDataStore;
 
 namespace DalnoLia.Views
 {

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DalnoLia.Models;
-using DalnoLia.Services;
 using Xamarin.Essentials;
 using System.Xml.Serialization;
 using System.Timers;

@@ -213,11 +213,15 @@ public partial class MatchPage : ContentPage
 				var matchDate = teamMatchFirebase.DateDateTime.AddDays(-15);
 				var i = -1;
 				// Pages are read with an increasing index until a message older than the window is
-				// found; if no such message ever appears, the loop keeps requesting further pages.
+				// found, or until a page comes back empty.
 				while (conti)
 				{
 					i ++;
 					var messages = await FirestoreActivity.ReadActivities(i, "Match Presence");
+					if (messages.Count == 0)
+					{
+						break;
+					}
 					// Pages are taken to be newest first, so the first entry seen for a name is
 					// the latest answer, and the "used" set ignores that name's older messages.
 					foreach (var message in messages)

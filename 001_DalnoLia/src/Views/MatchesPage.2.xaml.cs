@@ -1,9 +1,5 @@
-using FFImageLoading.Transformations;
 
-using DalnoLia.Behaviours;
 using DalnoLia.Models;
-using DalnoLia.Services;
-using DalnoLia.Views.MatchView;
 
 using Plugin.ImageResizer;
 

@@ -32,7 +32,7 @@ namespace DalnoLia.Views
 
             MatchViewPage = this;
             // The name scope lets the row templates find the page by name, as an x:Name would.
-            var nameScope = new NameScope();
+            INameScope nameScope = new NameScope();
             nameScope.RegisterName(nameof(MatchViewPage), this);
             NameScope.SetNameScope(this, nameScope);
 
