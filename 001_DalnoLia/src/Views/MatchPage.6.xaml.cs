@@ -14,7 +14,7 @@ namespace DalnoLia.Views
         private async void AddSubstitute_Clicked(object sender, EventArgs e)
         {
             bool incorrectType = false;
-            if (GetInPlayer.Text == "" || GetOutLabel.Text == "")
+            if (GetInPlayer.Text == "" || GetOutPlayer.Text == "")
             {
                 await DisplayAlert("Błąd", "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Ok");
             }
