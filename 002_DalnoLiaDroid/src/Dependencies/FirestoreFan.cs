@@ -7,6 +7,7 @@ using Java.Util;
 using DalnoLia.Dependencies;
 using DalnoLia.Models;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreFan))]
 namespace DalnoLia.Droid.Dependencies
 {
     public class FirestoreFan : Java.Lang.Object, IFirestoreFan, IOnCompleteListener
@@ -36,7 +37,7 @@ namespace DalnoLia.Droid.Dependencies
 
         public void OnComplete(Android.Gms.Tasks.Task task)
         {
-            if (task.IsSuccessful)
+            if (task.IsSuccessful && ((DocumentSnapshot)task.Result).Exists())
             {
                 DocumentSnapshot document = (DocumentSnapshot)task.Result;
                 var entity = new FanFirebase()
