@@ -3,23 +3,14 @@ using FFImageLoading.Forms;
 using DalnoLia.Controls;
 using DalnoLia.Helpers;
 using DalnoLia.Models;
-using DalnoLia.ViewModels.MainPageViewModels.MatchesViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using static DalnoLia.Helpers.GeneralHelpers;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchPage : ContentPage
     {
-        public MatchPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row shown for each player. The factory runs once per row, so every row gets
         /// its own views and tap gesture.

@@ -6,7 +6,6 @@ using DalnoLia.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DalnoLia.Models;
-using DalnoLia.ServicesDataStore;
 
 namespace DalnoLia.Views
 {
@@ -15,7 +14,7 @@ namespace DalnoLia.Views
         private async void AddSubstitute_Clicked(object sender, EventArgs e)
         {
             bool incorrectType = false;
-            if (GetInPlayer.Text == "" || GetOutLabel.Text == "")
+            if (GetInPlayer.Text == "" || GetOutPlayer.Text == "")
             {
                 await DisplayAlert("Błąd", "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Ok");
             }
