@@ -7,6 +7,13 @@ namespace DalnoLia.Views
 {
     public partial class LoginPage : ContentPage
     {
+        ScrollView AcademyTeamView, LoginInputsView, AcademyLoginInputsView, RegisterInputsView;
+        StackLayout PrivacyPolicy, Regulations, InfoInputsView, NoInternetConncetion;
+        AbsoluteLayout LoginWithAppleButtonView, LoadingScreen;
+        CustomPicker AcademiesPicker;
+        CircleImage ProfileImage;
+        AnimationView NoInternetAnim;
+
         /// <summary>
         /// All views share one Grid cell, so later children draw on top; only the initial chooser
         /// starts visible, the rest are toggled elsewhere.
@@ -49,12 +56,15 @@ namespace DalnoLia.Views
                         CreateButton(nameof(FacebookLoginCommand)),
                         CreateButton(nameof(GoogleLoginCommand)),
                         LoginWithAppleButtonView,
-                        CreateButton(nameof(ContinueWithoutAccountCommand))
+                        CreateButton(nameof(ContinueWithoutAccountCommand)),
+                        CreateLink(GoToCreateAccount_Tapped),
+                        CreateLink(GoToAcademy_Tapped)
                     }
                 }
             };
 
             AcademiesPicker = new CustomPicker();
+            AcademiesPicker.SelectedIndexChanged += AcademiesPicker_SelectedIndexChanged;
 
             AcademyLoginInputsView = new ScrollView
             {
@@ -66,13 +76,15 @@ namespace DalnoLia.Views
                         AcademiesPicker,
                         CreateEntry(nameof(PlayerEmail)),
                         CreateEntry(nameof(PlayerPassword), true),
-                        CreateButton(nameof(PlayerLoginCommand))
+                        CreateButton(nameof(PlayerLoginCommand)),
+                        CreateLink(GoToFirstTeam_Tapped)
                     }
                 }
             };
 
-            PrivacyPolicy = new StackLayout();
-            Regulations = new StackLayout();
+            // Shown in turn after registration, when RegisterInputsView is already hidden.
+            PrivacyPolicy = CreateStep(new PrivacyPolicyView(), Accept_Privacy_Policy_Clicked);
+            Regulations = CreateStep(new RegulationsView(), Accept_Regulations_Clicked);
 
             RegisterInputsView = new ScrollView
             {
@@ -85,13 +97,14 @@ namespace DalnoLia.Views
                         CreateEntry(nameof(Password), true),
                         CreateEntry(nameof(ConfirmPassword), true),
                         CreateButton(nameof(RegisterCommand)),
-                        PrivacyPolicy,
-                        Regulations
+                        CreateLink(GoToLogIn_Tapped)
                     }
                 }
             };
 
             ProfileImage = new CircleImage();
+            var changeProfileImage = new Button();
+            changeProfileImage.Clicked += ChangeProfileImage_Clicked;
 
             InfoInputsView = new StackLayout
             {
@@ -99,6 +112,7 @@ namespace DalnoLia.Views
                 Children =
                 {
                     ProfileImage,
+                    changeProfileImage,
                     CreateEntry(nameof(Name)),
                     CreateButton(nameof(CreateAccountCommand))
                 }
@@ -128,6 +142,8 @@ namespace DalnoLia.Views
                     LoginInputsView,
                     AcademyLoginInputsView,
                     RegisterInputsView,
+                    PrivacyPolicy,
+                    Regulations,
                     InfoInputsView,
                     LoadingScreen,
                     NoInternetConncetion
@@ -142,6 +158,20 @@ namespace DalnoLia.Views
             // binds nothing.
             entry.SetBinding(Entry.TextProperty, path);
             return entry;
+        }
+
+        private static Label CreateLink(System.EventHandler tapped)
+        {
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += tapped;
+            return new Label { GestureRecognizers = { tap } };
+        }
+
+        private static StackLayout CreateStep(View view, System.EventHandler accepted)
+        {
+            var accept = new Button();
+            accept.Clicked += accepted;
+            return new StackLayout { IsVisible = false, Children = { view, accept } };
         }
 
         private static Button CreateButton(string path)
