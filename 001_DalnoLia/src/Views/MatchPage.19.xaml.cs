@@ -1,27 +1,16 @@
 using FFImageLoading;
-using FFImageLoading.Config;
 using FFImageLoading.Forms;
 using DalnoLia.Controls;
 using DalnoLia.Helpers;
 using DalnoLia.Models;
-using DalnoLia.Models.MatchesModels;
-using DalnoLia.Services;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FBAuthenticationService = DalnoLia.Services.FirebaseAuthenticationService;
-using FBDatabaseService = DalnoLia.Services.FirebaseDatabaseService;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchPage : ContentPage
     {
-        public MatchPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreatePresenceItemTemplate()
         {
             return new DataTemplate(LoadPresenceItem);
