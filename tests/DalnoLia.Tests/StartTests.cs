@@ -1,0 +1,300 @@
+using System;
+using System.IO;
+using System.Linq;
+using DalnoLia.Controls;
+using DalnoLia.Dependencies;
+using DalnoLia.Droid;
+using DalnoLia.Models;
+using DalnoLia.Views;
+using Firebase.Firestore;
+using Lottie.Forms;
+using Microsoft.AppCenter;
+using Plugin.GoogleClient;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xunit;
+
+namespace DalnoLia.Tests
+{
+    // The start and the jobs of the login page and the side menu, each from the app's start on the shipped seed.
+    public class StartTests
+    {
+        const string AdminEmail = "admin@dalnolia.pl";
+        const string AdminPassword = "admin123";
+
+        static string Seed => File.ReadAllText(AppHost.RepoFile("stubs", "Android", "firestore-seed.json"));
+
+        static AppHost Start(string deviceDir = null)
+        {
+            Connectivity.NetworkAccess = NetworkAccess.Internet;
+            var host = AppHost.Start<MainActivity>(deviceDir: deviceDir);
+            FirebaseFirestore.Load(Seed);
+            return host;
+        }
+
+        static LoginPage Login(AppHost host) => Assert.IsType<LoginPage>(host.CurrentPage);
+
+        static void PlayerLogin(AppHost host, string email, string password)
+        {
+            var page = Login(host);
+            host.Execute(page.TeamCommand);
+            host.Run(() =>
+            {
+                page.PlayerEmail = email;
+                page.PlayerPassword = password;
+            });
+            host.Execute(page.PlayerLoginCommand);
+        }
+
+        [Fact]
+        public void Start_shows_the_login_page_with_the_team_choice_and_starts_appcenter()
+        {
+            var host = Start();
+            Login(host);
+            Assert.True(host.Find<ScrollView>("AcademyTeamView").IsVisible);
+            Assert.False(host.Find<ScrollView>("LoginInputsView").IsVisible);
+            Assert.False(host.Find<AbsoluteLayout>("LoadingScreen").IsVisible);
+            Assert.Contains(typeof(Microsoft.AppCenter.Analytics.Analytics), AppCenter.Services);
+            Assert.Contains(typeof(Microsoft.AppCenter.Crashes.Crashes), AppCenter.Services);
+        }
+
+        [Fact]
+        public void Academy_choice_lists_the_stored_academies_and_picking_one_reads_its_seasons()
+        {
+            var host = Start();
+            var page = Login(host);
+            host.Run(async () =>
+            {
+                Constants.Academy = "Orlik";
+                Constants.Season = "2024_2025";
+                await FirestoreAcademy.Insert();
+                Constants.Academy = "";
+            });
+            host.Execute(page.AcademyCommand);
+            var picker = host.Find<Picker>("AcademiesPicker");
+            Assert.True(host.Find<ScrollView>("AcademyLoginInputsView").IsVisible);
+            Assert.Equal(new[] { "Orlik" }, picker.ItemsSource.Cast<string>());
+
+            host.Run(() => picker.SelectedIndex = 0);
+            Assert.Equal("Orlik", Constants.Academy);
+            Assert.Equal("2024_2025", Constants.Season);
+        }
+
+        [Fact]
+        public void Player_login_refuses_a_wrong_password_and_opens_the_main_page_with_the_right_one()
+        {
+            var host = Start();
+            PlayerLogin(host, AdminEmail, "wrong");
+            Assert.Contains(host.Alerts, a => a.Contains("Nie znaleziono takiej osoby w zespole!"));
+            Login(host);
+
+            PlayerLogin(host, AdminEmail.ToUpper(), AdminPassword);
+            Assert.IsType<HomePage>(host.CurrentPage);
+            Assert.Equal(5, host.Run(() => Shell.Current.CurrentItem.Items.Count));
+            Assert.True(User.IsAdmin);
+            var topics = Firebase.Messaging.FirebaseMessaging.Instance.Topics;
+            foreach (var topic in new[] { User.ID, "Matches", "Trainings", "Posts", "Messages", "Presences" })
+            {
+                Assert.Contains(topic, topics);
+            }
+        }
+
+        [Fact]
+        public void Fan_signs_up_through_the_registration_steps_and_logs_in_with_the_account()
+        {
+            var host = Start();
+            var page = Login(host);
+            host.Execute(page.TeamCommand);
+            host.Tap(host.Find<ScrollView>("LoginInputsView").Content is StackLayout login ? (View)login.Children.Reverse().Skip(1).First() : null);
+            Assert.True(host.Find<ScrollView>("RegisterInputsView").IsVisible);
+
+            host.Run(() =>
+            {
+                page.Email = "kibic@dalnolia.pl";
+                page.Password = "haslo1";
+                page.ConfirmPassword = "haslo2";
+            });
+            host.Execute(page.RegisterCommand);
+            Assert.False(host.Find<StackLayout>("PrivacyPolicy").IsVisible);
+
+            host.Run(() => page.ConfirmPassword = "haslo1");
+            host.Execute(page.RegisterCommand);
+            var privacy = host.Find<StackLayout>("PrivacyPolicy");
+            Assert.True(privacy.IsVisible);
+            Assert.IsType<PrivacyPolicyView>(privacy.Children[0]);
+            host.Tap(privacy.Children[1]);
+            var regulations = host.Find<StackLayout>("Regulations");
+            Assert.True(regulations.IsVisible);
+            host.Tap(regulations.Children[1]);
+            var info = host.Find<StackLayout>("InfoInputsView");
+            Assert.True(info.IsVisible);
+
+            var photo = Path.Combine(host.DeviceDir, "photo.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(600, 400))
+            using (var file = File.Create(photo))
+            {
+                bitmap.Encode(file, SkiaSharp.SKEncodedImageFormat.Png, 100);
+            }
+            DeviceGallery.PhotoPath = photo;
+            host.Tap(info.Children[1]);
+            Assert.StartsWith("file://", host.Find<CircleImage>("ProfileImage").Image);
+
+            host.Run(() => page.Name = "Adam Kibic");
+            host.Execute(page.CreateAccountCommand);
+            Assert.IsType<HomePage>(host.CurrentPage);
+            var fan = host.Run(() => FirestoreFan.ReadTheFan(User.ID)).Result;
+            Assert.Equal("Adam Kibic", fan.Name);
+            Assert.StartsWith("file://", fan.ProfileImage);
+
+            var again = Start();
+            var loginPage = Login(again);
+            again.Execute(loginPage.TeamCommand);
+            again.Run(() =>
+            {
+                loginPage.Email = "kibic@dalnolia.pl";
+                loginPage.Password = "haslo1";
+            });
+            again.Execute(loginPage.FanLoginCommand);
+            Assert.IsType<HomePage>(again.CurrentPage);
+            Assert.Equal("Adam Kibic", User.name);
+            Assert.NotNull(User.fanFirebase);
+        }
+
+        [Fact]
+        public void Google_sign_in_registers_the_account_and_shows_the_privacy_policy_others_cancel()
+        {
+            var host = Start();
+            var page = Login(host);
+            host.Execute(page.TeamCommand);
+            CrossGoogleClient.Account = new GoogleUser { Id = "g1", Name = "Ewa Google", Email = "ewa@gmail.com", Picture = new Uri("https://lh3.example/photo=s96-c") };
+            try
+            {
+                host.Execute(page.GoogleLoginCommand);
+            }
+            finally
+            {
+                CrossGoogleClient.Account = null;
+            }
+            Assert.Equal("ewa@gmail.com", User.email);
+            Assert.Equal("Google", User.password);
+            Assert.True(host.Find<StackLayout>("PrivacyPolicy").IsVisible);
+
+            var other = Start();
+            var otherPage = Login(other);
+            other.Execute(otherPage.TeamCommand);
+            other.Execute(otherPage.FacebookLoginCommand);
+            other.Execute(otherPage.AppleLoginCommand);
+            Assert.False(other.Find<StackLayout>("PrivacyPolicy").IsVisible);
+            Assert.IsType<LoginPage>(other.CurrentPage);
+        }
+
+        [Fact]
+        public void Guest_continues_without_an_account()
+        {
+            var host = Start();
+            var page = Login(host);
+            host.Execute(page.TeamCommand);
+            host.Execute(page.ContinueWithoutAccountCommand);
+            Assert.IsType<HomePage>(host.CurrentPage);
+            Assert.Equal("None", User.ID);
+            Assert.False(App.flyoutMenuViewModel.ActivitiesNav);
+        }
+
+        [Fact]
+        public void A_second_start_after_a_player_login_opens_the_main_page_without_the_form()
+        {
+            var host = Start();
+            PlayerLogin(host, AdminEmail, AdminPassword);
+            Assert.IsType<HomePage>(host.CurrentPage);
+
+            var again = Start(host.DeviceDir);
+            Assert.IsType<HomePage>(again.CurrentPage);
+            Assert.Equal(AdminEmail, User.email);
+        }
+
+        [Fact]
+        public void No_network_shows_the_notice_and_plays_its_animation()
+        {
+            Connectivity.NetworkAccess = NetworkAccess.None;
+            try
+            {
+                var host = AppHost.Start<MainActivity>();
+                Assert.True(host.Find<StackLayout>("NoInternetConncetion").IsVisible);
+                Assert.True(host.Find<AnimationView>("NoInternetAnim").IsAnimating);
+            }
+            finally
+            {
+                Connectivity.NetworkAccess = NetworkAccess.Internet;
+            }
+        }
+
+        [Fact]
+        public void Tabs_light_their_menu_entry_and_each_menu_entry_opens_its_page()
+        {
+            var host = Start();
+            PlayerLogin(host, AdminEmail, AdminPassword);
+            var menu = App.flyoutMenuViewModel;
+            var red = Color.FromHex("#FF0000");
+            Assert.Equal(red, menu.HomeColor);
+            foreach (var (route, color) in new (string, Func<Color>)[] { ("LeaguePage", () => menu.LeagueColor), ("MatchesPage", () => menu.MatchesColor), ("TeamPage", () => menu.TeamColor), ("NewsPage", () => menu.NewsColor), ("MainPage", () => menu.HomeColor) })
+            {
+                host.Run(async () => await Shell.Current.GoToAsync("//" + route));
+                Assert.Equal(red, color());
+                Assert.Equal(1, new[] { menu.HomeColor, menu.LeagueColor, menu.MatchesColor, menu.TeamColor, menu.NewsColor }.Count(c => c == red));
+            }
+
+            var entries = new (int, Type)[] { (5, typeof(MatchPage)), (6, typeof(TrainingDetailsPage)), (7, typeof(CalendarPage)), (8, typeof(StatisticsPage)), (9, typeof(TrainingPage)), (10, typeof(ActivitiesPage)), (11, typeof(ChatMenu)), (12, typeof(AdminPage)), (13, typeof(AdminPlayerPage)) };
+            foreach (var (index, type) in entries)
+            {
+                var flyout = (StackLayout)((ScrollView)host.Flyout).Content;
+                host.Tap((View)flyout.Children[index + 3]);
+                Assert.IsType(type, host.CurrentPage);
+                host.Run(async () =>
+                {
+                    var navigation = Shell.Current.Navigation;
+                    if (navigation.ModalStack.Count > 0)
+                        await navigation.PopModalAsync();
+                    else
+                        await navigation.PopAsync();
+                });
+            }
+        }
+
+        [Fact]
+        public void Season_switch_reloads_the_seasons_data_and_returns_to_the_main_page()
+        {
+            var host = Start();
+            host.Run(async () =>
+            {
+                Constants.Season = "2023_2024";
+                await FirestorePlayer.Insert(new PlayerFirebase { ID = "p2023", Name = "Piotr Dawny", Position = "Midfielder", Number = "7", Image = "", Email = "piotr@dalnolia.pl", Password = "x", PhoneNumber = "", StillInTheTeam = 1 });
+                await FirestoreLeagueTeam.Insert("noImage.png", "Dawna Drużyna");
+                Constants.Season = "";
+            });
+            PlayerLogin(host, AdminEmail, AdminPassword);
+            Assert.DoesNotContain("p2023", Constants.TeamMembers.Keys);
+
+            host.Run(() => App.flyoutMenuViewModel.SeasonPicker.SelectedItem = "2023/2024");
+            Assert.Equal("2023_2024", Constants.Season);
+            Assert.Contains("p2023", Constants.TeamMembers.Keys);
+            Assert.Contains(Constants.LeagueTeams, t => t.Name == "Dawna Drużyna");
+            Assert.IsType<HomePage>(host.CurrentPage);
+            Assert.False(App.flyoutMenuViewModel.ActivitiesNav);
+        }
+
+        [Fact]
+        public void Logout_returns_to_the_login_page_and_clears_the_stored_login()
+        {
+            var host = Start();
+            PlayerLogin(host, AdminEmail, AdminPassword);
+            var flyout = (StackLayout)((ScrollView)host.Flyout).Content;
+            host.Tap((View)flyout.Children.Last());
+            Login(host);
+            Assert.Equal("", host.Run(() => Application.Current.Properties["PlayerID"]));
+
+            var again = Start(host.DeviceDir);
+            Login(again);
+            Assert.False(again.Find<AbsoluteLayout>("LoadingScreen").IsVisible);
+        }
+    }
+}
