@@ -26,243 +26,35 @@ namespace DalnoLia.Views
 
     using DalnoLia.Views;
     using DalnoLia.Models;
-    using DalnoLia.Popups;
-    using DalnoLia.Services;
-    using DalnoLia.AppResources;
 
     public partial class ActivitiesPage : ContentPage
     {
+        private Label LackOfTheActivities;
+        private ListView ListV;
+        private Label AllLabel;
+        private Label MatchesLabel;
+        private Label TrainingsLabel;
+        private Label AllDetailsLabel;
+        private Label AddingsLabel;
+        private Label PresencesLabel;
+        private Label MessagesLabel;
+        private BoxView AllBoxView;
+        private BoxView MatchesBoxView;
+        private BoxView TrainingsBoxView;
+        private PancakeView DetailedNavigation;
+
         /// <summary>
-        /// The list binds to this property by the name "Activities". Most handlers also assign it
-        /// directly to ListV.ItemsSource.
+        /// Hands the list the row built by LoadDataTemplate for each item.
         /// </summary>
-        public ObservableCollection<ActivityFirebase> Activities { get; set; }
-
-        public ActivitiesPage()
+        private class ActivityItemTemplate
         {
-            InitializeComponent();
+            internal ActivitiesPage root;
+            internal object[] parentValues;
 
-            // InitializeComponent already hides the back button, so this call repeats that
-            // setting.
-            NavigationPage.SetHasBackButton(this, false);
-
-            // The loop below reads indexes 0 to 6, so this array needs at least seven entries or
-            // indexing throws.
-            ListElements[] Elements = GetListElements.CheckList();
-
-            for (int i = 0; i < 7; i++)
+            internal object LoadDataTemplate()
             {
-                if (Elements[i] == null)
-                {
-                    i++;
-
-                    if (i > 6)
-                        break;
-
-                    if (Elements[i] == null)
-                        i--;
-                } //end if null
-
-                if (Device.RuntimePlatform == Device.Android)
-                    System.Diagnostics.Debug.WriteLine($"**** {Elements[i].Name} Date {Elements[i].Date} ****");
-
-                // Settings must be non-null here, because ListType is read from it in the switch
-                // below.
-                SmallClubCalendarEvent clubActivity = Elements[i].Settings;
-
-                TappedOnActivity NewApper = new TappedOnActivity();
-
-                NewApper.element = clubActivity;
-
-                // ListType 0 builds a ranking popup and wires its two events. Values 1 to 3 are
-                // copied into TypeOfActivity. Any other value leaves NewApper unchanged.
-                switch(Elements[i].Settings.ListType)
-                {
-                    case 0:
-                        
-                        FromRanking NewPlayerPopup = new FromRanking();
-
-                        NewPlayerPopup.Player = new Models.Player
-                        {
-                            FirstName = "Witam!"
-                        };
-
-                        NewPlayerPopup.AddStatAppearing += FromRanking_AddStatAppearing;
-                        NewPlayerPopup.ModifyPlayerAppearing += FromRanking_ModifyPlayerAppearing;
-                    break;
-
-                    case 1:
-                        NewApper.TypeOfActivity = 1;
-                    break;
-
-                    case 2:
-                        NewApper.TypeOfActivity = 2;
-                    break;
-
-                    case 3:
-                        NewApper.TypeOfActivity = 3;
-                    break;
-                }
+                return root.LoadDataTemplate();
             }
-
-            // This runs once, after every element has been visited, and fills the list from
-            // StaticCommon.SpecificElement.
-            ListViewElement(StaticCommon.SpecificElement);
-        }
-
-        void FromRanking_AddStatAppearing(object sender, EventArgs e)
-        {
-            popupNavigation.PushAsync(new StatisticsPopup("Dodawanie statystyk..."), true);
-        }
-
-        void FromRanking_ModifyPlayerAppearing(object sender, EventArgs e)
-        {
-            popupNavigation.PushAsync(new ModifyPlayerPopup("Edytuj zawodnika"), true);
-        }
-
-        public async void MatchesLabel_Tapped(object sender, EventArgs e)
-        {
-            ListViewElement();
-            ListV.ItemsSource = Activities;
-        }
-
-        public async void TrainingsLabel_Tapped(object sender, EventArgs e)
-        {
-            var a = new ArrayOf();
-
-            var b = a.ReadMangager();
-
-            if (b == "[NoField]" && b == "[]" && b == "")
-            {
-                ListV.ItemsSource = await new ActivityPlayerOrManagerPopup().ResponseFirebase;
-            }
-            else
-                ListV.ItemsSource = await new ActivityPlayerOrManagerPopup().ResponseFirebase;
-
-            // ItemsSource is a non-generic IEnumerable, so it is cast before counting. A null
-            // source would throw here.
-            if (ListV.ItemsSource.Cast<object>().Count() <= 0)
-            {
-                // With no items, the detail bar shrinks to 64, the empty message shows and the
-                // list collapses to zero height.
-                DetailedNavigation.HeightRequest = 64;
-                LackOfTheActivities.IsVisible = true;
-                ListV.HeightRequest = 0;
-            }
-            else
-            {
-                DetailedNavigation.HeightRequest = 90;
-                LackOfTheActivities.IsVisible = false;
-                // The list fills the page below the bars. For example, a page height of 800 gives
-                // 800 - 119 = 681.
-                ListV.HeightRequest = App.Current.MainPage.Height - 119;
-            }
-
-            // The list is shown only after its height is set, whether or not it has items.
-            ListV.IsVisible = true;
-        }
-
-        public void AddingsLabel_Tapped(object sender, EventArgs e)
-        {
-            var a = new ArrayOf();
-
-            var b = a.ReadMangager();
-
-            // The list reloads only when the manager string is not "[NoField]", "[]" or empty.
-            // Otherwise it stays as it was.
-            if (b != "[NoField]" && b != "[]" && b != "")
-            {
-                ListViewElement("FromAddings");
-                ListV.ItemsSource = Activities;
-            }
-        }
-
-        public void AllDetailsLabel_Tapped(object sender, EventArgs e)
-        {
-            ListViewElement("FromAll");
-            ListV.ItemsSource = Activities;
-        }
-
-        public void PresencesLabel_Tapped(object sender, EventArgs e)
-        {
-            ListViewElement();
-            ListV.ItemsSource = Activities;
-        }
-
-        public void MessagesLabel_Tapped(object sender, EventArgs e)
-        {
-            ListViewElement("Match");
-            ListV.ItemsSource = Activities;
-        }
-
-        public void All_Tapped(object sender, EventArgs e)
-        {
-            // Re-tapping the selected tab does nothing, so the list is not hidden again. Each tab
-            // handler bolds its own label, unbolds the other two and clears their flags, which
-            // keeps only one tab selected.
-            if (AllLabelSelected == false)
-            {
-                ListV.IsVisible = false;
-                AllLabel.FontFamily = StaticCommon.MainFontBoldRoute;
-                AllLabelSelected = true;
-                AllBoxView.Opacity = 1;
-
-                TrainingsLabel.FontFamily = StaticCommon.MainFontRoute;
-                TrainingsLabelSelected = false;
-                TrainingsBoxView.Opacity = 0;
-
-                MatchesLabel.FontFamily = StaticCommon.MainFontRoute;
-                MatchesLabelSelected = false;
-                MatchesBoxView.Opacity = 0;
-            }
-        }
-
-        public void Matches_Tapped(object sender, EventArgs e)
-        {
-            // Same rule as the All tab: this acts only when Matches is not already selected.
-            if (MatchesLabelSelected == false)
-            {
-                ListV.IsVisible = false;
-
-                MatchesLabel.FontFamily = StaticCommon.MainFontBoldRoute;
-                MatchesLabelSelected = true;
-                MatchesBoxView.Opacity = 1;
-
-                TrainingsLabel.FontFamily = StaticCommon.MainFontRoute;
-                TrainingsLabelSelected = false;
-                TrainingsBoxView.Opacity = 0;
-
-                AllLabel.FontFamily = StaticCommon.MainFontRoute;
-                AllLabelSelected = false;
-                AllBoxView.Opacity = 0;
-            }
-        }
-
-        public void Trainings_Tapped(object sender, EventArgs e)
-        {
-            // Same rule as the All tab: this acts only when Trainings is not already selected.
-            if (TrainingsLabelSelected == false)
-            {
-                ListV.IsVisible = false;
-                TrainingsLabel.FontFamily = StaticCommon.MainFontBoldRoute;
-                TrainingsLabelSelected = true;
-                TrainingsBoxView.Opacity = 1;
-
-                MatchesLabel.FontFamily = StaticCommon.MainFontRoute;
-                MatchesLabelSelected = false;
-                MatchesBoxView.Opacity = 0;
-
-                AllLabel.FontFamily = StaticCommon.MainFontRoute;
-                AllLabelSelected = false;
-                AllBoxView.Opacity = 0;
-            }
-        }
-
-        public void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
-        {
-            // This runs for every item that scrolls into view and resets the list background each
-            // time.
-            ListV.BackgroundColor = Color.White;
         }
 
         private void InitializeComponent()

@@ -31,6 +31,10 @@ namespace DalnoLia.Views
         public ActivitiesPage()
         {
             InitializeComponent();
+
+            // InitializeComponent already hides the back button, so this call repeats that
+            // setting.
+            NavigationPage.SetHasBackButton(this, false);
             Activities.Clear();
             // Set after InitializeComponent so the XAML bindings resolve against this page.
             BindingContext = this;
@@ -38,6 +42,7 @@ namespace DalnoLia.Views
 
         protected override void OnAppearing()
         {
+            base.OnAppearing();
             // The first load and the saved open time run only on the first appearance; later
             // appearances keep the list already shown.
             if (!pageWasOpened)
@@ -88,6 +93,9 @@ namespace DalnoLia.Views
 
         private async void ListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
+            // This runs for every item that scrolls into view and resets the list background each
+            // time.
+            ListV.BackgroundColor = Color.White;
             try
             {
                 // canLoad stays false until the first load finishes and while a page is being

@@ -9,7 +9,6 @@ using Plugin.ImageResizer;
 using Firebase.Database.Offline;
 using Newtonsoft.Json;
 using Microcharts;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using SkiaSharp;
 using Xamarin.Essentials;
 using Plugin.GoogleClient.Shared;

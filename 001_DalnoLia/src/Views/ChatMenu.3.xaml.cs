@@ -1,20 +1,13 @@
 using DalnoLia.Controls;
 using DalnoLia.Models;
-using DalnoLia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChatMenu : ContentPage
     {
-        public ChatMenu()
-        {
-            InitializeComponent();
-        }
-
-        private DataTemplate CreateMessageTemplate()
+        private DataTemplate CreateUserMessageTemplate()
         {
             return new DataTemplate(() =>
             {

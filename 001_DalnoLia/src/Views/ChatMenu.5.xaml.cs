@@ -1,23 +1,15 @@
 using DalnoLia.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using DalnoLia.Services;
 using FFImageLoading;
 using Rg.Plugins.Popup.Extensions;
 using Firebase.Database.Query;
 using Xamarin.Essentials;
 using FFImageLoading.Forms;
-using DalnoLia.Services.Matchmaking;
-using static DalnoLia.Services.PublicVars;
-using DalnoLia.ContentPopUps;
 using Microsoft.AppCenter;
 using Microcharts;
 using SkiaSharp;
-using DalnoLia.Services.EloCalculator;
-using DalnoLia.GlobalDependancy;
 using FirebaseAdmin;
-using State = DalnoLia.Services.PublicVars.State;
-using DalnoLia.Services.MessagesService;
 
 namespace DalnoLia.Views
 {

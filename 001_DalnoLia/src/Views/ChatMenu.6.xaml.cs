@@ -4,7 +4,6 @@ using Firebase.Database.Query;
 using DalnoLia.Controls;
 using DalnoLia.Converters;
 using DalnoLia.Models;
-using DalnoLia.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -12,16 +11,8 @@ using static Newtonsoft.Json.JsonConvert;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChatMenu : ContentPage
     {
-        ChatMenuViewModel chatMenuViewModel;
-        public ChatMenu()
-        {
-            InitializeComponent();
-            BindingContext = chatMenuViewModel = new ChatMenuViewModel();
-        }
-
         /// <summary>
         /// Wraps values in OnIdiom so each size has a phone and a tablet form; idioms other than
         /// these two get the default of T.

@@ -1,14 +1,10 @@
 using DalnoLia.Models;
-using DalnoLia.Services;
-using DalnoLia.ViewModels.Messages;
-using DalnoLia.Views.TournamentViews;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChatMenu : ContentPage
     {
         // Item layout for one conversation (LastMessageFirebase).

@@ -18,6 +18,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChatMenu : ContentPage
     {
         List<PlayerFirebase> PlayersAndStaff;
@@ -40,7 +41,14 @@ namespace DalnoLia.Views
 
         public ChatMenu(bool privateChats = false)
         {
+            // Builds the XAML list; the ChatPagee field is null until this runs.
             InitializeComponent();
+            ListOfMessages.ItemTemplate = new ChatSelector
+            {
+                UserChatted = CreateUserMessageTemplate(),
+                SomebodyChatted = CreateMessageTemplate()
+            };
+            ListOfConversations.ItemTemplate = new DataTemplate(CreateLastMessageCell);
             OpenChatWithCommand = new Command((parametr) =>
             {
                 // Animated push everywhere but Android.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Microcharts;
-using DalnoLia.SyrodorFire;
 using DalnoLia.Models;
 using SkiaSharp;
 using Xamarin.Forms.PlatformConfiguration;
@@ -10,7 +9,6 @@ using Plugin.FacebookClient;
 using Plugin.GoogleClient;
 using Xamarin.Essentials;
 using DalnoLia.Views;
-using DalnoLia.Functions;
 using FFImageLoading.Forms;
 using Xamarin.Forms.Internals;
 using Firebase.Database;

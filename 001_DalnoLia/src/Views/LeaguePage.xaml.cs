@@ -52,7 +52,10 @@ namespace DalnoLia.Views
         public LeaguePage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(Schedule, CreateMatchTemplate());
+            BindableLayout.SetItemTemplate(PausedTeamsList, CreateTeamLogoTemplate());
             Commands();
+            // Rows bind taps to this page's BindingContext, so one must be assigned.
             BindingContext = this;
         }
 

@@ -1,6 +1,5 @@
 using DalnoLia.Helpers;
 using DalnoLia.Models;
-using DalnoLia.ViewModels;
 using Microcharts;
 using Microcharts.Forms;
 using System;

@@ -1,7 +1,6 @@
 using DalnoLia.Controls;
 using DalnoLia.Models;
 using Lottie.Forms;
-using DalnoLia.Services.UserServices;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -9,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TrainingPage : ContentPage
     {
         private DataTemplate CreateTrainingTemplate()

@@ -6,9 +6,6 @@ using System.Linq;
 using DalnoLia.Dependencies;
 using DalnoLia.Helpers;
 using DalnoLia.Models;
-using DalnoLia.Models.ViewModels;
-using DalnoLia.Services;
-using DalnoLia.Views.MainPageFlyoutPages;
 using Microcharts;
 using Microcharts.Forms;
 using SkiaSharp;
@@ -186,6 +183,7 @@ namespace DalnoLia.Views
         public TrainingPage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(RestFutureTrainings, CreateTrainingTemplate());
 
             // The future/past switcher is shown only when the selected season is the latest one.
             TrainingsSwitcher.IsVisible = Constants.Season == Constants.TheLatestSeason;
