@@ -6,7 +6,6 @@ using DalnoLia.Converters;
 using DalnoLia.Models;
 using Firebase.Database;
 using Plugin.ImageResizer;
-using Firebase.Database.Offline;
 using Newtonsoft.Json;
 using Microcharts;
 using SkiaSharp;

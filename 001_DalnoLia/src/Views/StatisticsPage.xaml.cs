@@ -4,16 +4,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Shapes;
 using DalnoLia.Models;
-using DalnoLia.Views.SideMenuPages;
 using System.IO;
 using System.Linq;
 using Xamarin.Essentials;
 using System.Net.Http;
 using SkiaSharp;
 using Microcharts;
-using SkiaSharp.Views.Forms;
 using DalnoLia.Helpers;
-using DalnoLia.Services;
 using System.Collections.ObjectModel;
 using Microcharts.Forms;
 
