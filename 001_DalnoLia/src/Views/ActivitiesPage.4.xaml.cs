@@ -52,18 +52,5 @@ namespace DalnoLia.Views
             };
         });
         #endregion
-
-        #region private method
-
-        private void Likes_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
-        {
-            
-        }
-
-        private void Message_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
-        {
-            ;
-        }
-        #endregion
     }
 }
