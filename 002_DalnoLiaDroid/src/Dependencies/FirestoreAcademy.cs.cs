@@ -14,7 +14,7 @@ using DalnoLia.Droid.Dependencies;
 using Java.Util;
 using DalnoLia.Views;
 
-[assembly: Dependency(typeof(FirestoreAcademy))]
+[assembly: Dependency(typeof(DalnoLia.Droid.Dependencies.FirestoreAcademy))]
 namespace DalnoLia.Droid.Dependencies
 {
     /// <summary>
@@ -24,7 +24,7 @@ namespace DalnoLia.Droid.Dependencies
     {
         bool hasReadPosts = false;
         /// <summary>
-        /// Never cleared, so each call appends the IDs again, and repeated calls return duplicates.
+        /// A new list for each call, so repeated calls return each ID once.
         /// </summary>
         List<string> academies = new List<string>();
 
@@ -47,6 +47,7 @@ namespace DalnoLia.Droid.Dependencies
         
         public async Task<List<string>> ReadAvailableAcademies()
         {
+            academies = new List<string>();
             try
             {
                 FirebaseFirestore.Instance.Collection("Academy").Get().AddOnCompleteListener(this);
@@ -61,6 +62,45 @@ namespace DalnoLia.Droid.Dependencies
                 if (hasReadPosts) break;
             }
             return academies;
+        }
+
+        /// <summary>
+        /// Writes the academy document Constants.Academy: its last-added times and its seasons, as
+        /// FirestoreNotifications reads them.
+        /// </summary>
+        public async Task<bool> Insert()
+        {
+            try
+            {
+                var academyDocument = new Dictionary<string, Java.Lang.Object>
+                {
+                    { "LastActivityTime", LastAddedTimes.LastActivityTime },
+                    { "LastMessagesTime", LastAddedTimes.LastMessagesTime },
+                    { "LastPostTime", LastAddedTimes.LastPostTime },
+                    { "LastTeamMatchTime", LastAddedTimes.LastTeamMatchTime },
+                    { "LastTrainigTime", LastAddedTimes.LastTrainigTime },
+                    { "Seasons", string.Join("§", Constants.Seasons) + '§' }
+                };
+                FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Set(new HashMap(academyDocument));
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public async Task<bool> Delete()
+        {
+            try
+            {
+                FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Delete();
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
         }
     }
 }
