@@ -3,9 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using DalnoLia.Models;
-using DalnoLia.Models.Custom;
-using DalnoLia.Models.Stats;
-using DalnoLia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -18,6 +15,7 @@ namespace DalnoLia.Views
 
         public Command OpenPostPageCommand { get; set; }
         public Command OpenMatchDetailsCommand { get; set; }
+        public string FbInvite { get; set; }
 
         PostFirebase _postFirebase = new PostFirebase();
         public PostFirebase TheLatestPost {
