@@ -10,6 +10,7 @@ using Firebase.Firestore;
 using Lottie.Forms;
 using Microsoft.AppCenter;
 using Plugin.GoogleClient;
+using Plugin.GoogleClient.Shared;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
@@ -24,12 +25,13 @@ namespace DalnoLia.Tests
 
         static string Seed => File.ReadAllText(AppHost.RepoFile("stubs", "Android", "firestore-seed.json"));
 
-        static AppHost Start(string deviceDir = null)
+        // A fresh device on the shipped seed; the same data when it restarts a device or keeps the data.
+        static AppHost Start(string deviceDir = null, bool keepData = false)
         {
             Connectivity.NetworkAccess = NetworkAccess.Internet;
-            var host = AppHost.Start<MainActivity>(deviceDir: deviceDir);
-            FirebaseFirestore.Load(Seed);
-            return host;
+            if (deviceDir == null && !keepData)
+                FirebaseFirestore.Load(Seed);
+            return AppHost.Start<MainActivity>(deviceDir: deviceDir);
         }
 
         static LoginPage Login(AppHost host) => Assert.IsType<LoginPage>(host.CurrentPage);
@@ -141,12 +143,12 @@ namespace DalnoLia.Tests
 
             host.Run(() => page.Name = "Adam Kibic");
             host.Execute(page.CreateAccountCommand);
-            Assert.IsType<HomePage>(host.CurrentPage);
+            Assert.True(host.CurrentPage is HomePage, string.Join("\n", host.Log));
             var fan = host.Run(() => FirestoreFan.ReadTheFan(User.ID)).Result;
             Assert.Equal("Adam Kibic", fan.Name);
             Assert.StartsWith("file://", fan.ProfileImage);
 
-            var again = Start();
+            var again = Start(keepData: true);
             var loginPage = Login(again);
             again.Execute(loginPage.TeamCommand);
             again.Run(() =>
@@ -246,7 +248,7 @@ namespace DalnoLia.Tests
             var entries = new (int, Type)[] { (5, typeof(MatchPage)), (6, typeof(TrainingDetailsPage)), (7, typeof(CalendarPage)), (8, typeof(StatisticsPage)), (9, typeof(TrainingPage)), (10, typeof(ActivitiesPage)), (11, typeof(ChatMenu)), (12, typeof(AdminPage)), (13, typeof(AdminPlayerPage)) };
             foreach (var (index, type) in entries)
             {
-                var flyout = (StackLayout)((ScrollView)host.Flyout).Content;
+                var flyout = (StackLayout)((ScrollView)((ContentView)host.Flyout).Content).Content;
                 host.Tap((View)flyout.Children[index + 3]);
                 Assert.IsType(type, host.CurrentPage);
                 host.Run(async () =>
@@ -269,15 +271,19 @@ namespace DalnoLia.Tests
                 Constants.Season = "2023_2024";
                 await FirestorePlayer.Insert(new PlayerFirebase { ID = "p2023", Name = "Piotr Dawny", Position = "Midfielder", Number = "7", Image = "", Email = "piotr@dalnolia.pl", Password = "x", PhoneNumber = "", StillInTheTeam = 1 });
                 await FirestoreLeagueTeam.Insert("noImage.png", "Dawna Drużyna");
-                Constants.Season = "";
+                Constants.Season = "2024_2025";
+                Constants.TeamMembers.Clear();
+                Constants.LeagueTeams.Clear();
             });
             PlayerLogin(host, AdminEmail, AdminPassword);
             Assert.DoesNotContain("p2023", Constants.TeamMembers.Keys);
 
-            host.Run(() => App.flyoutMenuViewModel.SeasonPicker.SelectedItem = "2023/2024");
+            var picker = (Picker)((StackLayout)((ScrollView)((ContentView)host.Flyout).Content).Content).Children[2];
+            Assert.Equal(new[] { "2024/2025", "2023/2024" }, picker.ItemsSource.Cast<string>());
+            host.Run(() => picker.SelectedItem = "2023/2024");
             Assert.Equal("2023_2024", Constants.Season);
             Assert.Contains("p2023", Constants.TeamMembers.Keys);
-            Assert.Contains(Constants.LeagueTeams, t => t.Name == "Dawna Drużyna");
+            Assert.Contains("Dawna Drużyna", Constants.LeagueTeams.Keys);
             Assert.IsType<HomePage>(host.CurrentPage);
             Assert.False(App.flyoutMenuViewModel.ActivitiesNav);
         }
@@ -287,7 +293,7 @@ namespace DalnoLia.Tests
         {
             var host = Start();
             PlayerLogin(host, AdminEmail, AdminPassword);
-            var flyout = (StackLayout)((ScrollView)host.Flyout).Content;
+            var flyout = (StackLayout)((ScrollView)((ContentView)host.Flyout).Content).Content;
             host.Tap((View)flyout.Children.Last());
             Login(host);
             Assert.Equal("", host.Run(() => Application.Current.Properties["PlayerID"]));

@@ -1,4 +1,3 @@
-using DalnoLia.ViewModels;
 using DalnoLia.Views;
 using System;
 using Xamarin.Forms;
