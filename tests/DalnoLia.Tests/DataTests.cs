@@ -173,6 +173,21 @@ namespace DalnoLia.Tests
             Assert.Equal(("orzel.png", "Orzeł Oliwa"), (Constants.LeagueTeams["Orzeł Oliwa"].Logo, Constants.LeagueTeams["Orzeł Oliwa"].Name));
         }
 
+        [Fact]
+        public async Task League_matchdays_are_read_into_the_league_pages_matches_with_the_teams_logos()
+        {
+            Fresh(@"{ ""2024_2025"": { ""Matchdays"": { ""__collections__"": { ""2. Kolejka"": {
+                ""m1"": { ""date"": """", ""host"": ""Orzeł Oliwa"", ""guest"": ""Fala Jelitkowo"", ""hostGoals"": 2, ""guestGoals"": 1 } } } } } }");
+            await FirestoreLeagueTeam.Insert("orzel.png", "Orzeł Oliwa");
+            await FirestoreLeagueTeam.Insert("fala.png", "Fala Jelitkowo");
+            DalnoLia.Views.LeaguePage.Matches.Clear();
+
+            await FirestoreMatch.Read("2. Kolejka");
+
+            var match = Assert.Single(DalnoLia.Views.LeaguePage.Matches["2. Kolejka"]);
+            Assert.Equal(("Brak daty", 2, 1, "orzel.png", "fala.png", "2. Kolejka"), (match.Date, match.HostGoals, match.GuestGoals, match.HostLogo, match.GuestLogo, match.Matchday));
+        }
+
         static PostFirebase Post(string date)
         {
             return new PostFirebase { ID = Guid.NewGuid().ToString(), Title = "Post " + date, Content = "Treść", Image = "post.png", Date = date };
