@@ -43,6 +43,11 @@ namespace DalnoLia.Views
 		{
 			InitializeComponent();
 			this.playerFirebase = playerFirebase;
+			// The page is modal, so the training opens modally over it.
+			OpenTrainingsDetails = new Command(async (parametr) =>
+			{
+				await Navigation.PushModalAsync(new TrainingDetailsPage(parametr as TrainingFirebase), !App.isAndroid);
+			});
 			BindingContext = this;
 
 			// Guests and fans get the tab strip without trainings.
