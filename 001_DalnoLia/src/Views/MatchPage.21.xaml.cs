@@ -9,11 +9,8 @@ using DalnoLia.Controls;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using FFImageLoading;
-using FFImageLoading.Transformations;
-using DalnoLia.Services;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
-using DalnoLia.Views.PopupWorkflow.MatchReportPopup;
 
 namespace DalnoLia.Views
 {
@@ -39,172 +36,14 @@ namespace DalnoLia.Views
             this.master = master;
 		}
 
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-            // Cleared on leaving so the page sets itself up again the next time it appears.
-            initalized = false;
-        }
-
-        ///////////////   header methods ////////////////////
-
-        async void AddReport_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                ActivityIndicatorService.PresentLoader();
-                // The loader is dismissed only after the popup push returns. If the push throws,
-                // the catch path closes it through DismissLoadingIfError instead.
-                await PopupNavigation.PushAsync(new MatchReportPopup(match, ref master));
-                ActivityIndicatorService.DismissLoader();
-            }
-            catch (Exception ex)
-            {
-                await ActivityIndicatorService.DismissLoadingIfError(master, ex);
-            }
-        }
-
-        async void MatchSummarize_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                var options = new List<string>();
-
-                // "Zakończ" is offered only once the end time has passed and the match is still
-                // open. It is compared against UtcNow, so DateOfEnd must be stored in UTC.
-                if (match.DateOfEnd < DateTime.UtcNow && !match.IsClosed)
-                {
-                    options.Add("Zakończ");
-                }
-
-                // Calling fans and showing the rating are only available for closed matches. If
-                // neither condition holds, the sheet shows just the cancel button.
-                if (match.IsClosed)
-                {
-                    options.Add("Wzywaj kibiców");
-                    options.Add("Pokaż ocenę");
-                }
-
-                var answear = await App.Current.MainPage.DisplayActionSheet("Wybierz opcję", "Anuluj", null, options.ToArray());
-                // The answer is matched on the exact option texts added above, so any text change
-                // must be made in both places. Cancel or dismissal falls to the default branch.
-                switch (answear)
-                {
-                    case "Zakończ":
-                        await PopupNavigation.PushAsync(new MatchCloserPopup(match, ref master));
-                        break;
-                    case "Pokaż ocenę":
-                        await PopupNavigation.PushAsync(new MatchCalculatorPopup(match));
-                        break;
-                    case "Wzywaj kibiców":
-                        await PopupNavigation.PushAsync(new MatchCorrectionAlert(match, ref master));
-                        break;
-                    default:
-                        return;
-                }
-            }
-            catch (Exception ex)
-            {
-                await ActivityIndicatorService.DismissLoadingIfError(master, ex);
-            }
-        }
-
-        async void MatchEditor_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                // The match is passed by reference so the editor popup can replace this page's
-                // match instance.
-                await PopupNavigation.PushAsync(new MatchCreatorPopup(ref match, ref master));
-            }
-            catch (Exception ex)
-            {
-                await ActivityIndicatorService.DismissLoadingIfError(master, ex);
-            }
-        }
-
-        async void Match_Error(object sender, FFImageLoading.Forms.CachedImageEvents.ErrorEventArgs e)
-        {
-            await ActivityIndicatorService.DismissLoadingIfError(master, e.Exception);
-        }
-
-
         ///////////////   report methods ////////////////////
 
-        void PresentAdminEdited_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                Button button = (Button)sender;
-                PlayerFirebase player = (PlayerFirebase)button.CommandParameter;
-                // The sender is assumed to be a Button whose CommandParameter is a PlayerFirebase.
-                // A wrong type throws and is reported as a warning alert rather than crashing.
-                match.SwapReportsToAdminEdited(player);
-                // Reloads the list so the swipe and option-button state reflect the changed
-                // presence.
-                loadReports();
-            }
-            catch (Exception ex)
-            {
-                App.Current.MainPage.DisplayAlert("Ostrzeżenie", ex.Message, "Anuluj");
-            }
-        }
-
         ICommand presentPopup;
-        void QuickEditReport_Clicked(object sender, EventArgs e)
-        {
-            ImageButton button = (ImageButton)sender;
-            PlayerFirebase player = (PlayerFirebase)button.CommandParameter;
-            // The popup command is invoked with the tapped player and must be assigned before any
-            // quick-edit tap, or this throws.
-            presentPopup.Execute(player);
-        }
-
         PlayerFirebase currentPlayer;
-        async void RemoveReport_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                ImageButton button = (ImageButton)sender;
-                PlayerFirebase player = (PlayerFirebase)button.CommandParameter;
-
-                var deleteAnswear = await App.Current.MainPage.DisplayAlert(player.Name + ": Wykreślanie raportu", "Czy na pewno chcesz usunąć rozegrany mecz piłkarza? Pamiętaj, że jego raport nie zostanie wykreślony z najlepszych 11.", "Potwierdź", "Anuluj");
-                if (!deleteAnswear)
-                {
-                    return;
-                }
-
-                // Stored in a field because the delete callback takes no parameters and reads the
-                // player from here.
-                currentPlayer = player;
-
-                // The closer is created before the action sheet is awaited, so it can dismiss the
-                // informational sheet right after it returns.
-                SimpleAlertCloser alertCloser = new SimpleAlertCloser();
-                await App.Current.MainPage.DisplayActionSheet("Informacje o meczu zostaną odjęte", "Zatwierdź", null, "OK");
-                alertCloser.CloseActionSheet();
-
-                await RemoveReportSequence(readyToDeleteReport);
-            }
-            catch (Exception ex)
-            {
-                await ActivityIndicatorService.DismissLoadingIfError(master, ex);
-            }
-        }
-
-        async Task readyToDeleteReport()
-        {
-            await match.RemoveReport(currentPlayer);
-        }
 
         ///////////////   presence list methods ////////////////////
 
-        DataTemplate CreatePresenceItemTemplate()
+        DataTemplate CreateAbsentPresenceItemTemplate()
         {
             return new DataTemplate(() =>
             {

@@ -1,4 +1,3 @@
-using DalnoLia.Controllers;
 using DalnoLia.Controls;
 using DalnoLia.Models;
 using Rg.Plugins.Popup.Extensions;
@@ -7,15 +6,9 @@ using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class MatchPage : ContentPage
 	{
-		public MatchPage()
-		{
-			InitializeComponent();
-		}
-
-		private DataTemplate CreatePlayerTemplate()
+		private DataTemplate CreateSubstitutePlayerTemplate()
 		{
 			// The factory runs once for each cell created, so every row gets its own layout, tap
 			// recognizer and handler subscription.

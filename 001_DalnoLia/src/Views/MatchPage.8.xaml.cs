@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using DalnoLia.Models;
-using DalnoLia.Services;
 using Xamarin.Essentials;
 using System.Xml.Serialization;
 using System.Timers;
@@ -10,7 +9,6 @@ using System.Timers;
 
 namespace DalnoLia.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MatchPage : ContentPage
     {
         public Command SendMessageCommand { get; set; }
