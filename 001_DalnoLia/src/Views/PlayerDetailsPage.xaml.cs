@@ -43,10 +43,14 @@ namespace DalnoLia.Views
 		{
 			InitializeComponent();
 			this.playerFirebase = playerFirebase;
-			// The page is modal, so the training opens modally over it.
+			// The page is modal, so a training or a match opens modally over it.
 			OpenTrainingsDetails = new Command(async (parametr) =>
 			{
 				await Navigation.PushModalAsync(new TrainingDetailsPage(parametr as TrainingFirebase), !App.isAndroid);
+			});
+			OpenMatchDetailsCommand = new Command(async (parametr) =>
+			{
+				await Navigation.PushModalAsync(new MatchPage(parametr as TeamMatchFirebase, false), !App.isAndroid);
 			});
 			BindingContext = this;
 
