@@ -70,8 +70,11 @@ namespace DalnoLia.Views
             ReloadPresents();
             // This writes the lists back online straight after loading. Stored IDs that were
             // skipped above, or an existing match with nobody marked, are saved in the rebuilt
-            // form.
-            await ReloadItemSources();
+            // form. A new match is not stored yet: its lists are saved with it.
+            if (!addANewMatch)
+            {
+                await ReloadItemSources();
+            }
         }
 
         void ReloadPresents()

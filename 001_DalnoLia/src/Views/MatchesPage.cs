@@ -79,6 +79,18 @@ namespace DalnoLia.Views
             Grid.SetColumn(teamNameLabel, 1);
             titleView.Children.Add(teamNameLabel);
 
+            // Admins add a match from here too.
+            var addMatchButton = new ImageButton
+            {
+                Source = "addButton.png",
+                BackgroundColor = Color.Transparent,
+                VerticalOptions = LayoutOptions.Center,
+                IsVisible = User.IsAdmin
+            };
+            addMatchButton.SetBinding(ImageButton.CommandProperty, "AddAMatchCommand");
+            Grid.SetColumn(addMatchButton, 2);
+            titleView.Children.Add(addMatchButton);
+
             Shell.SetTitleView(this, titleView);
 
             var rootGrid = new Grid

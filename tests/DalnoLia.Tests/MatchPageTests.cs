@@ -1,0 +1,264 @@
+using System;
+using System.IO;
+using System.Linq;
+using DalnoLia.Controls;
+using DalnoLia.Models;
+using DalnoLia.Views;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using Xunit;
+using static DalnoLia.Tests.MatchTests;
+
+namespace DalnoLia.Tests
+{
+    // The match page's jobs as a fan, a player and an admin, each from the app's start on the small club of MatchTests.
+    public class MatchPageTests : IDisposable
+    {
+        public void Dispose() => NoCrash();
+
+        // The match opened from the matches tab (its played or future list), as a user taps it.
+        static MatchPage Open(AppHost host, string id)
+        {
+            host.Run(() => Shell.Current.GoToAsync("//MatchesPage"));
+            if (Constants.TeamMatches.Single(x => x.ID == id).HostGoals != -1)
+            {
+                host.Tap(Named<Label>(host, "Rozegrane").Parent as View);
+            }
+            host.Tap(Card(host, id));
+            return Assert.IsType<MatchPage>(host.CurrentPage);
+        }
+
+        static bool Visible(AppHost host, string name) => host.Find<VisualElement>(name).IsVisible;
+
+        // The row of a player list (ListView cells, made as the list shows them).
+        static View Row(AppHost host, string list, string playerID)
+        {
+            var view = host.Find<ListView>(list);
+            return host.Run(() => ((ViewCell)((ITemplatedItemsView<Cell>)view).TemplatedItems[view.ItemsSource.Cast<Player>().ToList().FindIndex(x => x.ID == playerID)]).View);
+        }
+
+        // A button that swiping a row of a presence list reveals.
+        static Button Swiped(AppHost host, string list, int row, string text)
+        {
+            var layout = host.Find<StackLayout>(list);
+            return host.Run(() => ((Layout<View>)((SwipeItemView)((SwipeView)layout.Children[row]).RightItems[0]).Content).Children.OfType<Button>().First(x => x.Text == text));
+        }
+
+        static void Tab(AppHost host, string text) => host.Tap(Named<Label>(host, text).Parent as View);
+
+        static int[] Stats(string player) => new[] { "numberOfGoals", "numberOfAssists", "numberOfYellowCards", "numberOfMinutes", "numberOfMatchesInSquad" }.Select(x => (int)Doc("Players/" + player).Get(x)).ToArray();
+
+        static int[] Change(int[] before, string player) => Stats(player).Zip(before, (a, b) => a - b).ToArray();
+
+        [Fact]
+        public void Match_page_shows_header_score_pitch_squad_bench_events_and_minutes_to_an_admin_a_player_and_a_fan()
+        {
+            var host = Start();
+            var page = Open(host, "m1");
+            Assert.Equal((Club, "Orzeł Oliwa", "Klasa A"), (host.Find<Label>("HostTeamName").Text, host.Find<Label>("GuestTeamName").Text, host.Find<Label>("MatchType").Text));
+            Assert.Equal(("2", "1"), (host.Find<Entry>("HostGoals").Text, host.Find<Entry>("GuestGoals").Text));
+            Assert.Equal(("Adam Nowak", "Michał Kamiński"), (host.Find<PlayerOnThePitch>("pos1").PlayerName, host.Find<PlayerOnThePitch>("pos10").PlayerName));
+            Assert.True(Visible(host, "ThePitch"));
+            Assert.Equal(new[] { "p1", "p2", "p3" }, page.Squad.Select(x => x.ID));
+            Assert.Equal(new[] { "p4" }, page.Bench.Select(x => x.ID));
+            Assert.Equal(new[] { 90, 60, 90, 30 }, page.Squad.Concat(page.Bench).Select(x => x.OldNumberOfMinutes));
+            Assert.Equal(new[] { 23, 38, 60, 60, 77 }, page.Squad.Concat(page.Bench).SelectMany(x => x.PlayerEvents).Select(x => x.Minute).OrderBy(x => x));
+            Assert.Equal(5, page.HostEvents.Count);
+            Assert.Equal("Jakub Mazur", page.GuestEvents.Single().Content);
+            var hostEvents = host.Find<StackLayout>("HostEventsLayout");
+            Assert.Equal(3, host.Run(() => hostEvents.Children.Count));
+            host.Tap("ShowMoreLess");
+            Assert.Equal(5, host.Run(() => hostEvents.Children.Count));
+            Assert.True(Visible(host, "MatchThePreparations") && Visible(host, "EditMatchButton"));
+            Assert.False(Visible(host, "LoadingScreen") || Visible(host, "DeleteTheMatch") || Visible(host, "SquadEditButton"));
+
+            host = Start("adam", "");
+            host.Tap(Card(host, "m2"));
+            Assert.True(Visible(host, "FutureMatch") && Visible(host, "PreparationsView") && Visible(host, "OnlyTheFutureMatch"));
+            Assert.False(Visible(host, "PlayedMatch") || Visible(host, "AboutMatchView") || Visible(host, "EditMatchButton"));
+            Assert.Equal("Zbiórka o 16:00", host.Find<Label>("InfoForThePlayersText").Text);
+
+            host = Start("fan", "");
+            Assert.False(Card(host, "m2").IsEnabled);
+            host.Tap(Card(host, "m1"));
+            Assert.True(Visible(host, "OnlyForFansMatch"));
+            Assert.False(Visible(host, "MatchThePreparations") || Visible(host, "EditMatchButton"));
+            Assert.Equal(5, ((MatchPage)host.CurrentPage).HostEvents.Count);
+        }
+
+        [Fact]
+        public void Admin_edits_a_match_and_saves_then_deletes_it_with_the_players_statistics_taken_back()
+        {
+            var host = Start();
+            var before = new[] { "p2", "p3", "p4" }.Select(Stats).ToList();
+            Open(host, "m1");
+            host.Tap("EditMatchButton");
+            host.Type("HostGoals", "3");
+            var time = host.Find<TimePicker>("MatchTime");
+            host.Run(() => time.Time = new TimeSpan(18, 0, 0));
+            host.Answer("Tak");
+            host.Tap("EditMatchButton");
+            Assert.Equal(("3", "2024.12.07 18:00"), (Field("Matches/m1", "hostGoals"), Field("Matches/m1", "date")));
+            Assert.Contains("Sukces!: Zmiany zostały zapisane! [/Ok] -> Ok", host.Alerts);
+            Assert.Equal(("Zmiany w meczu!", Club + " - Orzeł Oliwa"), (Pushed("Matches").Notification.Title, Pushed("Matches").Notification.Body));
+            Assert.False(Visible(host, "HostGoals"));
+
+            host.Tap("EditMatchButton");
+            host.Answer("Tak");
+            host.Tap("DeleteTheMatch");
+            Assert.Contains("Sukces!: Mecz został usunięty! [/Ok] -> Ok", host.Alerts);
+            Assert.False(Doc("Matches/m1").Exists());
+            Assert.IsType<MatchesPage>(host.CurrentPage);
+            Assert.Equal(new[] { 0, 0, -1, -60, -1 }, Change(before[0], "p2"));
+            Assert.Equal(new[] { -1, 0, 0, -90, -1 }, Change(before[1], "p3"));
+            Assert.Equal(new[] { -1, 0, 0, -30, 0 }, Change(before[2], "p4"));
+        }
+
+        [Fact]
+        public void Squad_bench_pitch_events_and_a_substitution_update_the_players_statistics_when_a_league_match_is_saved()
+        {
+            var host = Start();
+            var before = new[] { "p1", "p2", "p3", "p4" }.Select(Stats).ToList();
+            Open(host, "m0");
+            host.Tap("EditMatchButton");
+            host.Tap("BenchEditButton");
+            host.Tap(Row(host, "PlayersToBeChoosen", "p4"));
+            host.Tap(Child<Label>(host, host.Find<Element>("AddPlayersWindow"), x => x.Text == "X"));
+            var pitch = host.Find<Switch>("PitchSwitcher");
+            host.Run(() => pitch.IsToggled = true);
+            host.Tap("pos1");
+            host.Tap(Row(host, "PlayersToBeChoosen", "p1"));
+            Assert.Equal("Adam Nowak", host.Find<PlayerOnThePitch>("pos1").PlayerName);
+
+            host.Tap(Child<ImageButton>(host, host.Find<Element>("AboutMatchView")));
+            AddEvent(host, "p1", "Asysta", "10");
+            host.Tap(Named<Label>(host, "Dodaj zmianę"));
+            host.Tap(Row(host, "PlayersForSubstitute", "p4"));
+            host.Tap(Row(host, "PlayersForSubstitute", "p2"));
+            host.Type("SubstituteMinute", "70");
+            host.Tap(Named<Button>(host, "Dodaj zmianę"));
+            Assert.Contains("Sukces!: Zmiana została dodana [/Ok] -> Ok", host.Alerts);
+            AddEvent(host, "p4", "Gol", "80");
+            host.Answer("Nie");
+            host.Tap("EditMatchButton");
+
+            Assert.Equal(("p1(pos1)p2(#)p3(#)", "p4§"), (Field("Matches/m0", "squad"), Field("Matches/m0", "bench")));
+            Assert.Equal("Gol|p3(10)Asysta|p1(10)Wejście na boisko|p4(70)Zejście na ławkę|p2(70)Gol|p4(80)", Field("Matches/m0", "events"));
+            Assert.Equal(new[] { 0, 1, 0, 0, 0 }, Change(before[0], "p1"));
+            Assert.Equal(new[] { 0, 0, 0, -20, 0 }, Change(before[1], "p2"));
+            Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Change(before[2], "p3"));
+            Assert.Equal(new[] { 1, 0, 0, 20, 0 }, Change(before[3], "p4"));
+        }
+
+        // In the open events window: the player, the type, the minute, then "Dodaj".
+        static void AddEvent(AppHost host, string playerID, string type, string minute)
+        {
+            var window = host.Find<Element>("AddEventWindow");
+            host.Tap(Row(host, "PlayersForEvents", playerID));
+            host.Tap(Child<Label>(host, window, x => x.Text == type));
+            host.Type("EventMinute", minute);
+            host.Tap(Child<Button>(host, window, x => x.Text == "Dodaj"));
+        }
+
+        [Fact]
+        public void Presence_is_marked_by_the_player_changed_by_an_admin_who_reminds_an_undecided_player()
+        {
+            var host = Start("piotr");
+            host.Tap(Card(host, "m2"));
+            Tab(host, "Obecność");
+            var page = (MatchPage)host.CurrentPage;
+            Assert.Equal(("p1", "p2"), (page.PresentPlayers.Single().ID, page.AbsentPlayers.Single().ID));
+            host.Tap("UndefiniedLabel");
+            Assert.True(Visible(host, "ListOfUndefiniedPlayers"));
+            Assert.Equal(new[] { "p3", "p4" }, page.UndefiniedPlayers.Select(x => x.ID));
+            host.Tap("AbsentLabel");
+            host.Tap(Child<ImageButton>(host, host.Find<Element>("ListOfAbsentPlayers")));
+            Assert.True(Visible(host, "ChangeThePresenceWindow") && Visible(host, "YourPresenceText"));
+            host.Tap("PresentButton2");
+            Assert.Equal(new[] { "p1", "p2" }, page.PresentPlayers.Select(x => x.ID));
+            Assert.Equal(("p1§p2§", "§"), (Field("Matches/m2", "presents"), Field("Matches/m2", "absents")));
+            Assert.Equal(("Piotr Wiśniewski będzie na meczu", "Sokół Wrzeszcz - " + Club), (Pushed("Presences").Notification.Title, Pushed("Presences").Notification.Body));
+
+            host = Start("admin", "");
+            host.Tap(Card(host, "m2"));
+            page = (MatchPage)host.CurrentPage;
+            Assert.Equal(new[] { "p2" }, page.PresentPlayers.Select(x => x.ID));
+            Assert.Equal(new[] { "p1", "p3", "p4" }, page.UndefiniedPlayers.Select(x => x.ID));
+            Tab(host, "Obecność");
+            host.Tap("UndefiniedLabel");
+            host.Tap(Swiped(host, "ListOfUndefiniedPlayers", 1, "Nie obecny"));
+            Assert.Equal(new[] { "p3" }, page.AbsentPlayers.Select(x => x.ID));
+            Assert.Equal("p3§", Field("Matches/m2", "absents"));
+            var undecided = host.Find<StackLayout>("ListOfUndefiniedPlayers");
+            host.Tap(Child<ImageButton>(host, host.Run(() => undecided.Children[1])));
+            Assert.Equal("Paweł Zieliński", host.Find<Label>("ChangeThePresenceName").Text);
+            host.Tap("NotificationsButton");
+            Assert.Contains("Sukces!: Powiadomienie zostało wysłane [/Ok] -> Ok", host.Alerts);
+            Assert.Equal("Określ swoją obecność na meczu!", Pushed("p4").Notification.Title);
+        }
+
+        [Fact]
+        public void Comments_of_a_played_match_and_the_preparations_chat_of_a_future_one_are_read_and_sent()
+        {
+            var host = Start("adam", Seed(club =>
+            {
+                club["Matches"]["m1"]["__collections__"] = JObject.FromObject(new { Comments = new { c = new { authorID = "f1", content = "Brawo!", date = "2024.12.07.19:00" } } });
+                club["Matches"]["m2"]["__collections__"] = JObject.FromObject(new { Messages = new { c = new { authorID = "p2", content = "Będę o 16", date = "2024.12.08.10:00" } } });
+            }));
+            host.Tap(Card(host, "m1"));
+            Tab(host, "Komentarze");
+            var comments = host.Find<StackLayout>("ListOfComments");
+            Assert.Equal(("Ewa Kibic", "Brawo!"), host.Run(() => comments.Children.OfType<SomebodyMessage>().Select(x => (x.Message.PlayerFirebase.Name, x.Message.Content)).Single()));
+            Send(host, "Dobry mecz");
+            Assert.Equal("Dobry mecz", host.Run(() => comments.Children.OfType<UserMessage>().Single().Message.Content));
+            Assert.Equal("Adam Nowak: Dobry mecz", Pushed("Messages").Notification.Title);
+            Back(host);
+
+            host.Tap(Card(host, "m2"));
+            Tab(host, "Wiadomości");
+            var messages = host.Find<StackLayout>("ListOfPlayerMessages");
+            Assert.Equal(("Piotr Wiśniewski", "Będę o 16"), host.Run(() => messages.Children.OfType<SomebodyMessage>().Select(x => (x.Message.PlayerFirebase.Name, x.Message.Content)).Single()));
+            Send(host, "Ja też");
+            Assert.Equal("Ja też", host.Run(() => messages.Children.OfType<UserMessage>().Single().Message.Content));
+            var stored = (Firebase.Firestore.QuerySnapshot)Firebase.Firestore.FirebaseFirestore.Instance.Collection("2024_2025").Document(Club).Collection("Matches").Document("m2").Collection("Messages").Get().Result;
+            Assert.Equal(new[] { "Będę o 16", "Ja też" }, stored.Documents.Select(x => x.Get("content").ToString()).OrderBy(x => x));
+        }
+
+        static void Send(AppHost host, string text)
+        {
+            var box = host.Find<MessageEntry>("MessageBox");
+            var editor = host.Find<Editor>("MessageContentEntry", box);
+            host.Run(() => editor.Text = text);
+            host.Tap(Child<IconView>(host, box));
+        }
+
+        [Fact]
+        public void Auto_fill_takes_the_score_line_up_and_events_from_the_leagues_match_report()
+        {
+            using var site = new Site();
+            var league = AppHost.RepoFile("stubs", "league", "laczynaspilka");
+            site.Pages["/terminarz"] = File.ReadAllText(Path.Combine(league, "terminarz", "klasa-a.html")).Replace("http://127.0.0.1:5180/laczynaspilka", site.Url);
+            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = File.ReadAllText(Path.Combine(league, "mecz", "maratonczyk-brzezno-orzel-oliwa.html"));
+            var host = Start("admin", Seed(club =>
+            {
+                club.Root["2024_2025"]["LeagueTeams"]["scheduleUrl"] = site.Url + "/terminarz";
+                club["Matches"]["m1"]["squad"] = club["Matches"]["m1"]["bench"] = club["Matches"]["m1"]["events"] = club["Matches"]["m1"]["opponentEvents"] = "";
+            }));
+            host.Tap(Card(host, "m1"));
+            host.Tap("EditMatchButton");
+            Assert.True(Visible(host, "AutoFilling"));
+            host.Answer("Nie");
+            host.Tap("AutoFilling");
+            File.WriteAllLines("/tmp/af.txt", host.Log);
+            Assert.Contains("Sukces!: Zmiany zostały zapisane! [/Ok] -> Ok", host.Alerts);
+            Assert.Equal(("2", "1"), (Field("Matches/m1", "hostGoals"), Field("Matches/m1", "guestGoals")));
+            string Names(string stored) => Constants.TeamMembers.Values.Aggregate(Field("Matches/m1", stored), (text, member) => text.Replace(member.ID, member.Name));
+            Assert.Equal("Adam Nowak(#)Piotr Wiśniewski(#)Tomasz Wójcik(#)Michał Kamiński(#)Krzysztof Lewandowski(#)", Names("squad"));
+            Assert.Equal("Paweł Zieliński§Marcin Szymański§", Names("bench"));
+            Assert.Equal("Gol|Michał Kamiński(23)Żółta kartka|Piotr Wiśniewski(38)Zejście na ławkę|Tomasz Wójcik(60)Wejście na boisko|Paweł Zieliński(60)Gol|Krzysztof Lewandowski(77)", Names("events"));
+            Assert.Equal("Gol|Dawid Piotrowski(45)", Field("Matches/m1", "opponentEvents"));
+            var added = Constants.TeamMembers.Values.Single(x => x.Name == "Tomasz Wójcik");
+            Assert.Equal(("Tomasz.Wójcik", "Not defined", "60"), (Field("Players/" + added.ID, "email"), Field("Players/" + added.ID, "position"), Field("Players/" + added.ID, "numberOfMinutes")));
+        }
+    }
+}
