@@ -30,18 +30,26 @@ namespace DalnoLia.Tests
 
         static bool Visible(AppHost host, string name) => host.Find<VisualElement>(name).IsVisible;
 
+        // Which of the named views show.
+        static string[] Shown(AppHost host, params string[] names) => host.Run(() => names.Where(x => Top().FindByName<VisualElement>(x).IsVisible).ToArray());
+
+        // The texts the named labels, entries and pitch places show.
+        static string[] Texts(AppHost host, params string[] names) => host.Run(() => names.Select(x => Top().FindByName(x) switch { Label l => l.Text, InputView i => i.Text, PlayerOnThePitch p => p.PlayerName, _ => null }).ToArray());
+
         // The row of a player list (ListView cells, made as the list shows them).
         static View Row(AppHost host, string list, string playerID)
         {
-            var view = host.Find<ListView>(list);
-            return host.Run(() => ((ViewCell)((ITemplatedItemsView<Cell>)view).TemplatedItems[view.ItemsSource.Cast<Player>().ToList().FindIndex(x => x.ID == playerID)]).View);
+            return host.Run(() =>
+            {
+                var view = Top().FindByName<ListView>(list);
+                return ((ViewCell)((ITemplatedItemsView<Cell>)view).TemplatedItems[view.ItemsSource.Cast<Player>().ToList().FindIndex(x => x.ID == playerID)]).View;
+            });
         }
 
         // A button that swiping a row of a presence list reveals.
         static Button Swiped(AppHost host, string list, int row, string text)
         {
-            var layout = host.Find<StackLayout>(list);
-            return host.Run(() => ((Layout<View>)((SwipeItemView)((SwipeView)layout.Children[row]).RightItems[0]).Content).Children.OfType<Button>().First(x => x.Text == text));
+            return host.Run(() => ((Layout<View>)((SwipeItemView)((SwipeView)Top().FindByName<StackLayout>(list).Children[row]).RightItems[0]).Content).Children.OfType<Button>().First(x => x.Text == text));
         }
 
         static void Tab(AppHost host, string text) => host.Tap(Named<Label>(host, text).Parent as View);
@@ -55,10 +63,7 @@ namespace DalnoLia.Tests
         {
             var host = Start();
             var page = Open(host, "m1");
-            Assert.Equal((Club, "Orzeł Oliwa", "Klasa A"), (host.Find<Label>("HostTeamName").Text, host.Find<Label>("GuestTeamName").Text, host.Find<Label>("MatchType").Text));
-            Assert.Equal(("2", "1"), (host.Find<Entry>("HostGoals").Text, host.Find<Entry>("GuestGoals").Text));
-            Assert.Equal(("Adam Nowak", "Michał Kamiński"), (host.Find<PlayerOnThePitch>("pos1").PlayerName, host.Find<PlayerOnThePitch>("pos10").PlayerName));
-            Assert.True(Visible(host, "ThePitch"));
+            Assert.Equal(new[] { Club, "Orzeł Oliwa", "Klasa A", "2", "1", "Adam Nowak", "Michał Kamiński" }, Texts(host, "HostTeamName", "GuestTeamName", "MatchType", "HostGoals", "GuestGoals", "pos1", "pos10"));
             Assert.Equal(new[] { "p1", "p2", "p3" }, page.Squad.Select(x => x.ID));
             Assert.Equal(new[] { "p4" }, page.Bench.Select(x => x.ID));
             Assert.Equal(new[] { 90, 60, 90, 30 }, page.Squad.Concat(page.Bench).Select(x => x.OldNumberOfMinutes));
@@ -69,20 +74,18 @@ namespace DalnoLia.Tests
             Assert.Equal(3, host.Run(() => hostEvents.Children.Count));
             host.Tap("ShowMoreLess");
             Assert.Equal(5, host.Run(() => hostEvents.Children.Count));
-            Assert.True(Visible(host, "MatchThePreparations") && Visible(host, "EditMatchButton"));
-            Assert.False(Visible(host, "LoadingScreen") || Visible(host, "DeleteTheMatch") || Visible(host, "SquadEditButton"));
+            var views = new[] { "ThePitch", "PlayedMatch", "MatchThePreparations", "AboutMatchView", "EditMatchButton", "FutureMatch", "PreparationsView", "OnlyForFansMatch", "LoadingScreen", "DeleteTheMatch", "SquadEditButton" };
+            Assert.Equal(views.Take(5), Shown(host, views));
 
             host = Start("adam", "");
             host.Tap(Card(host, "m2"));
-            Assert.True(Visible(host, "FutureMatch") && Visible(host, "PreparationsView") && Visible(host, "OnlyTheFutureMatch"));
-            Assert.False(Visible(host, "PlayedMatch") || Visible(host, "AboutMatchView") || Visible(host, "EditMatchButton"));
-            Assert.Equal("Zbiórka o 16:00", host.Find<Label>("InfoForThePlayersText").Text);
+            Assert.Equal(new[] { "FutureMatch", "PreparationsView" }, Shown(host, views));
+            Assert.Equal(new[] { "Zbiórka o 16:00" }, Texts(host, "InfoForThePlayersText"));
 
             host = Start("fan", "");
             Assert.False(Card(host, "m2").IsEnabled);
             host.Tap(Card(host, "m1"));
-            Assert.True(Visible(host, "OnlyForFansMatch"));
-            Assert.False(Visible(host, "MatchThePreparations") || Visible(host, "EditMatchButton"));
+            Assert.Equal(new[] { "ThePitch", "PlayedMatch", "AboutMatchView", "OnlyForFansMatch" }, Shown(host, views));
             Assert.Equal(5, ((MatchPage)host.CurrentPage).HostEvents.Count);
         }
 
@@ -123,14 +126,14 @@ namespace DalnoLia.Tests
             host.Tap("EditMatchButton");
             host.Tap("BenchEditButton");
             host.Tap(Row(host, "PlayersToBeChoosen", "p4"));
-            host.Tap(Child<Label>(host, host.Find<Element>("AddPlayersWindow"), x => x.Text == "X"));
+            host.Tap(Child<Label>(host, "AddPlayersWindow", x => x.Text == "X"));
             var pitch = host.Find<Switch>("PitchSwitcher");
             host.Run(() => pitch.IsToggled = true);
             host.Tap("pos1");
             host.Tap(Row(host, "PlayersToBeChoosen", "p1"));
             Assert.Equal("Adam Nowak", host.Find<PlayerOnThePitch>("pos1").PlayerName);
 
-            host.Tap(Child<ImageButton>(host, host.Find<Element>("AboutMatchView")));
+            host.Tap(Child<ImageButton>(host, "AboutMatchView"));
             AddEvent(host, "p1", "Asysta", "10");
             host.Tap(Named<Label>(host, "Dodaj zmianę"));
             host.Tap(Row(host, "PlayersForSubstitute", "p4"));
@@ -153,11 +156,10 @@ namespace DalnoLia.Tests
         // In the open events window: the player, the type, the minute, then "Dodaj".
         static void AddEvent(AppHost host, string playerID, string type, string minute)
         {
-            var window = host.Find<Element>("AddEventWindow");
             host.Tap(Row(host, "PlayersForEvents", playerID));
-            host.Tap(Child<Label>(host, window, x => x.Text == type));
+            host.Tap(Child<Label>(host, "AddEventWindow", x => x.Text == type));
             host.Type("EventMinute", minute);
-            host.Tap(Child<Button>(host, window, x => x.Text == "Dodaj"));
+            host.Tap(Child<Button>(host, "AddEventWindow", x => x.Text == "Dodaj"));
         }
 
         [Fact]
@@ -172,7 +174,7 @@ namespace DalnoLia.Tests
             Assert.True(Visible(host, "ListOfUndefiniedPlayers"));
             Assert.Equal(new[] { "p3", "p4" }, page.UndefiniedPlayers.Select(x => x.ID));
             host.Tap("AbsentLabel");
-            host.Tap(Child<ImageButton>(host, host.Find<Element>("ListOfAbsentPlayers")));
+            host.Tap(Child<ImageButton>(host, "ListOfAbsentPlayers"));
             Assert.True(Visible(host, "ChangeThePresenceWindow") && Visible(host, "YourPresenceText"));
             host.Tap("PresentButton2");
             Assert.Equal(new[] { "p1", "p2" }, page.PresentPlayers.Select(x => x.ID));
@@ -259,6 +261,72 @@ namespace DalnoLia.Tests
             Assert.Equal("Gol|Dawid Piotrowski(45)", Field("Matches/m1", "opponentEvents"));
             var added = Constants.TeamMembers.Values.Single(x => x.Name == "Tomasz Wójcik");
             Assert.Equal(("Tomasz.Wójcik", "Not defined", "60"), (Field("Players/" + added.ID, "email"), Field("Players/" + added.ID, "position"), Field("Players/" + added.ID, "numberOfMinutes")));
+        }
+
+        [Fact]
+        public void Events_and_substitutions_are_refused_against_the_rules_an_opponents_goal_goes_to_its_side_and_a_removed_goal_is_taken_back()
+        {
+            var host = Start();
+            var before = Stats("p3");
+            Open(host, "m1");
+            host.Tap("EditMatchButton");
+            host.Tap(Child<ImageButton>(host, "AboutMatchView"));
+            host.Tap(Named<Button>(host, "Dodaj"));
+            AddEvent(host, "p4", "Wejście na boisko", "70");
+            AddEvent(host, "p1", "Wejście na boisko", "70");
+            AddEvent(host, "p1", "Gol", "x");
+            host.Tap(host.Find<Label>("OpponentLabel").Parent as View);
+            host.Type("EventMinute", "88");
+            host.Tap(Named<Button>(host, "Dodaj"));
+            host.Tap(Named<Label>(host, "Dodaj zmianę"));
+            host.Tap(Named<Button>(host, "Dodaj zmianę"));
+            host.Tap(Row(host, "PlayersForSubstitute", "p4"));
+            host.Tap(Row(host, "PlayersForSubstitute", "p4"));
+            host.Tap(Named<Button>(host, "Dodaj zmianę"));
+            host.Tap(Row(host, "PlayersForSubstitute", "p3"));
+            host.Tap(Row(host, "PlayersForSubstitute", "p1"));
+            host.Tap(Named<Button>(host, "Dodaj zmianę"));
+            var hostEvents = host.Find<StackLayout>("HostEventsLayout");
+            host.Answer("Tak");
+            host.Tap(host.Run(() => hostEvents.Children[0]));
+            host.Answer("Nie");
+            host.Tap("EditMatchButton");
+
+            var refusals = new[] { "Musisz podać minutę, rodzaj wydarzenia i zawodnika!", "Zawodnik nie może wejść na boisko więcej niż jeden raz!", "Zawodnik na boisku nie może na nie wejść!", "Podano nieprawidłową minutę!", "Nowe wydarzenie zostało dodane",
+                "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Zawodnik nie może wejść za samego siebie", "Zawodnik na boisku nie może na nie wejść!" };
+            Assert.Equal(refusals, host.Alerts.Take(8).Select(x => x.Substring(x.IndexOf(": ") + 2).Replace(" [/Ok] -> Ok", "")));
+            Assert.Equal("Gol|Jakub Mazur(45)Gol|Orzeł Oliwa(88)", Field("Matches/m1", "opponentEvents"));
+            Assert.Equal("Żółta kartka|p2(38)Zejście na ławkę|p2(60)Wejście na boisko|p4(60)Gol|p4(77)", Field("Matches/m1", "events"));
+            Assert.Equal(new[] { -1, 0, 0, 0, 0 }, Change(before, "p3"));
+        }
+
+        [Fact]
+        public void Auto_fill_tells_when_the_match_is_not_on_the_schedule_or_a_cup_match_and_when_its_report_cannot_be_read()
+        {
+            using var site = new Site();
+            var schedule = File.ReadAllText(AppHost.RepoFile("stubs", "league", "laczynaspilka", "terminarz", "klasa-a.html")).Replace("http://127.0.0.1:5180/laczynaspilka", site.Url);
+            site.Pages["/terminarz"] = schedule.Replace("<div>Klasa A</div>", "<div>Puchar Polski</div>");
+            var host = Start("admin", Seed(club =>
+            {
+                club.Root["2024_2025"]["LeagueTeams"]["scheduleUrl"] = site.Url + "/terminarz";
+                club["Matches"]["m1"]["squad"] = club["Matches"]["m1"]["bench"] = "";
+            }));
+            host.Tap(Card(host, "m1"));
+            host.Tap("EditMatchButton");
+            host.Tap("AutoFilling");
+            Assert.True(Visible(host, "EditMatchButton"));
+            host.Answer("Nie");
+            Back(host);
+            site.Pages["/terminarz"] = schedule;
+            host.Tap(Card(host, "m1"));
+            host.Tap("EditMatchButton");
+            host.Tap("AutoFilling");
+            host.Answer("Nie");
+            Back(host);
+            Assert.Equal(new[] { "Błąd!: Nie udało się odnaleść tego meczu. Uzupełnij go manualnie [/Ok] -> Ok", "Uwaga!: Czy chcesz zapisać zmiany? [Tak/Nie] -> Nie" }, host.Alerts.Take(2));
+            Assert.StartsWith("Nie powodzenie!: Nie udało się uzupełnić automatycznie.", host.Alerts[2]);
+            Assert.Equal(4, host.Alerts.Count);
+            Assert.Equal(("", "2"), (Field("Matches/m1", "squad"), Field("Matches/m1", "hostGoals")));
         }
     }
 }

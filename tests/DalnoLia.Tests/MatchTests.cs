@@ -114,12 +114,15 @@ namespace DalnoLia.Tests
 
         public void Dispose() => NoCrash();
 
-        // The first element under root (the current page) of type T that fits: the views a page leaves unnamed.
-        internal static T Child<T>(AppHost host, Element root = null, Func<T, bool> fits = null) where T : Element
+        // The first element under root (an element, the x:Name of one, or the page on top) of type T that fits: the
+        // views a page leaves unnamed.
+        internal static T Child<T>(AppHost host, object root = null, Func<T, bool> fits = null) where T : Element
         {
-            root ??= host.CurrentPage;
-            return host.Run(() => All(root).OfType<T>().First(x => fits == null || fits(x)));
+            return host.Run(() => All(root as Element ?? (root is string name ? Top().FindByName<Element>(name) : Top())).OfType<T>().First(x => fits == null || fits(x)));
         }
+
+        // The page on top, as the user sees it (on the main thread).
+        internal static Page Top() => Application.Current.MainPage.Navigation.ModalStack.LastOrDefault() ?? Shell.Current.CurrentPage;
 
         static IEnumerable<Element> All(Element root)
         {
@@ -262,6 +265,43 @@ namespace DalnoLia.Tests
             Assert.Contains(activities.Documents, x => x.Get("title").ToString() == "Nowy mecz!" && x.Get("tag").ToString() == "Match Adding");
             host.Run(() => Shell.Current.GoToAsync("//MainPage"));
             Assert.Equal(added, ((HomePage)host.CurrentPage).TheNextMatch);
+        }
+
+        [Fact]
+        public void Add_form_refuses_no_teams_no_club_no_competition_or_score_and_a_custom_team_without_name_or_logo()
+        {
+            using var site = new Site();
+            var host = Start();
+            host.Tap(Child<Label>(host, host.Flyout, x => x.Text == "Dodaj mecz"));
+            host.Tap("AddMatchButton");
+            Pick(host, "HostTeamPicker", "Inny zespół");
+            host.Tap(Named<Button>(host, "Dodaj drużynę"));
+            host.Type("LoadedName", "Gryf Gdańsk");
+            host.Tap(Named<Button>(host, "Dodaj drużynę"));
+            host.Type("UrlEntry", site.Url + "/none.png");
+            host.Tap(Named<Button>(host, "Wczytaj logo z adresu"));
+            Xamarin.Essentials.DeviceGallery.PhotoPath = Path.Combine(host.DeviceDir, "logo.png");
+            File.WriteAllBytes(Xamarin.Essentials.DeviceGallery.PhotoPath, Png());
+            host.Tap(Named<Button>(host, "Wybierz logo z galerii"));
+            Xamarin.Essentials.DeviceGallery.PhotoPath = null;
+            host.Tap(Named<Button>(host, "Dodaj drużynę"));
+            Assert.Contains("file://", host.Find<FFImageLoading.Forms.CachedImage>("HostTeamImage").Source.ToString());
+            Pick(host, "GuestTeamPicker", "Inny zespół");
+            host.Type("LoadedName", "Orlęta");
+            host.Tap(Named<Button>(host, "Dodaj drużynę"));
+            Assert.Equal("Maratończyk Brzeźno musi być gospodarzem lub gościem!", host.Find<Label>("AddAnEventLabel").Text);
+            host.Tap("AddMatchButton");
+            Pick(host, "GuestTeamPicker", Club);
+            host.Tap("AddMatchButton");
+            Pick(host, "MatchTypeName", "Puchar");
+            host.Type("HostGoals", "");
+            host.Tap("AddMatchButton");
+            host.Answer("Nie");
+            Back(host);
+
+            var refusals = new[] { "Aby dodać mecz musisz wybrać gospodarza i gościa!", "Musisz podać nazwę drużyny!", "Musisz podać logo drużyny!", "Wprowadzony adres URL jest nieprawidłowy!", "Maratończyk Brzeźno musi być gospodarzem lub gościem!", "Aby dodać mecz musisz wybrać rodzaj rozgrywek", "Podano nieprawidłowy wynik!" };
+            Assert.Equal(refusals.Select(x => "Błąd!: " + x + " [/Ok] -> Ok").Append("Uwaga!: Czy chcesz dodać ten mecz? [Tak/Nie] -> Nie"), host.Alerts);
+            Assert.Equal(3, ((QuerySnapshot)FirebaseFirestore.Instance.Collection("2024_2025").Document(Club).Collection("Matches").Get().Result).Documents.Count);
         }
 
         [Fact]

@@ -288,8 +288,8 @@ namespace DalnoLia.Views
                         }
                         PlayedMatchSwitch();
                     }
+                    autoFilling = true;
                 }
-                autoFilling = true;
             }
             catch
             {
