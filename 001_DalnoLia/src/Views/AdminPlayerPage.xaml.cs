@@ -408,6 +408,7 @@ namespace DalnoLia.Views
                 MessagingCenter.Send<object>(Application.Current, "ReloadTeamView");
 
                 await DisplayAlert("Sukces!", playerFirebase.Name + " został/a usunięta z sezonu: " + Constants.Season.Replace('_','/'), "Ok");
+                savedChanges = true;
                 await Navigation.PopAsync(!App.isAndroid);
             }
         }
