@@ -108,10 +108,11 @@ namespace DalnoLia.Views
 
         async void Chat_Tapped(object sender, System.EventArgs e)
         {
+            // Cleared before the push so the new chat menu loads its messages, and may then page
+            // them.
+            ChatMenu.LoadedMessages = false;
             await Navigation.PushAsync(new ChatMenu(false), !App.isAndroid);
             Shell.Current.FlyoutIsPresented = false;
-            // Cleared after the push so the chat menu reloads its messages.
-            ChatMenu.LoadedMessages = false;
         }
 
         async void LogInLogOut_Tapped(object sender, System.EventArgs e)

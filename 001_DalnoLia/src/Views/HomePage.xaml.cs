@@ -82,6 +82,10 @@ namespace DalnoLia.Views
                 await InitialSetup();
                 LoadingScreen.IsVisible = false;
 
+                // The private conversations with messages this device has not opened yet.
+                var newMessages = (await Dependencies.FirestorePrivateChats.ReadLastMessages()).Where(x => (string)new Converters.NewMessageConverter().Convert(x, null, null, null) == "MainFontBold").ToList();
+                if (newMessages.Count > 0) await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new NewMessagesPopup(newMessages));
+
             }
         }
 

@@ -26,10 +26,10 @@ namespace DalnoLia.Views
         private void SeeMesages_Clicked(object sender, EventArgs e)
         {
             PopupNavigation.Instance.PopAsync(true);
-            // Navigation here is the popup page's own; the chat menu is pushed without waiting for
-            // the popup to close. The animation flag is off on Android, so the push is animated
-            // only on other platforms.
-            Navigation.PushAsync(new ChatMenu(true),!App.isAndroid);
+            // A popup stands outside the page stack, so the chat menu goes onto the Shell's; it is
+            // pushed without waiting for the popup to close. The animation flag is off on Android,
+            // so the push is animated only on other platforms.
+            Shell.Current.Navigation.PushAsync(new ChatMenu(true),!App.isAndroid);
         }
 
         private void NewMessagesClosed_Clicked(object sender, EventArgs e)

@@ -675,9 +675,9 @@ namespace DalnoLia.Views
 
                     // Stored dates look like "yyyy.MM.dd.HH:mm:ss". The first 10 characters are
                     // the day and the rest, from index 11, is the time. "2025.03.07.18:30:00"
-                    // gives day "2025.03.07" and time "18:30:00".
+                    // gives day "2025.03.07" and time "18:30", shown from Time as the chats show it.
                     newDay = message.Date.Substring(0, 10);
-                    message.Date = message.Date.Substring(11);
+                    message.Time = message.Date.Substring(11, 5);
 
                     if (message.AuthorID == User.ID)
                     {
@@ -769,7 +769,7 @@ namespace DalnoLia.Views
 
                     // After saving, the local copy shows only "HH:mm" for display. The stored date
                     // keeps the full timestamp.
-                    theMessage.Date = DateTime.Now.ToString("HH:mm");
+                    theMessage.Time = DateTime.Now.ToString("HH:mm");
                     theMessage.PlayerFirebase = User.playerFirebase;
 
                     UserMessage messageToScroll = new UserMessage() { Message = theMessage };

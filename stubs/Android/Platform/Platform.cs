@@ -51,6 +51,7 @@ namespace Xamarin.Forms.Platform.Android
                 Device.BeginInvokeOnMainThread(() => args.SetResult(answer));
             });
             application.PageAppearing += OnPageAppearing;
+            application.DescendantAdded += OnDescendantAdded;
             application.NavigationProxy.Inner = this;
         }
 
@@ -126,11 +127,24 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             application.PageAppearing -= OnPageAppearing;
+            application.DescendantAdded -= OnDescendantAdded;
             Top?.SendDisappearing();
             root = null;
         }
 
         void OnPageAppearing(object sender, Page page) => Shown(page);
+
+        // What a ScrollView's renderer does when asked to scroll: it reports the scroll done (nothing draws here).
+        static void OnDescendantAdded(object sender, ElementEventArgs e)
+        {
+            if (e.Element is IScrollViewController scroll)
+            {
+                scroll.ScrollToRequested -= ScrollFinished;
+                scroll.ScrollToRequested += ScrollFinished;
+            }
+        }
+
+        static void ScrollFinished(object sender, ScrollToRequestedEventArgs e) => ((IScrollViewController)sender).SendScrollFinished();
 
         // A modal page of a Shell appears before it has a parent, so the push notes it here too.
         void Shown(Page page)
