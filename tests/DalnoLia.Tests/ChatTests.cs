@@ -76,17 +76,17 @@ namespace DalnoLia.Tests
             Assert.Equal("Wiadomość 0", page.Messages[0].Content);
 
             var times = LastAddedTimes.LastMessagesTime;
+            var pushes = FirebaseAdmin.Messaging.FirebaseMessaging.Outbox.Count;
             Club.Send(host, "Trening o 18");
             Assert.Equal("Trening o 18", page.Messages.Last().Content);
             Assert.Contains(Club.Read(Club.Stored("Group Chat", "Group Chat")), d => d.Get("content").ToString() == "Trening o 18");
             Club.Until(host, () => LastAddedTimes.LastMessagesTime != times);
-            Assert.Empty(FirebaseAdmin.Messaging.FirebaseMessaging.Outbox);
+            Assert.Equal(pushes, FirebaseAdmin.Messaging.FirebaseMessaging.Outbox.Count);
 
             var vibrations = Vibration.Count;
             Post("Everyone", Club.Piotr, "Będę");
-            Club.Until(host, () => page.Messages.Last().Content == "Będę");
+            Club.Until(host, () => page.Messages.Last().Content == "Będę" && Vibration.Count > vibrations);
             Assert.Equal(24, page.Messages.Count);
-            Assert.True(Vibration.Count > vibrations);
         }
 
         [Fact]
@@ -161,10 +161,11 @@ namespace DalnoLia.Tests
         {
             var host = Club.Start("piotr@dalnolia.pl", "pilka");
             Assert.IsType<HomePage>(host.CurrentPage);
+            var pushes = FirebaseAdmin.Messaging.FirebaseMessaging.Outbox.Count;
             host.Run(() => SendPushNotification.SendNotification("Messages", "Piotr Nowak: Cześć", "Wiadomość dla wszystkich"));
             Assert.False(SendPushNotification.created);
             Assert.Null(FirebaseAdmin.FirebaseApp.DefaultInstance);
-            Assert.Empty(FirebaseAdmin.Messaging.FirebaseMessaging.Outbox);
+            Assert.Equal(pushes, FirebaseAdmin.Messaging.FirebaseMessaging.Outbox.Count);
 
             var service = new MyFirebaseMessagingService();
             lock (AndroidX.Core.App.NotificationManagerCompat.Shown)

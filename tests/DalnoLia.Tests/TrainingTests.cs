@@ -362,7 +362,7 @@ namespace DalnoLia.Tests
             void Shows(string contents) => Club.Until(host, () => string.Join(",", page.Activities.Select(a => a.Content)) == contents);
 
             Shows("0,1,2,3,4,5,6,7,8,9");
-            Assert.True(list.IsVisible, string.Join("\n", host.Log));
+            Assert.True(list.IsVisible);
             Assert.True(page.Activities.All(a => a.IsNew));
             Assert.Equal("Adam Wiśniewski", page.Activities[1].PlayerFirebase.Name);
             host.Run(() => list.SendCellAppearing(list.TemplatedItems[9]));
