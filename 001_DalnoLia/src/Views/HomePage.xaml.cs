@@ -68,6 +68,8 @@ namespace DalnoLia.Views
             {
                 LoadMatches();
             });
+            // A post added, changed or deleted on PostPage reloads the posts when the page shows again.
+            MessagingCenter.Subscribe<object>(this, "ReloadPosts", (object e) => pageWasOpened = false);
 
         }
 

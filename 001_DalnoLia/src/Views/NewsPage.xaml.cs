@@ -40,6 +40,8 @@ namespace DalnoLia.Views
             InitializeComponent();
 
             Commands();
+            // A post added, changed or deleted on PostPage reloads the list when the page shows again.
+            MessagingCenter.Subscribe<object>(this, "ReloadPosts", (sender) => pageWasLoaded = false);
 
             BindingContext = this;
         }

@@ -171,6 +171,7 @@ namespace DalnoLia.Views
                 }
                 catch { }
                 await FirestorePost.Insert(Post);
+                addingThePost = false;
                 await DisplayAlert("Sukces!", "Nowy post został dodany", "Ok");
                 MessagingCenter.Send<object>(Application.Current, "ReloadPosts");
                 // The push notification is sent on a background thread so the page does not wait
@@ -183,7 +184,7 @@ namespace DalnoLia.Views
                 // Recording the post time and this user's last-opened time keeps the author's own
                 // post from showing as unread to them.
                 LastAddedTimes.LastPostTime = DateTime.Now.ToString("yyyy.MM.dd.HH.mm");
-                User.SaveLastXXXXOpenedTime("lastPostsOpenedTime");
+                User.SaveLastXXXXOpenedTime("lastTimePosts");
                 await FirestoreNotifications.Update();
                 if (leavePage)
                     await Navigation.PopAsync(App.isAndroid == false);
