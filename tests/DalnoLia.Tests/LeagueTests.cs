@@ -158,9 +158,24 @@ namespace DalnoLia.Tests
             return (host, Assert.IsType<LeaguePage>(host.CurrentPage));
         }
 
-        static List<TeamScraped> Table(AppHost host) => host.Run(() => host.Find<ListView>("Leaderboard").ItemsSource.Cast<TeamScraped>().ToList());
+        static List<TeamScraped> Table(AppHost host)
+        {
+            var board = host.Find<ListView>("Leaderboard");
+            return host.Run(() => board.ItemsSource.Cast<TeamScraped>().ToList());
+        }
 
-        static string[] Shown(AppHost host, string list, Func<View, string> text) => host.Run(() => host.Find<StackLayout>(list).Children.Select(text).ToArray());
+        static string[] Shown(AppHost host, string name, Func<View, string> text)
+        {
+            var list = host.Find<StackLayout>(name);
+            return host.Run(() => list.Children.Select(text).ToArray());
+        }
+
+        // Taps the tab that holds the label.
+        static void TapTab(AppHost host, string label)
+        {
+            var tab = host.Find<Label>(label);
+            host.Tap(host.Run(() => (View)tab.Parent));
+        }
 
         static string Game(View card) => ((LeagueMatchCard)card).Match is var m ? $"{m.Host} {m.HostGoals}-{m.GuestGoals} {m.Guest}" : null;
 
@@ -190,7 +205,7 @@ namespace DalnoLia.Tests
             using (var site = new LeagueSite(Pages()))
             {
                 var (host, page) = OpenLeague(site, "/90minut/liga");
-                host.Tap(host.Run(() => (View)host.Find<Label>("ScheduleLabel").Parent));
+                TapTab(host, "ScheduleLabel");
                 Assert.True(host.Find<ScrollView>("ScheduleView").IsVisible);
                 var picker = host.Find<CustomPicker>("Matchdays");
                 Assert.Equal(new[] { "1. kolejka", "2. kolejka", "3. kolejka" }, host.Run(() => picker.ItemsSource.Cast<string>().ToArray()));
@@ -203,7 +218,7 @@ namespace DalnoLia.Tests
                 Assert.True(host.Find<View>("PausedTeamsView").IsVisible);
                 Assert.False(host.Find<View>("NoMatchesAnim").IsVisible);
 
-                host.Tap(host.Run(() => (View)host.Find<Label>("TableLabel").Parent));
+                TapTab(host, "TableLabel");
                 Assert.True(host.Find<ListView>("Leaderboard").IsVisible);
                 Assert.False(host.Find<ScrollView>("ScheduleView").IsVisible);
             }
@@ -227,7 +242,7 @@ namespace DalnoLia.Tests
                 var chart = (Microcharts.LineChart)host.Find<Microcharts.Forms.ChartView>("ChartView").Chart;
                 Assert.Equal(new[] { "Gryf Przymorze 2", "Maratończyk Brzeźno 1" }, chart.Entries.Select(e => $"{e.Label} {e.Value}"));
 
-                host.Tap(host.Run(() => (View)host.Find<Label>("MatchesLabel").Parent));
+                host.Tap("MatchesLabel");
                 Assert.True(host.Find<View>("Matches").IsVisible);
                 Assert.False(host.Find<View>("TeamStatisticsView").IsVisible);
                 Assert.Equal(new[] { "Orzeł Oliwa 2-2 Gryf Przymorze", "Maratończyk Brzeźno 2-1 Orzeł Oliwa" }, Shown(host, "ResultsList", v => Game(((StackLayout)v).Children[1])));

@@ -36,8 +36,9 @@ namespace DalnoLia.Controls
         private async void TapGestureRecognizer_Tapped(object sender, System.EventArgs e)
         {
             // Requires SingleCell to be set; with the null default, reading Player throws. The
-            // details page opens modally over the current navigation stack.
-            await Navigation.PushModalAsync(new PlayerDetailsPage(SingleCell.Player));
+            // details page opens modally over the app's navigation stack: a view inside a list's
+            // ViewCell has no navigation of its own.
+            await Application.Current.MainPage.Navigation.PushModalAsync(new PlayerDetailsPage(SingleCell.Player));
         }
     }
 }
