@@ -334,6 +334,8 @@ public partial class MatchPage : ContentPage
 					ThePitch.IsVisible = PitchSwitcher.IsToggled;
 					// A new match gets a fresh GUID as its ID before it is first saved.
 					matchID = Guid.NewGuid().ToString();
+					// The presence lists write to the match before its first save, so it exists from the start.
+					teamMatchFirebase = new TeamMatchFirebase { ID = matchID };
 					AddAnEventLabel.Text = "Wybierz gospodarza i gościa";
 					ShowHideEditButtons(false);
 					// Only members still in the team can be chosen for a new match's squad.
