@@ -597,14 +597,22 @@ namespace DalnoLia.Views
                     UpdateDataOnOtherPages();
                     await DisplayAlert("Sukces!", "Mecz został usunięty!", "Ok");
                     savedChanges = true;
-                    await Navigation.PopAsync(!App.isAndroid);
+                    await ClosePage();
                 }
             }
             else if (await DisplayAlert("Uwaga!", "Czy na pewno chcesz usunąć ten mecz?", "Tak", "Nie"))
             {
                 savedChanges = true;
-                await Navigation.PopAsync(!App.isAndroid);
+                await ClosePage();
             }
+        }
+
+        /// <summary>
+        /// The calendar and the player details open this page modally, the other pages push it.
+        /// </summary>
+        private Task ClosePage()
+        {
+            return Navigation.ModalStack.Contains(this) ? Navigation.PopModalAsync(!App.isAndroid) : Navigation.PopAsync(!App.isAndroid);
         }
 
         private void UpdateDataOnOtherPages()
