@@ -66,6 +66,10 @@ namespace DalnoLia.Views
                 Source = Constants.MainTeamLogo
             };
             Grid.SetColumn(logoImage, 0);
+            // The logo in the title bar opens the side menu.
+            var menuTap = new TapGestureRecognizer();
+            menuTap.Tapped += Menu_Tapped;
+            logoImage.GestureRecognizers.Add(menuTap);
             titleGrid.Children.Add(logoImage);
             var titleLabel = new Label
             {

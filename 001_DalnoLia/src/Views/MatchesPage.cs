@@ -67,6 +67,10 @@ namespace DalnoLia.Views
                 Source = Constants.MainTeamLogo
             };
             Grid.SetColumn(teamLogo, 0);
+            // The logo in the title bar opens the side menu.
+            var menuTap = new TapGestureRecognizer();
+            menuTap.Tapped += Menu_Tapped;
+            teamLogo.GestureRecognizers.Add(menuTap);
             titleView.Children.Add(teamLogo);
 
             var teamNameLabel = new Label
