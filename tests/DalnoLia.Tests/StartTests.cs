@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DalnoLia.Controls;
@@ -9,6 +10,8 @@ using DalnoLia.Views;
 using Firebase.Firestore;
 using Lottie.Forms;
 using Microsoft.AppCenter;
+using Newtonsoft.Json.Linq;
+using Plugin.FacebookClient;
 using Plugin.GoogleClient;
 using Plugin.GoogleClient.Shared;
 using Xamarin.Essentials;
@@ -147,6 +150,7 @@ namespace DalnoLia.Tests
             var fan = host.Run(() => FirestoreFan.ReadTheFan(User.ID)).Result;
             Assert.Equal("Adam Kibic", fan.Name);
             Assert.StartsWith("file://", fan.ProfileImage);
+            Assert.IsType<HomePage>(Start(host.DeviceDir).CurrentPage);
 
             var again = Start(keepData: true);
             var loginPage = Login(again);
@@ -163,29 +167,41 @@ namespace DalnoLia.Tests
         }
 
         [Fact]
-        public void Google_sign_in_registers_the_account_and_shows_the_privacy_policy_others_cancel()
+        public void Google_and_Facebook_sign_in_register_the_account_and_show_the_privacy_policy_apple_ends_there()
         {
-            var host = Start();
-            var page = Login(host);
-            host.Execute(page.TeamCommand);
-            CrossGoogleClient.Account = new GoogleUser { Id = "g1", Name = "Ewa Google", Email = "ewa@gmail.com", Picture = new Uri("https://lh3.example/photo=s96-c") };
-            try
+            foreach (var facebook in new[] { false, true })
             {
-                host.Execute(page.GoogleLoginCommand);
+                var host = Start();
+                var page = Login(host);
+                host.Execute(page.TeamCommand);
+                CrossGoogleClient.Account = facebook ? null : new GoogleUser { Id = "g1", Name = "Ewa Google", Email = "ewa@gmail.com", Picture = new Uri("https://lh3.example/photo=s96-c") };
+                CrossFacebookClient.Account = facebook ? JObject.Parse(@"{ ""id"": ""f1"", ""email"": ""ola@fb.com"", ""first_name"": ""Ola"", ""last_name"": ""Fb"", ""picture"": { ""data"": { ""url"": ""https://fb.example/ola.jpg"" } } }") : null;
+                try
+                {
+                    host.Execute(facebook ? page.FacebookLoginCommand : page.GoogleLoginCommand);
+                }
+                finally
+                {
+                    CrossGoogleClient.Account = null;
+                    CrossFacebookClient.Account = null;
+                }
+                Assert.Equal(facebook ? "ola@fb.com" : "ewa@gmail.com", User.email);
+                Assert.Equal(facebook ? "Facebook" : "Google", User.password);
+                Assert.True(host.Find<StackLayout>("PrivacyPolicy").IsVisible);
             }
-            finally
-            {
-                CrossGoogleClient.Account = null;
-            }
-            Assert.Equal("ewa@gmail.com", User.email);
-            Assert.Equal("Google", User.password);
-            Assert.True(host.Find<StackLayout>("PrivacyPolicy").IsVisible);
 
             var other = Start();
             var otherPage = Login(other);
             other.Execute(otherPage.TeamCommand);
-            other.Execute(otherPage.FacebookLoginCommand);
-            other.Execute(otherPage.AppleLoginCommand);
+            WebAuthenticator.Account = new WebAuthenticatorResult(new Dictionary<string, string> { { "id_token", "t" }, { "email", "jan@icloud.com" } });
+            try
+            {
+                other.Execute(otherPage.AppleLoginCommand);
+            }
+            finally
+            {
+                WebAuthenticator.Account = null;
+            }
             Assert.False(other.Find<StackLayout>("PrivacyPolicy").IsVisible);
             Assert.IsType<LoginPage>(other.CurrentPage);
         }
