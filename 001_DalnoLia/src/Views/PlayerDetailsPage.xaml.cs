@@ -43,6 +43,15 @@ namespace DalnoLia.Views
 		{
 			InitializeComponent();
 			this.playerFirebase = playerFirebase;
+			// The page is modal, so a training or a match opens modally over it.
+			OpenTrainingsDetails = new Command(async (parametr) =>
+			{
+				await Navigation.PushModalAsync(new TrainingDetailsPage(parametr as TrainingFirebase), !App.isAndroid);
+			});
+			OpenMatchDetailsCommand = new Command(async (parametr) =>
+			{
+				await Navigation.PushModalAsync(new MatchPage(parametr as TeamMatchFirebase, false), !App.isAndroid);
+			});
 			BindingContext = this;
 
 			// Guests and fans get the tab strip without trainings.
