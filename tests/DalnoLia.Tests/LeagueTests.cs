@@ -150,12 +150,13 @@ namespace DalnoLia.Tests
         }
 
         // The admin on the league tab, read from the given site address.
-        static (AppHost, LeaguePage) OpenLeague(LeagueSite site, string path)
+        static AppHost OpenLeague(LeagueSite site, string path)
         {
             var host = NewsTests.StartAsAdmin(Seed());
             Constants.leagueUrl = site.Url + path;
             host.Run(async () => await Shell.Current.GoToAsync("//LeaguePage"));
-            return (host, Assert.IsType<LeaguePage>(host.CurrentPage));
+            Assert.IsType<LeaguePage>(host.CurrentPage);
+            return host;
         }
 
         static List<TeamScraped> Table(AppHost host)
@@ -186,7 +187,7 @@ namespace DalnoLia.Tests
         {
             using (var site = new LeagueSite(Pages()))
             {
-                var (host, page) = OpenLeague(site, path);
+                var host = OpenLeague(site, path);
                 var table = Table(host);
                 Assert.Equal(new[] { "1 Maratończyk Brzeźno 6 2 2 0 0 5-2", "2 Sokół Wrzeszcz 1 1 0 1 0 0-0", "3 Gryf Przymorze 1 1 0 1 0 2-2", "4 Orzeł Oliwa 1 2 0 1 1 3-4", "5 Fala Jelitkowo 1 2 0 1 1 1-3" },
                     table.Select(t => $"{t.Position} {t.Name} {t.Points} {t.NumberOfMatches} {t.Wins} {t.Draws} {t.Loses} {t.GoalDifference}"));
@@ -204,7 +205,7 @@ namespace DalnoLia.Tests
         {
             using (var site = new LeagueSite(Pages()))
             {
-                var (host, page) = OpenLeague(site, "/90minut/liga");
+                var host = OpenLeague(site, "/90minut/liga");
                 TapTab(host, "ScheduleLabel");
                 Assert.True(host.Find<ScrollView>("ScheduleView").IsVisible);
                 var picker = host.Find<CustomPicker>("Matchdays");
@@ -229,10 +230,10 @@ namespace DalnoLia.Tests
         {
             using (var site = new LeagueSite(Pages()))
             {
-                var (host, page) = OpenLeague(site, "/laczynaspilka/rozgrywki/klasa-a");
+                var host = OpenLeague(site, "/laczynaspilka/rozgrywki/klasa-a");
                 var board = host.Find<ListView>("Leaderboard");
                 host.Tap(host.Run(() => ((ViewCell)board.TemplatedItems[3]).View));
-                var stats = Assert.IsType<LeagueTeamStatistics>(host.CurrentPage);
+                Assert.IsType<LeagueTeamStatistics>(host.CurrentPage);
                 string Text(string name) => host.Find<Label>(name).Text;
                 Assert.Equal("Orzeł Oliwa", Text("TeamName"));
                 Assert.Equal("Liczba meczy: 2", Text("NumberOfMatches"));
@@ -282,7 +283,7 @@ namespace DalnoLia.Tests
             var row = host.Run(() => (LeaderboardCellView)((ViewCell)list.TemplatedItems[0]).View);
             Assert.Equal("Adam Obrona", row.SingleCell.Player.Name);
             host.Tap(row);
-            var details = Assert.IsType<PlayerDetailsPage>(host.CurrentPage);
+            Assert.IsType<PlayerDetailsPage>(host.CurrentPage);
             Assert.Equal("Adam", host.Find<Label>("Name").Text);
         }
 
@@ -291,7 +292,7 @@ namespace DalnoLia.Tests
         {
             using (var site = new LeagueSite(Pages(withTable: false)))
             {
-                var (host, page) = OpenLeague(site, "/laczynaspilka/rozgrywki/klasa-a");
+                var host = OpenLeague(site, "/laczynaspilka/rozgrywki/klasa-a");
                 Assert.Equal(new[] { "Maratończyk Brzeźno", "Sokół Wrzeszcz", "Gryf Przymorze", "Orzeł Oliwa", "Fala Jelitkowo" }, Table(host).Select(t => t.Name));
                 Assert.Equal(new[] { "1", "2" }, Table(host).Take(2).Select(t => t.Position));
                 Assert.Equal(3, LeaguePage.Matches.Count);
@@ -303,7 +304,7 @@ namespace DalnoLia.Tests
         {
             using (var site = new LeagueSite(Pages()))
             {
-                var (host, page) = OpenLeague(site, "/inna-strona/liga");
+                var host = OpenLeague(site, "/inna-strona/liga");
                 Assert.Null(host.Find<ListView>("Leaderboard").ItemsSource);
                 Assert.Equal(0, host.Find<View>("TopSwitcher").Opacity);
                 Assert.True(host.Find<ScrollView>("ScheduleView").IsVisible);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using DalnoLia.Controls;
 using DalnoLia.Dependencies;
 using DalnoLia.Droid;
@@ -127,7 +128,7 @@ namespace DalnoLia.Tests
             host.Run(() => list.SendCellAppearing(list.TemplatedItems[2]));
             Assert.Equal(new[] { "Post 5", "Post 4", "Post 3", "Post 2", "Post 1" }, Titles(host, page));
 
-            var post = OpenPost(host, page, "Post 4");
+            OpenPost(host, page, "Post 4");
             Assert.Equal("Post 4", host.Find<Label>("PostTitleRead").Text);
             Assert.Equal("Treść\nposta 4", host.Find<Label>("PostContentRead").Text);
             Assert.Equal("04 " + new DateTime(2024, 9, 4).ToString("MMMM") + " 2024", host.Find<Label>("PostDateRead").Text);
@@ -136,10 +137,10 @@ namespace DalnoLia.Tests
         }
 
         [Fact]
-        public void Post_page_shows_the_comments_by_day_and_sends_a_comment()
+        public async Task Post_page_shows_the_comments_by_day_and_sends_a_comment()
         {
             var (host, page) = OpenNews();
-            var post = OpenPost(host, page, "Post 5");
+            OpenPost(host, page, "Post 5");
             var comments = host.Find<StackLayout>("ListOfComments");
             var shown = host.Run(() => comments.Children.ToList());
             Assert.Equal(4, shown.Count);
@@ -157,7 +158,7 @@ namespace DalnoLia.Tests
             var sent = Assert.IsType<UserMessage>(host.Run(() => comments.Children.Last())).Message;
             Assert.Equal(("Świetny mecz", "Jan Kowalski"), (sent.Content, sent.PlayerFirebase.Name));
             Assert.Equal("", host.Run(() => box.MessageText));
-            var stored = host.Run(() => FirestoreMessage.ReadMessages("Post", "p5")).Result;
+            var stored = await host.Run(() => FirestoreMessage.ReadMessages("Post", "p5"));
             Assert.Equal(new[] { "Brawo!", "Dziękujemy", "Świetny mecz" }, stored.Select(m => m.Content));
             Assert.Equal(User.ID, stored[2].AuthorID);
         }
