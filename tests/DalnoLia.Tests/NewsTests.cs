@@ -233,7 +233,7 @@ namespace DalnoLia.Tests
 
             host.Tap("SavePostButton");
             host.Tap(fromUrl);
-            host.Type("UrlEntry", "http://127.0.0.1:1/brak.png");
+            host.Type("UrlEntry", "zdjecie z meczu");
             host.Tap(fromUrl);
             Assert.Equal(new[] { "Uwaga!: Musisz ustawić zdjęcie posta!", "Błąd!: Musisz podać adres URL zdjęcia!", "Błąd!: Wprowadzony adres URL jest nieprawidłowy!" }, Alerts(host));
 
