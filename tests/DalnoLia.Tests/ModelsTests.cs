@@ -106,16 +106,18 @@ namespace DalnoLia.Tests
         [Fact]
         public void SavedOpeningTimes_AreRestoredPerAcademy_IntoTheFieldsTheListsCompareWith()
         {
-            User.lastTrainingsOpenedTime = User.lastMessagesOpenedTime = "x";
             User.SaveLastXXXXOpenedTime("lastTimeTrainings");
             User.SaveLastXXXXOpenedTime("lastTimeMessages");
-            Assert.Equal("x", User.lastTrainingsOpenedTime);
+            string trainings = User.lastTrainingsOpenedTime, messages = User.lastMessagesOpenedTime;
+            Assert.Matches(@"^\d{4}\.\d\d\.\d\d\.\d\d\.\d\d$", trainings);
+            Assert.Matches(@"^\d{4}\.\d\d\.\d\d\.\d\d:\d\d:\d\d$", messages);
 
+            User.lastTrainingsOpenedTime = User.lastMessagesOpenedTime = "x";
             User.GetLastXXXOpenedTime("lastTimeTrainings");
             User.GetLastXXXOpenedTime("lastTimeMessages");
             User.GetLastXXXOpenedTime("lastTimeMatches");
-            Assert.Matches(@"^\d{4}\.\d\d\.\d\d\.\d\d\.\d\d$", User.lastTrainingsOpenedTime);
-            Assert.Matches(@"^\d{4}\.\d\d\.\d\d\.\d\d:\d\d:\d\d$", User.lastMessagesOpenedTime);
+            Assert.Equal(trainings, User.lastTrainingsOpenedTime);
+            Assert.Equal(messages, User.lastMessagesOpenedTime);
 
             Constants.Academy = "U12";
             User.GetLastXXXOpenedTime("lastTimeTrainings");

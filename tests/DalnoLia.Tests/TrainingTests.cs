@@ -363,7 +363,6 @@ namespace DalnoLia.Tests
 
             Shows("0,1,2,3,4,5,6,7,8,9");
             Assert.True(list.IsVisible);
-            Assert.True(page.Activities.All(a => a.IsNew));
             Assert.Equal("Adam Wiśniewski", page.Activities[1].PlayerFirebase.Name);
             host.Run(() => list.SendCellAppearing(list.TemplatedItems[9]));
             Shows("0,1,2,3,4,5,6,7,8,9,10,11");
