@@ -258,9 +258,16 @@ namespace DalnoLia.Tests
         public void Statistics_page_shows_each_leaderboard_on_its_tab_and_a_player_tap_opens_his_details()
         {
             var host = NewsTests.StartAsAdmin(Seed());
+            host.Run(() =>
+            {
+                Constants.TeamMatches.Add(new TeamMatchFirebase { ID = "w", Date = "2024.09.07 16:00", Host = "Orzeł Oliwa", Guest = Constants.MainTeamName, HostGoals = 0, GuestGoals = 2, MatchType = "Sparing" });
+                Constants.TeamMatches.Add(new TeamMatchFirebase { ID = "l", Date = "2024.09.14 16:00", Host = Constants.MainTeamName, Guest = "Fala Jelitkowo", HostGoals = 1, GuestGoals = 3, MatchType = "Sparing" });
+            });
             var flyout = (StackLayout)((ScrollView)((ContentView)host.Flyout).Content).Content;
             host.Tap(host.Run(() => flyout.Children.OfType<Label>().First(l => l.Text == "Statystyki")));
             var page = Assert.IsType<StatisticsPage>(host.CurrentPage);
+            var club = new[] { "NumberOfWinsLabel", "NumberOfGoalsScoredLabel", "NumberOfGoalsLostLabel" }.Select(n => host.Find<Label>(n)).ToList();
+            Assert.Equal(new[] { "1", "3", "3" }, host.Run(() => club.Select(l => l.Text).ToArray()));
             host.Tap("IndividualStatisticsLabel");
             Assert.True(host.Find<View>("IndividualStatisticsView").IsVisible);
             Assert.False(host.Find<View>("TeamStatisticsView").IsVisible);

@@ -136,41 +136,41 @@ namespace DalnoLia.Views
             if (matchType == "")
             {
                 NoMatches = matches.Count();
-                NoWins = matches.Where(x => (x.Guest == "Telnonia Quatenor" && x.GuestGoals > x.HostGoals) ||
-                                                         (x.Host == "Telnonia Quatenor" && x.HostGoals > x.GuestGoals)).Count();
+                NoWins = matches.Where(x => (x.Guest == Constants.MainTeamName && x.GuestGoals > x.HostGoals) ||
+                                                         (x.Host == Constants.MainTeamName && x.HostGoals > x.GuestGoals)).Count();
                 NoDraws = matches.Where(x => x.HostGoals == x.GuestGoals).Count();
                 // Losses are whatever is neither a win nor a draw, so wins, draws and losses
                 // always add up to the match count. For example, 10 matches with 4 wins and 3
                 // draws give 3 losses.
                 NoLoses = NoMatches - NoWins - NoDraws;
 
-                NoMatchesAsAHost = matches.Where(x => x.Host == "Telnonia Quatenor").Count();
-                NoMatchesAsAGuest = matches.Where(x => x.Guest == "Telnonia Quatenor").Count();
+                NoMatchesAsAHost = matches.Where(x => x.Host == Constants.MainTeamName).Count();
+                NoMatchesAsAGuest = matches.Where(x => x.Guest == Constants.MainTeamName).Count();
 
-                NoOfGoalsScored = matches.Where(x => x.Guest == "Telnonia Quatenor").Sum(y => y.GuestGoals) +
-                                  matches.Where(x => x.Host == "Telnonia Quatenor").Sum(y => y.HostGoals);
+                NoOfGoalsScored = matches.Where(x => x.Guest == Constants.MainTeamName).Sum(y => y.GuestGoals) +
+                                  matches.Where(x => x.Host == Constants.MainTeamName).Sum(y => y.HostGoals);
                 // Goals lost add up the goals of whichever side is not the club. The guest side is
                 // counted when the club hosts, and the host side when the club is the guest.
-                NoOfGoalsLost = matches.Where(x => x.Guest != "Telnonia Quatenor").Sum(y => y.GuestGoals) +
-                                matches.Where(x => x.Host != "Telnonia Quatenor").Sum(y => y.HostGoals);
+                NoOfGoalsLost = matches.Where(x => x.Guest != Constants.MainTeamName).Sum(y => y.GuestGoals) +
+                                matches.Where(x => x.Host != Constants.MainTeamName).Sum(y => y.HostGoals);
             }
             else
             {
                 NoMatches = matches.Where(x => x.MatchType == matchType).Count();
-                NoWins = matches.Where(x => x.MatchType == matchType && ((x.Guest == "Telnonia Quatenor" && x.GuestGoals > x.HostGoals) ||
-                                                         (x.Host == "Telnonia Quatenor" && x.HostGoals > x.GuestGoals))).Count();
+                NoWins = matches.Where(x => x.MatchType == matchType && ((x.Guest == Constants.MainTeamName && x.GuestGoals > x.HostGoals) ||
+                                                         (x.Host == Constants.MainTeamName && x.HostGoals > x.GuestGoals))).Count();
                 // A draw is counted by equal score alone, without checking that the club took
                 // part. The other counts here do check the club's name.
                 NoDraws = matches.Where(x => x.HostGoals == x.GuestGoals && x.MatchType == matchType).Count();
                 NoLoses = NoMatches - NoWins - NoDraws;
 
-                NoMatchesAsAHost = matches.Where(x => x.Host == "Telnonia Quatenor" && x.MatchType == matchType).Count();
-                NoMatchesAsAGuest = matches.Where(x => x.Guest == "Telnonia Quatenor" && x.MatchType == matchType).Count();
+                NoMatchesAsAHost = matches.Where(x => x.Host == Constants.MainTeamName && x.MatchType == matchType).Count();
+                NoMatchesAsAGuest = matches.Where(x => x.Guest == Constants.MainTeamName && x.MatchType == matchType).Count();
 
-                NoOfGoalsScored = matches.Where(x => x.Guest == "Telnonia Quatenor" && x.MatchType == matchType).Sum(y => y.GuestGoals) +
-                                  matches.Where(x => x.Host == "Telnonia Quatenor" && x.MatchType == matchType).Sum(y => y.HostGoals);
-                NoOfGoalsLost = matches.Where(x => x.Guest != "Telnonia Quatenor" && x.MatchType == matchType).Sum(y => y.GuestGoals) +
-                                matches.Where(x => x.Host != "Telnonia Quatenor" && x.MatchType == matchType).Sum(y => y.HostGoals);
+                NoOfGoalsScored = matches.Where(x => x.Guest == Constants.MainTeamName && x.MatchType == matchType).Sum(y => y.GuestGoals) +
+                                  matches.Where(x => x.Host == Constants.MainTeamName && x.MatchType == matchType).Sum(y => y.HostGoals);
+                NoOfGoalsLost = matches.Where(x => x.Guest != Constants.MainTeamName && x.MatchType == matchType).Sum(y => y.GuestGoals) +
+                                matches.Where(x => x.Host != Constants.MainTeamName && x.MatchType == matchType).Sum(y => y.HostGoals);
 
             }
 
@@ -244,7 +244,7 @@ namespace DalnoLia.Views
                 string color = "";
                 int value;
 
-                if(match.Host == "Telnonia Quatenor")
+                if(match.Host == Constants.MainTeamName)
                 {
                     if (match.HostGoals > match.GuestGoals)
                     {
@@ -288,7 +288,7 @@ namespace DalnoLia.Views
 
                 chartEntries.Add(new ChartEntry(value)
                 {
-                    Label = match.Host == "Telnonia Quatenor" ? match.Guest : match.Host,
+                    Label = match.Host == Constants.MainTeamName ? match.Guest : match.Host,
                     ValueLabelColor = SKColor.Parse("#333333"),
                     Color = SKColor.Parse(color),
                     TextColor = SKColor.Parse("#333333"),
