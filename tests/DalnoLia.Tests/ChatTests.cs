@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DalnoLia.Controls;
 using DalnoLia.Droid;
 using DalnoLia.Helpers;
 using DalnoLia.Models;

@@ -108,7 +108,7 @@ namespace DalnoLia.Tests
     {
         static string At(int days) => DateTime.Today.AddDays(days).AddHours(18).ToString("yyyy.MM.dd HH:mm");
 
-        // Five trainings to come, two past ones: Piotr was at three of them, Adam at one and away from one.
+        // Five trainings to come and two past ones: Piotr is down as present at three, Adam at one and absent at one.
         static void Trainings(JObject season)
         {
             var trainings = Club.Docs(season, "Maratończyk Brzeźno", "Trainings");
