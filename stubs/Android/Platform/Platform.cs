@@ -123,12 +123,13 @@ namespace Xamarin.Forms.Platform.Android
 
         void Detach()
         {
+            // The leaving page may still ask something as it goes; it is answered like any other.
+            Top?.SendDisappearing();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             application.PageAppearing -= OnPageAppearing;
             application.DescendantAdded -= OnDescendantAdded;
-            Top?.SendDisappearing();
             root = null;
         }
 
