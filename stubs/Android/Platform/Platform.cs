@@ -51,6 +51,7 @@ namespace Xamarin.Forms.Platform.Android
                 Device.BeginInvokeOnMainThread(() => args.SetResult(answer));
             });
             application.PageAppearing += OnPageAppearing;
+            application.DescendantAdded += OnDescendantAdded;
             application.NavigationProxy.Inner = this;
         }
 
@@ -122,15 +123,29 @@ namespace Xamarin.Forms.Platform.Android
 
         void Detach()
         {
+            // The leaving page may still ask something as it goes; it is answered like any other.
+            Top?.SendDisappearing();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             application.PageAppearing -= OnPageAppearing;
-            Top?.SendDisappearing();
+            application.DescendantAdded -= OnDescendantAdded;
             root = null;
         }
 
         void OnPageAppearing(object sender, Page page) => Shown(page);
+
+        // What a ScrollView's renderer does when asked to scroll: it reports the scroll done (nothing draws here).
+        static void OnDescendantAdded(object sender, ElementEventArgs e)
+        {
+            if (e.Element is IScrollViewController scroll)
+            {
+                scroll.ScrollToRequested -= ScrollFinished;
+                scroll.ScrollToRequested += ScrollFinished;
+            }
+        }
+
+        static void ScrollFinished(object sender, ScrollToRequestedEventArgs e) => ((IScrollViewController)sender).SendScrollFinished();
 
         // A modal page of a Shell appears before it has a parent, so the push notes it here too.
         void Shown(Page page)
