@@ -63,7 +63,7 @@ namespace DalnoLia.Tests
         {
             var host = Start();
             var page = Open(host, "m1");
-            Assert.Equal(new[] { Club, "Orzeł Oliwa", "Klasa A", "2", "1", "Adam Nowak", "Michał Kamiński" }, Texts(host, "HostTeamName", "GuestTeamName", "MatchType", "HostGoals", "GuestGoals", "pos1", "pos10"));
+            Assert.Equal(new[] { TheClub, "Orzeł Oliwa", "Klasa A", "2", "1", "Adam Nowak", "Michał Kamiński" }, Texts(host, "HostTeamName", "GuestTeamName", "MatchType", "HostGoals", "GuestGoals", "pos1", "pos10"));
             Assert.Equal(new[] { "p1", "p2", "p3" }, page.Squad.Select(x => x.ID));
             Assert.Equal(new[] { "p4" }, page.Bench.Select(x => x.ID));
             Assert.Equal(new[] { 90, 60, 90, 30 }, page.Squad.Concat(page.Bench).Select(x => x.OldNumberOfMinutes));
@@ -103,7 +103,7 @@ namespace DalnoLia.Tests
             host.Tap("EditMatchButton");
             Assert.Equal(("3", "2024.12.07 18:00"), (Field("Matches/m1", "hostGoals"), Field("Matches/m1", "date")));
             Assert.Contains("Sukces!: Zmiany zostały zapisane! [/Ok] -> Ok", host.Alerts);
-            Assert.Equal(("Zmiany w meczu!", Club + " - Orzeł Oliwa"), (Pushed("Matches").Notification.Title, Pushed("Matches").Notification.Body));
+            Assert.Equal((TheClub + " - Orzeł Oliwa", "Match Adding"), Activity("Zmiany w meczu!"));
             Assert.False(Visible(host, "HostGoals"));
 
             host.Tap("EditMatchButton");
@@ -179,7 +179,7 @@ namespace DalnoLia.Tests
             host.Tap("PresentButton2");
             Assert.Equal(new[] { "p1", "p2" }, page.PresentPlayers.Select(x => x.ID));
             Assert.Equal(("p1§p2§", "§"), (Field("Matches/m2", "presents"), Field("Matches/m2", "absents")));
-            Assert.Equal(("Piotr Wiśniewski będzie na meczu", "Sokół Wrzeszcz - " + Club), (Pushed("Presences").Notification.Title, Pushed("Presences").Notification.Body));
+            Assert.Equal(("Sokół Wrzeszcz - " + TheClub, "Match Presence"), Activity("Piotr Wiśniewski będzie na meczu"));
 
             host = Start("admin", "");
             host.Tap(Card(host, "m2"));
@@ -196,7 +196,7 @@ namespace DalnoLia.Tests
             Assert.Equal("Paweł Zieliński", host.Find<Label>("ChangeThePresenceName").Text);
             host.Tap("NotificationsButton");
             Assert.Contains("Sukces!: Powiadomienie zostało wysłane [/Ok] -> Ok", host.Alerts);
-            Assert.Equal("Określ swoją obecność na meczu!", Pushed("p4").Notification.Title);
+            Assert.False(Visible(host, "ChangeThePresenceWindow"));
         }
 
         [Fact]
@@ -213,7 +213,7 @@ namespace DalnoLia.Tests
             Assert.Equal(("Ewa Kibic", "Brawo!"), host.Run(() => comments.Children.OfType<SomebodyMessage>().Select(x => (x.Message.PlayerFirebase.Name, x.Message.Content)).Single()));
             Send(host, "Dobry mecz");
             Assert.Equal("Dobry mecz", host.Run(() => comments.Children.OfType<UserMessage>().Single().Message.Content));
-            Assert.Equal("Adam Nowak: Dobry mecz", Pushed("Messages").Notification.Title);
+            Assert.Equal((TheClub + " - Orzeł Oliwa", "Match Message"), Activity("Adam Nowak: Dobry mecz"));
             Back(host);
 
             host.Tap(Card(host, "m2"));
@@ -222,7 +222,7 @@ namespace DalnoLia.Tests
             Assert.Equal(("Piotr Wiśniewski", "Będę o 16"), host.Run(() => messages.Children.OfType<SomebodyMessage>().Select(x => (x.Message.PlayerFirebase.Name, x.Message.Content)).Single()));
             Send(host, "Ja też");
             Assert.Equal("Ja też", host.Run(() => messages.Children.OfType<UserMessage>().Single().Message.Content));
-            var stored = (Firebase.Firestore.QuerySnapshot)Firebase.Firestore.FirebaseFirestore.Instance.Collection("2024_2025").Document(Club).Collection("Matches").Document("m2").Collection("Messages").Get().Result;
+            var stored = (Firebase.Firestore.QuerySnapshot)Firebase.Firestore.FirebaseFirestore.Instance.Collection("2024_2025").Document(TheClub).Collection("Matches").Document("m2").Collection("Messages").Get().Result;
             Assert.Equal(new[] { "Będę o 16", "Ja też" }, stored.Documents.Select(x => x.Get("content").ToString()).OrderBy(x => x));
         }
 

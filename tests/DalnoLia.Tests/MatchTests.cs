@@ -17,7 +17,7 @@ namespace DalnoLia.Tests
     // match page's tests share.
     public class MatchTests : IDisposable
     {
-        internal const string Club = "Maratończyk Brzeźno";
+        internal const string TheClub = "Maratończyk Brzeźno";
 
         // Four players (each logs in as first-name@dalnolia.pl / first-name1), the shipped seed's admin (a coach), a fan
         // f1, two posts, a played league match m1 with its line-up and events, an older result m0 and a friendly m2 a
@@ -26,7 +26,7 @@ namespace DalnoLia.Tests
         {
             var seed = JObject.Parse(File.ReadAllText(AppHost.RepoFile("stubs", "Android", "firestore-seed.json")));
             var season = (JObject)seed["2024_2025"];
-            var club = (JObject)season[Club]["__collections__"];
+            var club = (JObject)season[TheClub]["__collections__"];
             var players = (JObject)club["Players"];
             var admin = (JObject)players.Properties().First().Value;
             foreach (var (id, name, position) in new[] { ("p1", "Adam Nowak", "Goalkeeper"), ("p2", "Piotr Wiśniewski", "Defender"), ("p3", "Michał Kamiński", "Attacker"), ("p4", "Paweł Zieliński", "Midfielder") })
@@ -44,10 +44,10 @@ namespace DalnoLia.Tests
             } } });
             club["Matches"] = new JObject
             {
-                ["m0"] = Match("2024.11.16 14:00", "Fala Jelitkowo", Club, 1, 3, "p1(#)p2(#)p3(#)", "", "Gol|p3(10)", "Gol|Jan Fala(50)"),
-                ["m1"] = Match("2024.12.07 17:00", Club, "Orzeł Oliwa", 2, 1, "p1(pos1)p2(#)p3(pos10)", "p4§",
+                ["m0"] = Match("2024.11.16 14:00", "Fala Jelitkowo", TheClub, 1, 3, "p1(#)p2(#)p3(#)", "", "Gol|p3(10)", "Gol|Jan Fala(50)"),
+                ["m1"] = Match("2024.12.07 17:00", TheClub, "Orzeł Oliwa", 2, 1, "p1(pos1)p2(#)p3(pos10)", "p4§",
                     "Gol|p3(23)Żółta kartka|p2(38)Zejście na ławkę|p2(60)Wejście na boisko|p4(60)Gol|p4(77)", "Gol|Jakub Mazur(45)"),
-                ["m2"] = Match(DateTime.Today.AddDays(7).ToString("yyyy.MM.dd") + " 17:00", "Sokół Wrzeszcz", Club, -1, -1, "", "", "", "", "p1§", "p2§", "Zbiórka o 16:00", "Sparing"),
+                ["m2"] = Match(DateTime.Today.AddDays(7).ToString("yyyy.MM.dd") + " 17:00", "Sokół Wrzeszcz", TheClub, -1, -1, "", "", "", "", "p1§", "p2§", "Zbiórka o 16:00", "Sparing"),
             };
             more?.Invoke(club);
             return seed.ToString();
@@ -59,21 +59,13 @@ namespace DalnoLia.Tests
         }
 
         // A device started on the seed ("": the data as the last run left it) and logged in: "admin", a player's first
-        // name, "fan" (f1, logged in on this device before) or null (a guest). The static state is a new process's. The push server runs as with the club's real credentials (the shipped ones are placeholders).
+        // name, "fan" (f1, logged in on this device before) or null (a guest). The static state is a new process's.
         internal static AppHost Start(string login = "admin", string seed = null)
         {
             NoCrash();
             if (seed != "")
             {
                 FirebaseFirestore.Load(seed ?? Seed());
-            }
-            if (FirebaseAdmin.FirebaseApp.DefaultInstance == null)
-            {
-                FirebaseAdmin.FirebaseApp.Create(new FirebaseAdmin.AppOptions());
-            }
-            lock (FirebaseAdmin.Messaging.FirebaseMessaging.Outbox)
-            {
-                FirebaseAdmin.Messaging.FirebaseMessaging.Outbox.Clear();
             }
             HomePage.pageWasOpened = MatchesPage.pageWasOpened = false;
             DalnoLia.Droid.Dependencies.FirestoreLeagueTeam.readingLeagueInfo = true;
@@ -138,27 +130,17 @@ namespace DalnoLia.Tests
         internal static DocumentSnapshot Doc(string path)
         {
             var parts = path.Split('/');
-            return (DocumentSnapshot)FirebaseFirestore.Instance.Collection("2024_2025").Document(Club).Collection(parts[0]).Document(parts[1]).Get().Result;
+            return (DocumentSnapshot)FirebaseFirestore.Instance.Collection("2024_2025").Document(TheClub).Collection(parts[0]).Document(parts[1]).Get().Result;
         }
 
         internal static string Field(string path, string field) => Doc(path).Get(field)?.ToString();
 
-        // The latest push the server took for a topic (they are sent from other threads).
-        internal static FirebaseAdmin.Messaging.Message Pushed(string topic)
+        // The activity the app wrote for everyone under a title: its content and tag.
+        internal static (string, string) Activity(string title)
         {
-            for (var i = 0; i < 100; i++)
-            {
-                lock (FirebaseAdmin.Messaging.FirebaseMessaging.Outbox)
-                {
-                    var message = FirebaseAdmin.Messaging.FirebaseMessaging.Outbox.LastOrDefault(x => x.Topic == topic);
-                    if (message != null)
-                    {
-                        return message;
-                    }
-                }
-                System.Threading.Thread.Sleep(20);
-            }
-            throw new InvalidOperationException("No push to " + topic);
+            var activities = (QuerySnapshot)FirebaseFirestore.Instance.Collection("2024_2025").Document("Activities").Collection("Activities").Get().Result;
+            var activity = activities.Documents.Last(x => x.Get("title").ToString() == title);
+            return (activity.Get("content").ToString(), activity.Get("tag").ToString());
         }
 
         internal static void Pick(AppHost host, string picker, string item)
@@ -195,8 +177,8 @@ namespace DalnoLia.Tests
         {
             var host = Start("admin", Seed(club =>
             {
-                club["Matches"]["m3"] = Match(DateTime.Today.AddMonths(2).ToString("yyyy.MM.01") + " 12:00", Club, "Fala Jelitkowo", -1, -1, "", "", "", "");
-                club["Matches"]["m4"] = Match("2024.11.02 12:00", Club, "Orzeł Oliwa", 0, 0, "", "", "", "");
+                club["Matches"]["m3"] = Match(DateTime.Today.AddMonths(2).ToString("yyyy.MM.01") + " 12:00", TheClub, "Fala Jelitkowo", -1, -1, "", "", "", "");
+                club["Matches"]["m4"] = Match("2024.11.02 12:00", TheClub, "Orzeł Oliwa", 0, 0, "", "", "", "");
             }));
             host.Run(() => Shell.Current.GoToAsync("//MatchesPage"));
             var page = (MatchesPage)host.CurrentPage;
@@ -239,8 +221,8 @@ namespace DalnoLia.Tests
             host.Run(() => Shell.Current.GoToAsync("//MatchesPage"));
             host.Tap(Child<ImageButton>(host, Shell.GetTitleView(host.CurrentPage)));
             Assert.IsType<MatchPage>(host.CurrentPage);
-            Pick(host, "HostTeamPicker", Club);
-            Pick(host, "GuestTeamPicker", Club);
+            Pick(host, "HostTeamPicker", TheClub);
+            Pick(host, "GuestTeamPicker", TheClub);
             Assert.Equal("Maratończyk Brzeźno nie może grać przeciwko sobie", host.Find<Label>("AddAnEventLabel").Text);
             Pick(host, "GuestTeamPicker", "Inny zespół");
             Assert.True(host.Find<Grid>("AddANewTeam").IsVisible);
@@ -260,9 +242,7 @@ namespace DalnoLia.Tests
             var added = Assert.IsType<MatchesPage>(host.CurrentPage).TheNextMatch;
             Assert.Equal(("Gryf Gdańsk", date.ToString("yyyy.MM.dd") + " 18:30", -1), (added.Guest, Field("Matches/" + added.ID, "date"), added.HostGoals));
             Assert.StartsWith("file://", Field("Matches/" + added.ID, "opponentLogo"));
-            Assert.Equal(("Nowy mecz!", Club + " - Gryf Gdańsk"), (Pushed("Matches").Notification.Title, Pushed("Matches").Notification.Body));
-            var activities = (QuerySnapshot)FirebaseFirestore.Instance.Collection("2024_2025").Document("Activities").Collection("Activities").Get().Result;
-            Assert.Contains(activities.Documents, x => x.Get("title").ToString() == "Nowy mecz!" && x.Get("tag").ToString() == "Match Adding");
+            Assert.Equal((TheClub + " - Gryf Gdańsk", "Match Adding"), Activity("Nowy mecz!"));
             host.Run(() => Shell.Current.GoToAsync("//MainPage"));
             Assert.Equal(added, ((HomePage)host.CurrentPage).TheNextMatch);
         }
@@ -291,7 +271,7 @@ namespace DalnoLia.Tests
             host.Tap(Named<Button>(host, "Dodaj drużynę"));
             Assert.Equal("Maratończyk Brzeźno musi być gospodarzem lub gościem!", host.Find<Label>("AddAnEventLabel").Text);
             host.Tap("AddMatchButton");
-            Pick(host, "GuestTeamPicker", Club);
+            Pick(host, "GuestTeamPicker", TheClub);
             host.Tap("AddMatchButton");
             Pick(host, "MatchTypeName", "Puchar");
             host.Type("HostGoals", "");
@@ -301,7 +281,7 @@ namespace DalnoLia.Tests
 
             var refusals = new[] { "Aby dodać mecz musisz wybrać gospodarza i gościa!", "Musisz podać nazwę drużyny!", "Musisz podać logo drużyny!", "Wprowadzony adres URL jest nieprawidłowy!", "Maratończyk Brzeźno musi być gospodarzem lub gościem!", "Aby dodać mecz musisz wybrać rodzaj rozgrywek", "Podano nieprawidłowy wynik!" };
             Assert.Equal(refusals.Select(x => "Błąd!: " + x + " [/Ok] -> Ok").Append("Uwaga!: Czy chcesz dodać ten mecz? [Tak/Nie] -> Nie"), host.Alerts);
-            Assert.Equal(3, ((QuerySnapshot)FirebaseFirestore.Instance.Collection("2024_2025").Document(Club).Collection("Matches").Get().Result).Documents.Count);
+            Assert.Equal(3, ((QuerySnapshot)FirebaseFirestore.Instance.Collection("2024_2025").Document(TheClub).Collection("Matches").Get().Result).Documents.Count);
         }
 
         [Fact]

@@ -155,25 +155,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 shown = page;
                 Print("page", page.GetType().Name);
-                Scrolls(page);
             }
         }
-
-        // What the ScrollView renderer does with a scroll request: it scrolls (at once, nothing draws here) and reports the end.
-        static void Scrolls(Element element)
-        {
-            if (element is ScrollView scrollView)
-            {
-                scrollView.ScrollToRequested -= ScrollFinished;
-                scrollView.ScrollToRequested += ScrollFinished;
-            }
-            foreach (var child in ((IElementController)element).LogicalChildren)
-            {
-                Scrolls(child);
-            }
-        }
-
-        static void ScrollFinished(object sender, ScrollToRequestedEventArgs e) => ((IScrollViewController)sender).SendScrollFinished();
 
         internal void SetPage(Page page)
         {
