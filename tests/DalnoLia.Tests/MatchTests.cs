@@ -194,8 +194,7 @@ namespace DalnoLia.Tests
             Assert.True(host.Find<Grid>("ResultsScrollView").IsVisible);
             Assert.False(host.Find<Grid>("MatchesScrollView").IsVisible);
             host.Tap(host.Run(() => ((StackLayout)results.Children[1]).Children[1]));
-            Assert.Equal("m4", host.Run(() => Constants.TeamMatches.Single(x => x.Date.StartsWith("2024.11.02")).ID));
-            Assert.Equal("0", host.Find<Entry>("HostGoals").Text);
+            Assert.Equal(("Orzeł Oliwa", "0"), (host.Find<Label>("GuestTeamName").Text, host.Find<Entry>("GuestGoals").Text));
             Back(host);
 
             host.Tap(Card(host, "m2"));
