@@ -286,7 +286,7 @@ namespace DalnoLia.Tests
         [Fact]
         public void Calendar_shows_the_match_days_logos_moves_by_month_and_date_and_a_tapped_day_opens_its_match()
         {
-            var host = Start("adam");
+            var host = Start("adam", Seed(club => club["Matches"]["m1"]["__collections__"] = JObject.FromObject(new { Comments = new { c = new { authorID = "p2", content = "Brawo!", date = "2024.12.07.19:00" } } })));
             host.Tap(Child<Label>(host, host.Flyout, x => x.Text == "Kalendarz"));
             var month = host.Find<Label>("MonthName");
             var calendar = host.Find<Grid>("calendar");
@@ -304,12 +304,16 @@ namespace DalnoLia.Tests
             var picker = host.Find<DatePicker>("DatePickerDate");
             host.Run(() => picker.Date = next);
             Assert.Equal(next.ToString("MMMM yyyy"), month.Text);
+            Assert.Contains((next.Day.ToString(), "opponent.png"), Logos());
+            host.Run(() => picker.Date = new DateTime(2024, 12, 20));
 
-            host.Tap(host.Run(() => calendar.Children.OfType<StackLayout>().Single(x => x.Children.Count > 1 && ((Label)x.Children[0]).Text == next.Day.ToString())));
+            host.Tap(host.Run(() => calendar.Children.OfType<StackLayout>().First(x => x.Children.Count > 1 && ((Label)x.Children[0]).Text == "7")));
             Assert.True(host.Find<View>("SwipingWindow").IsVisible);
-            Assert.Equal(next.ToString("dd MMMM yyyy"), host.Find<Label>("DateInTheSwipingWindow").Text);
+            Assert.Equal(new DateTime(2024, 12, 7).ToString("dd MMMM yyyy"), host.Find<Label>("DateInTheSwipingWindow").Text);
             host.Tap(Child<TeamMatchCard>(host).Parent as View);
-            Assert.Equal("Sokół Wrzeszcz", host.Find<Label>("HostTeamName").Text);
+            Assert.Equal("Orzeł Oliwa", host.Find<Label>("GuestTeamName").Text);
+            host.Tap(Child<Label>(host, null, x => x.Text == "Komentarze").Parent as View);
+            Assert.Equal(1, host.Run(() => Top().FindByName<StackLayout>("ListOfComments").Children.OfType<SomebodyMessage>().Count()));
         }
 
         internal static byte[] Png()

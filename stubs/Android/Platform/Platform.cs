@@ -155,6 +155,11 @@ namespace Xamarin.Forms.Platform.Android
             {
                 shown = page;
                 Print("page", page.GetType().Name);
+                // A modal page is no descendant of the application: its scroll views are met here.
+                foreach (var element in page.Descendants())
+                {
+                    OnDescendantAdded(page, new ElementEventArgs(element));
+                }
             }
         }
 
