@@ -35,6 +35,17 @@ namespace FirebaseAdmin
                 return DefaultInstance;
             }
         }
+
+        public void Delete()
+        {
+            lock (typeof(FirebaseApp))
+            {
+                if (DefaultInstance == this)
+                {
+                    DefaultInstance = null;
+                }
+            }
+        }
     }
 }
 

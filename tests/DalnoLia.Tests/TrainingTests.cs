@@ -25,6 +25,8 @@ namespace DalnoLia.Tests
 
         public static AppHost Start(string email, string password, Action<JObject> data = null, Action<AppHost> device = null)
         {
+            // No push server app: the code's own credentials never make one.
+            FirebaseAdmin.FirebaseApp.DefaultInstance?.Delete();
             var seed = JObject.Parse(File.ReadAllText(AppHost.RepoFile("stubs", "Android", "firestore-seed.json")));
             var season = (JObject)seed[Season];
             Docs(season, "Maratończyk Brzeźno", "Players")[Piotr] = Player("Piotr Nowak", "Midfielder", "piotr@dalnolia.pl", "600100200");
