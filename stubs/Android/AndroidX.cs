@@ -15,7 +15,6 @@ namespace AndroidX.AppCompat.App
     {
         public const int ModeNightFollowSystem = -1;
         public const int ModeNightNo = 1;
-        public const int ModeNightYes = 2;
 
         public static int DefaultNightMode { get; set; } = ModeNightFollowSystem;
     }
@@ -44,7 +43,6 @@ namespace AndroidX.Core.App
 
             public Builder(Context context, string channelId)
             {
-                notification.ChannelId = channelId;
             }
 
             public Builder SetContentTitle(string title)
@@ -59,17 +57,9 @@ namespace AndroidX.Core.App
                 return this;
             }
 
-            public Builder SetSmallIcon(int icon)
-            {
-                notification.SmallIcon = icon;
-                return this;
-            }
+            public Builder SetSmallIcon(int icon) => this;
 
-            public Builder SetAutoCancel(bool autoCancel)
-            {
-                notification.AutoCancel = autoCancel;
-                return this;
-            }
+            public Builder SetAutoCancel(bool autoCancel) => this;
 
             public Builder SetContentIntent(PendingIntent intent)
             {

@@ -1,6 +1,5 @@
 // Stands in for Mono.Android's Android.App, Android.Content, Android.OS and Android.Util: one phone-sized device, no UI.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -31,17 +30,11 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions)
         {
-            Actions = actions;
         }
-
-        public string[] Actions { get; }
     }
 
     public enum Result
     {
-        Canceled = 0,
-        FirstUser = 1,
-        Ok = -1
     }
 
     public class Activity : ContextWrapper
@@ -80,25 +73,15 @@ namespace Android.App
 
     public enum NotificationImportance
     {
-        None = 0,
-        Min = 1,
-        Low = 2,
-        Default = 3,
-        High = 4
+        Default = 3
     }
 
     public class NotificationChannel : Java.Lang.Object
     {
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
-            Id = id;
-            Name = name;
-            Importance = importance;
         }
 
-        public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
         public string Description { get; set; }
     }
 
@@ -106,44 +89,34 @@ namespace Android.App
     {
         internal static readonly NotificationManager Device = new NotificationManager();
 
-        internal Dictionary<string, NotificationChannel> Channels { get; } = new Dictionary<string, NotificationChannel>();
-
         public void CreateNotificationChannel(NotificationChannel channel)
         {
-            lock (Channels)
-                Channels[channel.Id] = channel;
         }
     }
 
     public class Notification : Java.Lang.Object
     {
-        public string ChannelId { get; internal set; }
         public string Title { get; internal set; }
         public string Text { get; internal set; }
-        public int SmallIcon { get; internal set; }
-        public bool AutoCancel { get; internal set; }
         public PendingIntent ContentIntent { get; internal set; }
     }
 
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 1073741824,
-        UpdateCurrent = 134217728
+        OneShot = 1073741824
     }
 
     public class PendingIntent : Java.Lang.Object
     {
-        PendingIntent(Intent intent, int requestCode)
+        PendingIntent(Intent intent)
         {
             Intent = intent;
-            RequestCode = requestCode;
         }
 
         public Intent Intent { get; }
-        public int RequestCode { get; }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent, requestCode);
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
     }
 }
 
@@ -176,8 +149,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        ClearTop = 67108864,
-        NewTask = 268435456
+        ClearTop = 67108864
     }
 
     public class Intent : Java.Lang.Object
@@ -188,13 +160,8 @@ namespace Android.Content
         }
 
         public Type Type { get; }
-        public ActivityFlags Flags { get; private set; }
 
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
+        public Intent AddFlags(ActivityFlags flags) => this;
     }
 }
 
@@ -211,7 +178,6 @@ namespace Android.Content.PM
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
         Portrait = 1
     }
 
@@ -277,7 +243,6 @@ namespace Android.Util
         public float Density { get; set; }
         public float ScaledDensity { get; set; }
         public int WidthPixels { get; set; }
-        public int HeightPixels { get; set; }
 
         [Obsolete("deprecated")]
         public void SetTo(DisplayMetrics o)
@@ -285,7 +250,6 @@ namespace Android.Util
             Density = o.Density;
             ScaledDensity = o.ScaledDensity;
             WidthPixels = o.WidthPixels;
-            HeightPixels = o.HeightPixels;
         }
     }
 }

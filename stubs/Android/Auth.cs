@@ -46,11 +46,6 @@ namespace Firebase.Auth
             }
         }
 
-        public void SignOut()
-        {
-            CurrentUser = null;
-        }
-
         // A 28-character id, as Firebase gives its users.
         static string NewUid()
         {

@@ -26,7 +26,6 @@ namespace Android.Gms.Tasks
             Exception = exception;
         }
 
-        public bool IsComplete => true;
         public bool IsSuccessful => Exception == null;
         public Java.Lang.Object Result { get; }
         public Java.Lang.Exception Exception { get; }
@@ -34,13 +33,6 @@ namespace Android.Gms.Tasks
         public Task AddOnCompleteListener(IOnCompleteListener listener)
         {
             Post(() => listener.OnComplete(this));
-            return this;
-        }
-
-        public Task AddOnSuccessListener(IOnSuccessListener listener)
-        {
-            if (IsSuccessful)
-                Post(() => listener.OnSuccess(Result));
             return this;
         }
 
@@ -68,7 +60,6 @@ namespace Android.Gms.Common
     public static class ConnectionResult
     {
         public const int Success = 0;
-        public const int ServiceMissing = 1;
     }
 
     public class GoogleApiAvailability : Java.Lang.Object

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Java.Lang
 {
-    public class Object : IDisposable, Android.Runtime.IJavaObject
+    public class Object : IDisposable
     {
         public Object()
         {
@@ -18,8 +18,6 @@ namespace Java.Lang
 
         // The .NET value a java.lang.String, Long, Double or Boolean holds; null for other objects.
         internal object Value { get; }
-
-        public IntPtr Handle => IntPtr.Zero;
 
         public static implicit operator Object(string value) => value == null ? null : new Object(value);
 
@@ -77,11 +75,6 @@ namespace Java.IO
 
 namespace Android.Runtime
 {
-    public interface IJavaObject : IDisposable
-    {
-        IntPtr Handle { get; }
-    }
-
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property)]
     public sealed class GeneratedEnumAttribute : Attribute
     {

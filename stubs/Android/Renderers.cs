@@ -14,12 +14,7 @@ namespace Xamarin.Forms
     {
         public ExportRendererAttribute(Type handler, Type target)
         {
-            Handler = handler;
-            Target = target;
         }
-
-        public Type Handler { get; }
-        public Type Target { get; }
     }
 }
 
@@ -27,14 +22,7 @@ namespace Xamarin.Forms.Platform.Android
 {
     public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
     {
-        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
-        {
-            OldElement = oldElement;
-            NewElement = newElement;
-        }
-
         public TElement OldElement { get; }
-        public TElement NewElement { get; }
     }
 
     public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup where TElement : VisualElement
@@ -43,21 +31,9 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
-        public TElement Element { get; private set; }
+        public TElement Element { get; }
 
         protected bool AutoPackage { get; set; } = true;
-
-        // Shows the element: the renderer's OnElementChanged, then its OnElementPropertyChanged for every change.
-        public void SetElement(TElement element)
-        {
-            var old = Element;
-            if (old != null)
-                old.PropertyChanged -= OnElementPropertyChanged;
-            Element = element;
-            if (element != null)
-                element.PropertyChanged += OnElementPropertyChanged;
-            OnElementChanged(new ElementChangedEventArgs<TElement>(old, element));
-        }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {

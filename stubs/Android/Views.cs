@@ -17,11 +17,8 @@ namespace Android.Views
 
     public class Window : Java.Lang.Object
     {
-        public WindowManagerFlags Flags { get; private set; }
-
         public void AddFlags(WindowManagerFlags flags)
         {
-            Flags |= flags;
         }
     }
 
@@ -37,8 +34,8 @@ namespace Android.Views
 
     public class Display : Java.Lang.Object
     {
-        // A 1080 x 2340 phone at 440 dpi.
-        internal static DisplayMetrics Phone() => new DisplayMetrics { Density = 2.75f, ScaledDensity = 2.75f, WidthPixels = 1080, HeightPixels = 2340 };
+        // A phone 1080 pixels wide at 440 dpi.
+        internal static DisplayMetrics Phone() => new DisplayMetrics { Density = 2.75f, ScaledDensity = 2.75f, WidthPixels = 1080 };
 
         public void GetMetrics(DisplayMetrics outMetrics)
         {
@@ -50,24 +47,17 @@ namespace Android.Views
 
     public enum TextAlignment
     {
-        Inherit = 0,
-        Gravity = 1,
-        TextStart = 2,
-        TextEnd = 3,
         Center = 4
     }
 
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0,
         Center = 17
     }
 
     public class View : Java.Lang.Object
     {
-        readonly Dictionary<int, View> children = new Dictionary<int, View>();
-
         public View(Context context)
         {
             Context = context;
@@ -169,11 +159,8 @@ namespace Android.Widget
         {
         }
 
-        public Color TextColor { get; private set; }
-
         public void SetTextColor(Color color)
         {
-            TextColor = color;
         }
     }
 
@@ -190,15 +177,12 @@ namespace Android.Widget
         {
         }
 
-        public Drawable Drawable { get; private set; }
-
         public void SetColorFilter(Color color)
         {
         }
 
         public void SetImageDrawable(Drawable drawable)
         {
-            Drawable = drawable;
         }
     }
 
@@ -216,20 +200,13 @@ namespace Android.Graphics
     {
         public Color(int r, int g, int b, int a)
         {
-            R = (byte)r;
-            G = (byte)g;
-            B = (byte)b;
             A = (byte)a;
         }
 
-        public byte R { get; }
-        public byte G { get; }
-        public byte B { get; }
         public byte A { get; }
 
         public static Color Transparent => new Color(0, 0, 0, 0);
         public static Color Black => new Color(0, 0, 0, 255);
-        public static Color White => new Color(255, 255, 255, 255);
         public static Color Red => new Color(255, 0, 0, 255);
     }
 
@@ -241,12 +218,7 @@ namespace Android.Graphics
     {
         public LightingColorFilter(Color mul, Color add)
         {
-            Mul = mul;
-            Add = add;
         }
-
-        public Color Mul { get; }
-        public Color Add { get; }
     }
 }
 
@@ -255,13 +227,11 @@ namespace Android.Graphics.Drawables
     public class Drawable : Java.Lang.Object
     {
         public int Alpha { get; set; } = 255;
-        public ColorFilter ColorFilter { get; private set; }
 
         public Drawable Mutate() => this;
 
         public void SetColorFilter(ColorFilter colorFilter)
         {
-            ColorFilter = colorFilter;
         }
     }
 
@@ -269,10 +239,7 @@ namespace Android.Graphics.Drawables
     {
         public ColorDrawable(Color color)
         {
-            Color = color;
         }
-
-        public Color Color { get; }
     }
 
     public class GradientDrawable : Drawable

@@ -1,5 +1,4 @@
 // Stands in for FFImageLoading.Forms' CachedImage: a plain Xamarin.Forms Image holding the loading options set on it.
-using System;
 using FFImageLoading.Cache;
 using Xamarin.Forms;
 
@@ -7,8 +6,6 @@ namespace FFImageLoading.Cache
 {
     public enum CacheType
     {
-        Memory,
-        Disk,
         All,
         None
     }
@@ -34,19 +31,6 @@ namespace FFImageLoading.Forms
         {
             get { return (CacheType)GetValue(CacheTypeProperty); }
             set { SetValue(CacheTypeProperty, value); }
-        }
-    }
-
-    public static class CachedImageEvents
-    {
-        public class ErrorEventArgs : EventArgs
-        {
-            public ErrorEventArgs(Exception exception)
-            {
-                Exception = exception;
-            }
-
-            public Exception Exception { get; }
         }
     }
 }

@@ -8,10 +8,7 @@ namespace Xamarin.Essentials
 {
     public enum NetworkAccess
     {
-        Unknown,
         None,
-        Local,
-        ConstrainedInternet,
         Internet
     }
 
@@ -44,17 +41,6 @@ namespace Xamarin.Essentials
         }
     }
 
-    public static class Launcher
-    {
-        // Uri schemes that the apps on the device handle.
-        public static HashSet<string> Schemes { get; } = new HashSet<string> { "http", "https", "tel", "mailto" };
-
-        public static Task<bool> CanOpenAsync(Uri uri)
-        {
-            return Task.FromResult(Schemes.Contains(uri.Scheme));
-        }
-    }
-
     // The device's camera roll: the photo the user picks, if a caller put one there.
     public static class DeviceGallery
     {
@@ -71,12 +57,9 @@ namespace Xamarin.Essentials
         public FileResult(string fullPath)
         {
             FullPath = fullPath;
-            FileName = Path.GetFileName(fullPath);
         }
 
         public string FullPath { get; }
-
-        public string FileName { get; }
 
         public Task<Stream> OpenReadAsync()
         {

@@ -9,9 +9,7 @@ namespace Plugin.FacebookClient
     public enum FacebookActionStatus
     {
         Canceled,
-        Unauthorized,
-        Completed,
-        Error
+        Completed
     }
 
     public class FBEventArgs<T> : EventArgs
