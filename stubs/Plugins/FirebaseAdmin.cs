@@ -14,14 +14,7 @@ namespace FirebaseAdmin
 
     public class FirebaseApp
     {
-        private FirebaseApp(AppOptions options)
-        {
-            Options = options;
-        }
-
         public static FirebaseApp DefaultInstance { get; private set; }
-
-        public AppOptions Options { get; }
 
         public static FirebaseApp Create(AppOptions options)
         {
@@ -31,7 +24,7 @@ namespace FirebaseAdmin
                 {
                     throw new ArgumentException("The default FirebaseApp already exists.");
                 }
-                DefaultInstance = new FirebaseApp(options);
+                DefaultInstance = new FirebaseApp();
                 return DefaultInstance;
             }
         }

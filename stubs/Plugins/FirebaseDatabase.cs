@@ -22,11 +22,8 @@ namespace Firebase.Database
 
         public FirebaseClient(string baseUrl)
         {
-            BaseUrl = baseUrl.TrimEnd('/');
-            Tree = Databases.GetOrAdd(BaseUrl, _ => new FirebaseTree());
+            Tree = Databases.GetOrAdd(baseUrl.TrimEnd('/'), _ => new FirebaseTree());
         }
-
-        public string BaseUrl { get; }
 
         internal FirebaseTree Tree { get; }
 
@@ -213,9 +210,7 @@ namespace Firebase.Database.Query
                 // Events arrive off the caller's thread, in order, as from the database's stream.
                 var queue = new Subject<FirebaseEvent<T>>();
                 var delivery = queue.ObserveOn(TaskPoolScheduler.Default).Subscribe(observer);
-                var listening = Client.Tree.Listen(Path, (key, value) => queue.OnNext(value == null
-                    ? new FirebaseEvent<T>(key, default(T), FirebaseEventType.Delete)
-                    : new FirebaseEvent<T>(key, value.ToObject<T>(), FirebaseEventType.InsertOrUpdate)));
+                var listening = Client.Tree.Listen(Path, (key, value) => queue.OnNext(new FirebaseEvent<T>(key, value == null ? default(T) : value.ToObject<T>())));
                 return new CompositeDisposable(listening, delivery);
             });
         }
@@ -234,20 +229,11 @@ namespace Firebase.Database.Query
 
 namespace Firebase.Database.Streaming
 {
-    public enum FirebaseEventType
-    {
-        InsertOrUpdate,
-        Delete
-    }
-
     public class FirebaseEvent<T> : FirebaseObject<T>
     {
-        public FirebaseEvent(string key, T obj, FirebaseEventType eventType)
+        public FirebaseEvent(string key, T obj)
             : base(key, obj)
         {
-            EventType = eventType;
         }
-
-        public FirebaseEventType EventType { get; }
     }
 }
