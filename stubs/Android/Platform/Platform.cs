@@ -155,11 +155,21 @@ namespace Xamarin.Forms.Platform.Android
             {
                 shown = page;
                 Print("page", page.GetType().Name);
-                // A modal page is no descendant of the application: its scroll views are met here.
-                foreach (var element in page.Descendants())
-                {
-                    OnDescendantAdded(page, new ElementEventArgs(element));
-                }
+                Scrolls(page);
+            }
+        }
+
+        // The same for the scroll views of a page that appears before it has a parent.
+        static void Scrolls(Element element)
+        {
+            if (element is ScrollView scrollView)
+            {
+                scrollView.ScrollToRequested -= ScrollFinished;
+                scrollView.ScrollToRequested += ScrollFinished;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                Scrolls(child);
             }
         }
 
