@@ -70,10 +70,12 @@ namespace DalnoLia.Tests
             var page = Login(host);
             host.Run(async () =>
             {
+                var seasons = Constants.Seasons;
                 Constants.Academy = "Orlik";
-                Constants.Season = "2024_2025";
+                Constants.Seasons = new List<string> { "2025_2026" };
                 await FirestoreAcademy.Insert();
                 Constants.Academy = "";
+                Constants.Seasons = seasons;
             });
             host.Execute(page.AcademyCommand);
             var picker = host.Find<Picker>("AcademiesPicker");
@@ -82,7 +84,7 @@ namespace DalnoLia.Tests
 
             host.Run(() => picker.SelectedIndex = 0);
             Assert.Equal("Orlik", Constants.Academy);
-            Assert.Equal("2024_2025", Constants.Season);
+            Assert.Equal("2025_2026", Constants.Season);
         }
 
         [Fact]

@@ -48,14 +48,14 @@ namespace DalnoLia.Droid.Dependencies
         public async Task<List<string>> ReadAvailableAcademies()
         {
             academies = new List<string>();
+            hasReadPosts = false;
             try
             {
                 FirebaseFirestore.Instance.Collection("Academy").Get().AddOnCompleteListener(this);
             }
             catch { hasReadPosts = true; }
 
-            // Polls for up to about 5 s. hasReadPosts is never reset, so a second call returns
-            // before the new query completes.
+            // Polls for up to about 5 s.
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);

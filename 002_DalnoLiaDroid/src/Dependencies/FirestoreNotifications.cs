@@ -58,12 +58,12 @@ namespace DalnoLia.Droid.Dependencies
         }
         public async System.Threading.Tasks.Task Read()
         {
+            hasReadPosts = false;
             if (Constants.Academy == "")
                 FirebaseFirestore.Instance.Collection("Constants").Get().AddOnCompleteListener(this);
             else
                 FirebaseFirestore.Instance.Collection("Academy").Get().AddOnCompleteListener(this);
-            // Waits up to about 5 s in 100 ms steps. The flag is never reset, so after the first
-            // completion later calls return after one step.
+            // Waits up to about 5 s in 100 ms steps.
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
