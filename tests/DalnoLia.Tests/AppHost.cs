@@ -47,6 +47,18 @@ namespace DalnoLia.Tests
 
         public string DeviceDir { get; private set; }
 
+        // A photo of the given size in the device's folder, for the gallery stand-in to hand out.
+        public string Photo(int width, int height)
+        {
+            var photo = Path.Combine(DeviceDir, "photo.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(width, height))
+            using (var file = File.Create(photo))
+            {
+                bitmap.Encode(file, SkiaSharp.SKEncodedImageFormat.Png, 100);
+            }
+            return photo;
+        }
+
         public List<string> Log
         {
             get

@@ -97,17 +97,6 @@ namespace DalnoLia.Tests
         // The alerts shown, without their buttons.
         static string[] Alerts(AppHost host) => host.Alerts.Select(a => a.Substring(0, a.LastIndexOf(" ["))).ToArray();
 
-        static string Photo(AppHost host, int width, int height)
-        {
-            var photo = Path.Combine(host.DeviceDir, "photo.png");
-            using (var bitmap = new SKBitmap(width, height))
-            using (var file = File.Create(photo))
-            {
-                bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
-            }
-            return photo;
-        }
-
         static SKSizeI StoredSize(string url)
         {
             using (var bitmap = SKBitmap.Decode(new Uri(url).LocalPath))
@@ -172,7 +161,7 @@ namespace DalnoLia.Tests
             host.Tap(add);
             var post = Assert.IsType<PostPage>(host.CurrentPage);
 
-            DeviceGallery.PhotoPath = Photo(host, 2000, 1200);
+            DeviceGallery.PhotoPath = host.Photo(2000, 1200);
             host.Tap(host.Run(() => Descendant<Button>(post, b => b.Text == "Wybierz zdjęcie z galerii")));
             Assert.Equal(new SKSizeI(1000, 600), StoredSize(post.Post.Image));
             var date = host.Find<DatePicker>("PostDate");
@@ -237,7 +226,7 @@ namespace DalnoLia.Tests
             host.Tap(fromUrl);
             Assert.Equal(new[] { "Uwaga!: Musisz ustawić zdjęcie posta!", "Błąd!: Musisz podać adres URL zdjęcia!", "Błąd!: Wprowadzony adres URL jest nieprawidłowy!" }, Alerts(host));
 
-            using (var site = new LeagueSite(new Dictionary<string, byte[]> { ["/photo.png"] = File.ReadAllBytes(Photo(host, 1200, 3000)) }))
+            using (var site = new LeagueSite(new Dictionary<string, byte[]> { ["/photo.png"] = File.ReadAllBytes(host.Photo(1200, 3000)) }))
             {
                 host.Type("UrlEntry", site.Url + "/photo.png");
                 host.Tap(fromUrl);

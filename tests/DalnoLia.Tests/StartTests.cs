@@ -136,13 +136,7 @@ namespace DalnoLia.Tests
             var info = host.Find<StackLayout>("InfoInputsView");
             Assert.True(info.IsVisible);
 
-            var photo = Path.Combine(host.DeviceDir, "photo.png");
-            using (var bitmap = new SkiaSharp.SKBitmap(600, 400))
-            using (var file = File.Create(photo))
-            {
-                bitmap.Encode(file, SkiaSharp.SKEncodedImageFormat.Png, 100);
-            }
-            DeviceGallery.PhotoPath = photo;
+            DeviceGallery.PhotoPath = host.Photo(600, 400);
             host.Tap(info.Children[1]);
             Assert.StartsWith("file://", host.Find<CircleImage>("ProfileImage").Image);
 

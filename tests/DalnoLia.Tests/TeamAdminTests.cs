@@ -391,10 +391,7 @@ namespace DalnoLia.Tests
             fan.Type("PlayerName", "Ola Nowa");
             fan.Type("Email", "ola.nowa@dalnolia.pl");
             fan.Type("Password", "ola456");
-            var photo = Path.Combine(fan.DeviceDir, "ola.png");
-            using (var bitmap = new SkiaSharp.SKBitmap(500, 500))
-                File.WriteAllBytes(photo, bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
-            DeviceGallery.PhotoPath = photo;
+            DeviceGallery.PhotoPath = fan.Photo(500, 500);
             fan.Tap("ChangeImageButton");
             DeviceGallery.PhotoPath = null;
             Assert.StartsWith("file://", fan.Find<CircleImage>("ProfileImage").Image);
