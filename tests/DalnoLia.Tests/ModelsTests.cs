@@ -106,13 +106,15 @@ namespace DalnoLia.Tests
         [Fact]
         public void SavedOpeningTimes_AreRestoredPerAcademy_IntoTheFieldsTheListsCompareWith()
         {
+            User.lastTrainingsOpenedTime = User.lastMessagesOpenedTime = "x";
             User.SaveLastXXXXOpenedTime("lastTimeTrainings");
             User.SaveLastXXXXOpenedTime("lastTimeMessages");
-            string trainings = User.lastTrainingsOpenedTime, messages = User.lastMessagesOpenedTime;
+            var trainings = (string)Application.Current.Properties["lastTimeTrainings"];
+            var messages = (string)Application.Current.Properties["lastTimeMessages"];
             Assert.Matches(@"^\d{4}\.\d\d\.\d\d\.\d\d\.\d\d$", trainings);
             Assert.Matches(@"^\d{4}\.\d\d\.\d\d\.\d\d:\d\d:\d\d$", messages);
+            Assert.Equal(("x", "x"), (User.lastTrainingsOpenedTime, User.lastMessagesOpenedTime));
 
-            User.lastTrainingsOpenedTime = User.lastMessagesOpenedTime = "x";
             User.GetLastXXXOpenedTime("lastTimeTrainings");
             User.GetLastXXXOpenedTime("lastTimeMessages");
             User.GetLastXXXOpenedTime("lastTimeMatches");

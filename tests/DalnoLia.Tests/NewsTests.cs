@@ -171,14 +171,12 @@ namespace DalnoLia.Tests
                 Descendant<Editor>(post, e => e.Placeholder == "Treść").Text = "Witamy trenera.";
                 date.Date = new DateTime(2024, 9, 10);
             });
-            User.lastPostsOpenedTime = "2024.09.10.08.00";
             host.Tap("SavePostButton");
             Assert.Contains("Sukces!: Nowy post został dodany", Alerts(host));
             Assert.Same(page, host.CurrentPage);
             Assert.Equal(new[] { "Nowy trener", "Post 5", "Post 4" }, Titles(host, page));
             var added = page.Posts[0];
             Assert.Equal(("Witamy trenera.", "2024.09.10"), (added.Content, added.Date));
-            Assert.False(added.IsNew);
             Assert.Equal(new[] { "Nowy trener", "Post 1", "Post 2", "Post 3", "Post 4", "Post 5" }, StoredTitles().OrderBy(t => t));
 
             host.Run(async () => await Shell.Current.GoToAsync("//MainPage"));

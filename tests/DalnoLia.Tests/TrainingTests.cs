@@ -384,5 +384,37 @@ namespace DalnoLia.Tests
             Shows("0,1,2,3,4,5,6,7,8,9");
             Assert.False(host.Find<View>("DetailedNavigation").IsVisible);
         }
+
+        // Ten training messages, then a match added and a match presence, so the match entries lie past the first page.
+        static void MatchActivitiesPastTheFirstPage(JObject season)
+        {
+            var activities = Club.Docs(season, "Activities", "Activities");
+            for (int i = 0; i < 12; i++)
+                activities["a" + i] = JObject.FromObject(new
+                {
+                    date = DateTime.Now.AddHours(-i - 1).ToString("yyyy.MM.dd.HH.mm"), title = "", content = i.ToString(), authorID = Club.Piotr, tag = i < 10 ? "Training Message" : i == 10 ? "Match Adding" : "Match Presence"
+                });
+        }
+
+        [Fact]
+        public void Activities_since_the_last_opening_are_marked_new_and_a_filter_finds_entries_past_the_first_page()
+        {
+            var host = Club.Start("piotr@dalnolia.pl", "pilka", MatchActivitiesPastTheFirstPage);
+            Club.Menu(host, "Aktywności");
+            var page = Assert.IsType<ActivitiesPage>(host.CurrentPage);
+            Club.Until(host, () => page.Activities.Count == 10);
+            Assert.All(page.Activities, a => Assert.True(a.IsNew));
+            Club.Tab(host, "MatchesLabel");
+            Club.Until(host, () => string.Join(",", page.Activities.Select(a => a.Content)) == "10,11");
+            Club.Tab(host, "PresencesLabel");
+            Club.Until(host, () => string.Join(",", page.Activities.Select(a => a.Content)) == "11");
+
+            host.Run(() => new DalnoLia.Droid.Dependencies.FirestoreActivity().Insert(new ActivityFirebase { Date = DateTime.Now.AddMinutes(1).ToString("yyyy.MM.dd.HH.mm"), Title = "", Content = "later", AuthorID = Club.Piotr, Tag = "Match Adding" }));
+            var again = AppHost.Start<MainActivity>(deviceDir: host.DeviceDir);
+            Club.Menu(again, "Aktywności");
+            page = Assert.IsType<ActivitiesPage>(again.CurrentPage);
+            Club.Until(again, () => page.Activities.Count == 10);
+            Assert.Equal(new[] { "later" }, page.Activities.Where(a => a.IsNew).Select(a => a.Content));
+        }
     }
 }

@@ -28,14 +28,13 @@ namespace DalnoLia.Models
         public static string lastTrainingsOpenedTime = "";
 
         /// <summary>
-        /// Records now as the last opening of the list named by key and keeps it in the
-        /// application properties of the current academy. Group-chat times carry seconds, as the
-        /// messages they are compared with do.
+        /// Keeps now as the last opening of the list named by key in the application properties
+        /// of the current academy, for the next login; the times read at login stay in use.
+        /// Group-chat times carry seconds, as the messages they are compared with do.
         /// </summary>
         public static void SaveLastXXXXOpenedTime(string key)
         {
             string time = DateTime.Now.ToString(key == "lastTimeMessages" ? "yyyy.MM.dd.HH:mm:ss" : "yyyy.MM.dd.HH.mm");
-            SetLastOpenedTime(key, time);
             Application.Current.Properties[Constants.Academy + key] = time;
             Application.Current.SavePropertiesAsync();
         }

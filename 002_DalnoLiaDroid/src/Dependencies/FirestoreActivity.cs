@@ -53,8 +53,8 @@ namespace DalnoLia.Droid.Dependencies
 
         bool hasReadPosts = false;
         /// <summary>
-        /// Only advanced when a post is actually kept. With a tag filter, a page whose posts all
-        /// fail the filter leaves the cursor unmoved, and the next page repeats the same query.
+        /// Advanced past every post read, kept or not, so the next page follows this one also
+        /// when a tag filter kept none of its posts.
         /// </summary>
         public static DocumentSnapshot lastVisible;
         public string tag;
@@ -70,6 +70,7 @@ namespace DalnoLia.Droid.Dependencies
                 {
                     foreach (DocumentSnapshot i in documents.Documents)
                     {
+                        lastVisible = i;
                         try
                         {
                             ActivityFirebase post = new ActivityFirebase
@@ -101,13 +102,11 @@ namespace DalnoLia.Droid.Dependencies
                                     if (post.Tag.Contains(tag))
                                     {
                                         list.Add(post);
-                                        lastVisible = i;
                                     }
                                 }
                                 else
                                 {
                                     list.Add(post);
-                                    lastVisible = i;
                                 }
                             }
                             catch { }
