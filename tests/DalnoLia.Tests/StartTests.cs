@@ -163,7 +163,7 @@ namespace DalnoLia.Tests
         }
 
         [Fact]
-        public void Google_and_Facebook_sign_in_register_the_account_and_show_the_privacy_policy_apple_ends_there()
+        public void Google_and_Facebook_sign_in_register_the_account_and_show_the_privacy_policy()
         {
             foreach (var facebook in new[] { false, true })
             {
@@ -185,21 +185,46 @@ namespace DalnoLia.Tests
                 Assert.Equal(facebook ? "Facebook" : "Google", User.password);
                 Assert.True(host.Find<StackLayout>("PrivacyPolicy").IsVisible);
             }
+        }
 
-            var other = Start();
-            var otherPage = Login(other);
-            other.Execute(otherPage.TeamCommand);
-            WebAuthenticator.Account = new WebAuthenticatorResult(new Dictionary<string, string> { { "id_token", "t" }, { "email", "jan@icloud.com" } });
-            try
+        [Fact]
+        public void Apple_sign_in_signs_up_a_fan_the_same_account_logs_straight_in_on_another_device_and_a_canceled_one_stays()
+        {
+            AppHost Apple(AppHost host, bool account)
             {
-                other.Execute(otherPage.AppleLoginCommand);
+                var page = Login(host);
+                host.Execute(page.TeamCommand);
+                WebAuthenticator.Account = account ? new WebAuthenticatorResult(new Dictionary<string, string> { { "id_token", "t" }, { "email", "jan@icloud.com" } }) : null;
+                try
+                {
+                    host.Execute(page.AppleLoginCommand);
+                }
+                finally
+                {
+                    WebAuthenticator.Account = null;
+                }
+                return host;
             }
-            finally
-            {
-                WebAuthenticator.Account = null;
-            }
-            Assert.False(other.Find<StackLayout>("PrivacyPolicy").IsVisible);
-            Assert.IsType<LoginPage>(other.CurrentPage);
+
+            var canceled = Apple(Start(), false);
+            Assert.False(canceled.Find<StackLayout>("PrivacyPolicy").IsVisible);
+            Assert.IsType<LoginPage>(canceled.CurrentPage);
+
+            var host = Apple(Start(), true);
+            var privacy = host.Find<StackLayout>("PrivacyPolicy");
+            Assert.True(privacy.IsVisible);
+            host.Tap(privacy.Children[1]);
+            host.Tap(host.Find<StackLayout>("Regulations").Children[1]);
+            var page = Login(host);
+            host.Run(() => page.Name = "Jan Apple");
+            host.Execute(page.CreateAccountCommand);
+            Assert.IsType<HomePage>(host.CurrentPage);
+            var fan = host.Run(() => FirestoreFan.ReadTheFan(User.ID)).Result;
+            Assert.Equal(("Jan Apple", "jan@icloud.com"), (fan.Name, fan.Email));
+
+            var other = Apple(Start(keepData: true), true);
+            Assert.IsType<HomePage>(other.CurrentPage);
+            Assert.Equal(("jan@icloud.com", "AppleLogin"), (User.email, User.password));
         }
 
         [Fact]

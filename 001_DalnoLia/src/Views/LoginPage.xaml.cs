@@ -102,7 +102,16 @@ namespace DalnoLia.Views
                 await GoogleAuthentication.LoginGoogleAsync();
             });
 
-            AppleLoginCommand = new Command(async () => await DependencyService.Get<Dependencies.IAppleSignInService>().SignInAsync());
+            AppleLoginCommand = new Command(async () =>
+            {
+                var account = await DependencyService.Get<Dependencies.IAppleSignInService>().SignInAsync();
+                if (account != null)
+                {
+                    User.email = account.Email;
+                    User.name = account.Name;
+                    await Auth.RegisterUser(account.Email, "AppleLogin");
+                }
+            });
 
             FacebookLoginCommand = new Command(async () => await FacebookAuthentication.LoginFacebookAsync());
 
