@@ -124,6 +124,25 @@ namespace DalnoLia.Tests
             ["/laczynaspilka/rozgrywki-tabela/klasa-a"] = Encoding.UTF8.GetBytes(LaczyNasPilkaTable()),
         };
 
+        // Both layouts with eleven matchdays, one game each: the club wins matchday n n-0.
+        static Dictionary<string, byte[]> ElevenMatchdays()
+        {
+            var ninety = new StringBuilder(NinetyMinut.Substring(0, NinetyMinut.IndexOf(@"<table class=""main"">")));
+            var laczy = LaczyNasPilka(true);
+            var articles = new StringBuilder(laczy.Substring(0, laczy.IndexOf("<article")));
+            for (int n = 1; n <= 11; n++)
+            {
+                var opponent = Standings[1 + n % 4][0];
+                ninety.Append($@"<table class=""main""><tr><td><u>{n}. kolejka - {n} września</u></td></tr></table><table class=""main""><tr><td>Maratończyk Brzeźno</td><td>{n}-0</td><td>{opponent}</td><td>{n} września, 17:00</td></tr></table>");
+                articles.Append($@"<article class=""season__game grid""><div><span>{n:00}</span><span>09/2024</span><span>17:00</span></div><div><div></div><div><a>Maratończyk Brzeźno</a><span>{n}:0</span><a>{opponent}</a></div></div><div><div>Runda jesienna, {n}. kolejka</div></div></article>");
+            }
+            return new Dictionary<string, byte[]>
+            {
+                ["/90minut/liga"] = Encoding.UTF8.GetBytes(ninety.Append("</body></html>").ToString()),
+                ["/laczynaspilka/rozgrywki/klasa-a"] = Encoding.UTF8.GetBytes(articles.Append("</body></html>").ToString()),
+            };
+        }
+
         // Three players with their season's numbers, beside the seed's coach.
         static string Seed()
         {
@@ -222,6 +241,32 @@ namespace DalnoLia.Tests
                 TapTab(host, "TableLabel");
                 Assert.True(host.Find<ListView>("Leaderboard").IsVisible);
                 Assert.False(host.Find<ScrollView>("ScheduleView").IsVisible);
+            }
+        }
+
+        [Theory]
+        [InlineData("/90minut/liga")]
+        [InlineData("/laczynaspilka/rozgrywki/klasa-a")]
+        public void Matchdays_picker_lists_two_digit_matchdays_with_their_own_games_once_also_after_a_season_switch(string path)
+        {
+            using (var site = new LeagueSite(ElevenMatchdays()))
+            {
+                var host = OpenLeague(site, path);
+                var days = Enumerable.Range(1, 11).Select(n => n + ". kolejka").ToArray();
+                TapTab(host, "ScheduleLabel");
+                var picker = host.Find<CustomPicker>("Matchdays");
+                Assert.Equal(days, host.Run(() => picker.ItemsSource.Cast<string>().ToArray()));
+                host.Run(() => picker.SelectedIndex = 10);
+                Assert.Equal(new[] { "Maratończyk Brzeźno 11-0 Fala Jelitkowo" }, Shown(host, "Schedule", Game));
+                host.Run(() => picker.SelectedIndex = 0);
+                Assert.Equal(new[] { "Maratończyk Brzeźno 1-0 Gryf Przymorze" }, Shown(host, "Schedule", Game));
+
+                host.Run(() => App.flyoutMenuViewModel.SeasonPicker.SelectedItem = "2023/2024");
+                host.Run(() => App.flyoutMenuViewModel.SeasonPicker.SelectedItem = "2024/2025");
+                host.Run(async () => await Shell.Current.GoToAsync("//LeaguePage"));
+                TapTab(host, "ScheduleLabel");
+                picker = host.Find<CustomPicker>("Matchdays");
+                Assert.Equal(days, host.Run(() => picker.ItemsSource.Cast<string>().ToArray()));
             }
         }
 

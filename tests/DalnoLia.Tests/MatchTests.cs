@@ -267,11 +267,13 @@ namespace DalnoLia.Tests
         }
 
         [Fact]
-        public void Add_form_refuses_no_teams_no_club_no_competition_or_score_and_a_custom_team_without_name_or_logo()
+        public void Add_form_refuses_no_teams_one_team_no_club_no_competition_or_score_and_a_custom_team_without_name_or_logo()
         {
             using var site = new Site();
             var host = Start();
             host.Tap(Child<Label>(host, host.Flyout, x => x.Text == "Dodaj mecz"));
+            host.Tap("AddMatchButton");
+            Pick(host, "HostTeamPicker", Club);
             host.Tap("AddMatchButton");
             Pick(host, "HostTeamPicker", "Inny zespół");
             host.Tap(Named<Button>(host, "Dodaj drużynę"));
@@ -298,7 +300,7 @@ namespace DalnoLia.Tests
             host.Answer("Nie");
             Back(host);
 
-            var refusals = new[] { "Aby dodać mecz musisz wybrać gospodarza i gościa!", "Musisz podać nazwę drużyny!", "Musisz podać logo drużyny!", "Wprowadzony adres URL jest nieprawidłowy!", "Maratończyk Brzeźno musi być gospodarzem lub gościem!", "Aby dodać mecz musisz wybrać rodzaj rozgrywek", "Podano nieprawidłowy wynik!" };
+            var refusals = new[] { "Aby dodać mecz musisz wybrać gospodarza i gościa!", "Aby dodać mecz musisz wybrać gospodarza i gościa!", "Musisz podać nazwę drużyny!", "Musisz podać logo drużyny!", "Wprowadzony adres URL jest nieprawidłowy!", "Maratończyk Brzeźno musi być gospodarzem lub gościem!", "Aby dodać mecz musisz wybrać rodzaj rozgrywek", "Podano nieprawidłowy wynik!" };
             Assert.Equal(refusals.Select(x => "Błąd!: " + x + " [/Ok] -> Ok").Append("Uwaga!: Czy chcesz dodać ten mecz? [Tak/Nie] -> Nie"), host.Alerts);
             Assert.Equal(3, ((QuerySnapshot)FirebaseFirestore.Instance.Collection("2024_2025").Document(Club).Collection("Matches").Get().Result).Documents.Count);
         }

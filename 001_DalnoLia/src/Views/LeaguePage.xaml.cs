@@ -133,6 +133,7 @@ namespace DalnoLia.Views
             int position = 1;
             teamsInLeaderboards.Clear();
             Matches.Clear();
+            matchdays.Clear();
             TextInfo textInfo = new CultureInfo("pl-PL").TextInfo;
             // The first four rows of the standings table hold no team data. Any row missing a cell
             // throws and is skipped, and position only advances for rows that parsed, so positions
@@ -192,9 +193,10 @@ namespace DalnoLia.Views
                         datePrevious = doc.SelectSingleNode(".//u").InnerText;
                         try
                         {
-                            // Keeps the first ten characters as the matchday key. Shorter text
-                            // throws, and the untrimmed full text is kept instead.
-                            datePrevious = datePrevious.Substring(0, 10).Trim();
+                            // Keeps the heading up to the end of "kolejka" ("11. kolejka") as
+                            // the matchday key. Shorter text throws, and the untrimmed full text
+                            // is kept instead.
+                            datePrevious = datePrevious.Substring(0, datePrevious.IndexOf("kolejka") + 7).Trim();
                         }
                         catch
                         {
@@ -329,6 +331,7 @@ namespace DalnoLia.Views
                 int position = 1;
                 teamsInLeaderboards.Clear();
                 Matches.Clear();
+                matchdays.Clear();
                 // An invariant culture is not used here; en-US title-casing must produce the same
                 // keys Constants.LeagueTeams holds for this site.
                 TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
@@ -423,10 +426,11 @@ namespace DalnoLia.Views
 
                         }
                         LeagueDay = parent.SelectSingleNode("./div[3]/div").InnerText;
-                        // The matchday key is ten characters starting three before "kolejka",
-                        // trimmed. Text without that word gives a negative start, which throws and
+                        // The matchday key is the "N. kolejka" ending the text, N of one or more
+                        // digits. Text without that word gives a negative start, which throws and
                         // drops the match.
-                        LeagueDay = LeagueDay.Substring((LeagueDay.IndexOf("kolejka")) - 3, 10).Trim();
+                        LeagueDay = LeagueDay.Substring(0, LeagueDay.IndexOf("kolejka") + 7);
+                        LeagueDay = LeagueDay.Substring(LeagueDay.LastIndexOf(' ', LeagueDay.Length - 9) + 1);
                         MatchFirebase match = new()
                         {
                             Date = date.ToString("dd MMMM"),

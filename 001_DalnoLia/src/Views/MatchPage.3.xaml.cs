@@ -22,9 +22,8 @@ namespace DalnoLia.Views
     {
         private async Task AddOrUpdateMatch(bool leavePage = true)
         {
-            // Both teams still showing their placeholder labels means neither was picked. If only
-            // one is a placeholder, this check lets it through.
-            if (HostTeamName.Text == "Gospodarz" && GuestTeamName.Text == "Gość")
+            // A team still showing its placeholder label was not picked; both must be.
+            if (HostTeamName.Text == "Gospodarz" || GuestTeamName.Text == "Gość")
             {
                 await DisplayAlert("Błąd!", "Aby dodać mecz musisz wybrać gospodarza i gościa!", "Ok");
                 return;

@@ -106,6 +106,24 @@ namespace Xamarin.Forms
             }
         }
 
+        // The app's isolated storage: a folder in the app folder (UriImageSource keeps its image cache there).
+        class IsolatedStorage : IIsolatedStorageFile
+        {
+            static string Full(string path) => Path.Combine(AppFolder, "IsolatedStorage", path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
+        }
+
         class AndroidPlatformServices : IPlatformServices
         {
             static readonly HttpClient http = new HttpClient();
@@ -161,7 +179,7 @@ namespace Xamarin.Forms
 
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this device.");
+            public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
 
             public void OpenUriAction(Uri uri) => Xamarin.Forms.Platform.Android.Platform.Print("open", uri.ToString());
 
