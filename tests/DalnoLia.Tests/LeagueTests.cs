@@ -80,8 +80,8 @@ namespace DalnoLia.Tests
 <tr><td>Maratończyk Brzeźno</td><td>-</td><td>Gryf Przymorze</td><td>21 września, 17:00</td></tr>
 <tr><td>Sokół Wrzeszcz</td><td>-</td><td>Orzeł Oliwa</td><td></td></tr></table></body></html>";
 
-        // laczynaspilka layout: the same league as articles; the standings table comes first unless left out.
-        static string LaczyNasPilka(bool withTable)
+        // laczynaspilka layout: the same league (or the given games) as articles; the standings table comes first unless left out.
+        static string LaczyNasPilka(bool withTable, IEnumerable<(string, string, string, string, int)> games = null)
         {
             var page = new StringBuilder("<html><body>");
             if (withTable)
@@ -93,7 +93,7 @@ namespace DalnoLia.Tests
                 }
                 page.Append("</tbody></table>");
             }
-            foreach (var (day, host, score, guest, matchday) in new[] { ("07", "Maratończyk Brzeźno", "2:1", "Orzeł Oliwa", 1), ("08", "Sokół Wrzeszcz", "0:0", "Fala Jelitkowo", 1),
+            foreach (var (day, host, score, guest, matchday) in games ?? new[] { ("07", "Maratończyk Brzeźno", "2:1", "Orzeł Oliwa", 1), ("08", "Sokół Wrzeszcz", "0:0", "Fala Jelitkowo", 1),
                 ("14", "Fala Jelitkowo", "1:3", "Maratończyk Brzeźno", 2), ("15", "Orzeł Oliwa", "2:2", "Gryf Przymorze", 2), ("21", "Maratończyk Brzeźno", "-", "Gryf Przymorze", 3), ("22", "Sokół Wrzeszcz", "-", "Orzeł Oliwa", 3) })
             {
                 page.Append($@"<article class=""season__game grid""><div><span>{day}</span><span>09/2024</span><span>17:00</span></div><div><div></div><div><a>{host}</a><span>{score}</span><a>{guest}</a></div></div><div><div>Runda jesienna, {matchday}. kolejka</div></div></article>");
@@ -127,19 +127,17 @@ namespace DalnoLia.Tests
         // Both layouts with eleven matchdays, one game each: the club wins matchday n n-0.
         static Dictionary<string, byte[]> ElevenMatchdays()
         {
+            string Opponent(int n) => Standings[1 + n % 4][0];
             var ninety = new StringBuilder(NinetyMinut.Substring(0, NinetyMinut.IndexOf(@"<table class=""main"">")));
-            var laczy = LaczyNasPilka(true);
-            var articles = new StringBuilder(laczy.Substring(0, laczy.IndexOf("<article")));
             for (int n = 1; n <= 11; n++)
             {
-                var opponent = Standings[1 + n % 4][0];
-                ninety.Append($@"<table class=""main""><tr><td><u>{n}. kolejka - {n} września</u></td></tr></table><table class=""main""><tr><td>Maratończyk Brzeźno</td><td>{n}-0</td><td>{opponent}</td><td>{n} września, 17:00</td></tr></table>");
-                articles.Append($@"<article class=""season__game grid""><div><span>{n:00}</span><span>09/2024</span><span>17:00</span></div><div><div></div><div><a>Maratończyk Brzeźno</a><span>{n}:0</span><a>{opponent}</a></div></div><div><div>Runda jesienna, {n}. kolejka</div></div></article>");
+                ninety.Append($@"<table class=""main""><tr><td><u>{n}. kolejka - {n} września</u></td></tr></table><table class=""main""><tr><td>Maratończyk Brzeźno</td><td>{n}-0</td><td>{Opponent(n)}</td><td>{n} września, 17:00</td></tr></table>");
             }
+            var games = Enumerable.Range(1, 11).Select(n => ($"{n:00}", "Maratończyk Brzeźno", $"{n}:0", Opponent(n), n));
             return new Dictionary<string, byte[]>
             {
                 ["/90minut/liga"] = Encoding.UTF8.GetBytes(ninety.Append("</body></html>").ToString()),
-                ["/laczynaspilka/rozgrywki/klasa-a"] = Encoding.UTF8.GetBytes(articles.Append("</body></html>").ToString()),
+                ["/laczynaspilka/rozgrywki/klasa-a"] = Encoding.UTF8.GetBytes(LaczyNasPilka(true, games)),
             };
         }
 
