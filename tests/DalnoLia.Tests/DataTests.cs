@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -158,6 +159,12 @@ namespace DalnoLia.Tests
             Assert.Equal(new[] { "t2", "t1" }, read.Select(x => x.ID));
             Assert.Equal(("Trening taktyczny", "crossed.png", "18:00"), (read[0].Title, read[0].PlayerPresence, read[0].TimeString));
             Assert.Equal("nothing.png", read[1].PlayerPresence);
+
+            // A date in another shape keeps the training, without a date or time, and the rest with it.
+            await FirestoreTraining.Insert(Training("t4", "2024.09.06"));
+            await FirestoreTraining.ReadAllTrainings();
+            Assert.Equal(new[] { "t4", "t2", "t1" }, Constants.Trainings.Select(x => x.ID));
+            Assert.Equal(("", ""), (Constants.Trainings.First().DateString, Constants.Trainings.First().TimeString));
         }
 
         [Fact]
@@ -177,6 +184,7 @@ namespace DalnoLia.Tests
         public async Task League_matchdays_are_read_into_the_league_pages_matches_with_the_teams_logos()
         {
             Fresh(@"{ ""2024_2025"": { ""Matchdays"": { ""__collections__"": { ""2. Kolejka"": {
+                ""m0"": { ""date"": """", ""host"": ""Nieznani"", ""guest"": ""Orzeł Oliwa"", ""hostGoals"": 0, ""guestGoals"": 0 },
                 ""m1"": { ""date"": """", ""host"": ""Orzeł Oliwa"", ""guest"": ""Fala Jelitkowo"", ""hostGoals"": 2, ""guestGoals"": 1 } } } } } }");
             await FirestoreLeagueTeam.Insert("orzel.png", "Orzeł Oliwa");
             await FirestoreLeagueTeam.Insert("fala.png", "Fala Jelitkowo");
@@ -186,6 +194,13 @@ namespace DalnoLia.Tests
 
             var match = Assert.Single(DalnoLia.Views.LeaguePage.Matches["2. Kolejka"]);
             Assert.Equal(("Brak daty", 2, 1, "orzel.png", "fala.png", "2. Kolejka"), (match.Date, match.HostGoals, match.GuestGoals, match.HostLogo, match.GuestLogo, match.Matchday));
+
+            // A matchday read empty is read again: its first match, stored by another device, shows.
+            await FirestoreMatch.Read("3. Kolejka");
+            Assert.Empty(DalnoLia.Views.LeaguePage.Matches["3. Kolejka"]);
+            FirebaseFirestore.Instance.Collection(Season).Document("Matchdays").Collection("3. Kolejka").Document("m3").Set(new Java.Util.HashMap(new Dictionary<string, Java.Lang.Object> { { "date", "" }, { "host", "Fala Jelitkowo" }, { "guest", "Orzeł Oliwa" }, { "hostGoals", 0 }, { "guestGoals", 3 } }));
+            await FirestoreMatch.Read("3. Kolejka");
+            Assert.Equal(3, Assert.Single(DalnoLia.Views.LeaguePage.Matches["3. Kolejka"]).GuestGoals);
         }
 
         static PostFirebase Post(string date)
@@ -212,6 +227,7 @@ namespace DalnoLia.Tests
             second[0].AddedTime = "2024.09.02.10.00";
             await FirestorePost.Update(second[0]);
             await FirestorePost.Delete(first[0]);
+            Assert.False(await FirestorePost.Update(first[0]));
             var after = await FirestorePost.ReadAllPosts(0);
             Assert.Equal(new[] { "2024.09.04", "2024.09.03", "2024.09.02" }, after.Select(x => x.Date));
             Assert.Equal("Zmieniony", after[2].Title);
@@ -332,7 +348,8 @@ namespace DalnoLia.Tests
         [Fact]
         public async Task Last_added_times_are_written_and_read_with_the_seasons()
         {
-            Fresh(@"{ ""Constants"": { ""Constants"": { ""Seasons"": ""2025_2026§2024_2025§"", ""LastActivityTime"": ""a"", ""LastMessagesTime"": ""m"", ""LastPostTime"": ""p"", ""LastTeamMatchTime"": ""t"", ""LastTrainigTime"": ""r"" } } }");
+            Fresh(@"{ ""Constants"": { ""Constants"": { ""Seasons"": ""2025_2026§2024_2025§"", ""LastActivityTime"": ""a"", ""LastMessagesTime"": ""m"", ""LastPostTime"": ""p"", ""LastTeamMatchTime"": ""t"", ""LastTrainigTime"": ""r"" } },
+                ""Academy"": { ""Rocznik 2015"": { ""Seasons"": ""§"", ""LastActivityTime"": ""a"", ""LastMessagesTime"": ""m"", ""LastPostTime"": ""p"", ""LastTeamMatchTime"": ""t"", ""LastTrainigTime"": ""r"" } } }");
             await FirestoreNotifications.Read();
             Assert.Equal(("2025_2026", "p"), (Constants.Season, LastAddedTimes.LastPostTime));
 
@@ -343,6 +360,13 @@ namespace DalnoLia.Tests
 
             Assert.Equal(("2024.09.10.08.00", "r"), (LastAddedTimes.LastPostTime, LastAddedTimes.LastTrainigTime));
             Assert.Equal(new[] { "2025_2026", "2024_2025" }, Constants.Seasons);
+
+            // An academy saved with no seasons: the read answers at once and the season stays.
+            Constants.Academy = "Rocznik 2015";
+            var watch = Stopwatch.StartNew();
+            await FirestoreNotifications.Read();
+            Assert.True(watch.ElapsedMilliseconds < 4000);
+            Assert.Equal("2025_2026", Constants.Season);
         }
 
         [Fact]

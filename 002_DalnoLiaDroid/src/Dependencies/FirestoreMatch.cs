@@ -77,9 +77,9 @@ namespace DalnoLia.Droid.Dependencies
             {
                 var querySnapshot = (QuerySnapshot)task.Result;
 
-                try
+                foreach (var document in querySnapshot.Documents)
                 {
-                    foreach (var document in querySnapshot.Documents)
+                    try
                     {
                         matchFirebasee = new MatchFirebase()
                         {
@@ -102,9 +102,9 @@ namespace DalnoLia.Droid.Dependencies
 
                         list.Add(matchFirebasee);
                     }
-                }
-                catch
-                {
+                    catch
+                    {
+                    }
                 }
             }
 
@@ -115,7 +115,8 @@ namespace DalnoLia.Droid.Dependencies
 
         public async System.Threading.Tasks.Task Read(string matchday)
         {
-            if (!LeaguePage.Matches.ContainsKey(matchday))
+            // A matchday cached empty (its read failed, timed out or found nothing yet) is read again.
+            if (!LeaguePage.Matches.ContainsKey(matchday) || LeaguePage.Matches[matchday].Count == 0)
             {
                 hasReadPosts = false;
                 this.matchday = matchday;

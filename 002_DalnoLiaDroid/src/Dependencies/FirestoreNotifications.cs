@@ -27,10 +27,10 @@ namespace DalnoLia.Droid.Dependencies
         bool hasReadPosts = false;
         public void OnComplete(Android.Gms.Tasks.Task task)
         {
-            // Cleared before the success check, so a failed read leaves no seasons at all.
-            Constants.Seasons.Clear();
             if (task.IsSuccessful)
             {
+                // Cleared only after a successful read, so a failed read keeps the seasons known.
+                Constants.Seasons.Clear();
                 QuerySnapshot documents = (QuerySnapshot)task.Result;
                 foreach (DocumentSnapshot doc in documents.Documents)
                 {
@@ -44,11 +44,14 @@ namespace DalnoLia.Droid.Dependencies
 
                         string seasons = doc.Get("Seasons").ToString();
                         // Seasons are stored as one "§"-separated string, with empty pieces
-                        // dropped. The first entry becomes both the latest and the current season.
-                        // An empty string makes Seasons[0] throw.
+                        // dropped. The first entry becomes both the latest and the current season;
+                        // with no entry at all both stay as they were.
                         Constants.Seasons = seasons.Split("§", StringSplitOptions.RemoveEmptyEntries).ToList();
-                        Constants.TheLatestSeason = Constants.Seasons[0];
-                        Constants.Season = Constants.Seasons[0];
+                        if (Constants.Seasons.Count > 0)
+                        {
+                            Constants.TheLatestSeason = Constants.Seasons[0];
+                            Constants.Season = Constants.Seasons[0];
+                        }
                         // Only the first matching document is used.
                         break;
                     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Android.Gms.Tasks;
+using Android.Gms.Extensions;
 using Firebase.Firestore;
 using Java.Util;
 using DalnoLia.Dependencies;
@@ -31,11 +32,11 @@ namespace DalnoLia.Droid.Dependencies
             {
                 if (Constants.Academy == "")
                 {
-                    FirebaseFirestore.Instance.Collection(Constants.Season).Document("Posts").Collection("Posts").Document(postFirebase.ID).Delete();
+                    await FirebaseFirestore.Instance.Collection(Constants.Season).Document("Posts").Collection("Posts").Document(postFirebase.ID).Delete();
                 }
                 else
                 {
-                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Posts").Collection("Posts").Document(postFirebase.ID).Delete();
+                    await FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Posts").Collection("Posts").Document(postFirebase.ID).Delete();
                 }
                 return true;
             }
@@ -61,11 +62,11 @@ namespace DalnoLia.Droid.Dependencies
                 {
                     // Each insert gets a new random ID, so inserting the same post twice makes two
                     // documents.
-                    FirebaseFirestore.Instance.Collection(Constants.Season).Document("Posts").Collection("Posts").Document(Guid.NewGuid().ToString()).Set(new HashMap(postDocument));
+                    await FirebaseFirestore.Instance.Collection(Constants.Season).Document("Posts").Collection("Posts").Document(Guid.NewGuid().ToString()).Set(new HashMap(postDocument));
                 }
                 else
                 {
-                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Posts").Collection("Posts").Document(Guid.NewGuid().ToString()).Set(new HashMap(postDocument));
+                    await FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Posts").Collection("Posts").Document(Guid.NewGuid().ToString()).Set(new HashMap(postDocument));
                 }
                 return true;
             }
@@ -225,11 +226,11 @@ namespace DalnoLia.Droid.Dependencies
                 };
                 if (Constants.Academy == "")
                 {
-                    FirebaseFirestore.Instance.Collection(Constants.Season).Document("Posts").Collection("Posts").Document(postFirebase.ID).Update(postDocument);
+                    await FirebaseFirestore.Instance.Collection(Constants.Season).Document("Posts").Collection("Posts").Document(postFirebase.ID).Update(postDocument);
                 }
                 else
                 {
-                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Posts").Collection("Posts").Document(postFirebase.ID).Update(postDocument);
+                    await FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Posts").Collection("Posts").Document(postFirebase.ID).Update(postDocument);
                 }
                 return true;
             }

@@ -105,11 +105,21 @@ namespace DalnoLia.Droid.Dependencies
                         AddedTime = i.Get("addedTime").ToString()
                     };
                     // Training dates use "yyyy.MM.dd HH:mm", with a space and a colon, unlike
-                    // addedTime. A date in any other shape throws here and aborts the rest of the
-                    // loop.
-                    training.DateDateTime = DateTime.ParseExact(training.Date, "yyyy.MM.dd HH:mm", System.Globalization.CultureInfo.InvariantCulture);
-                    training.DateString = training.DateDateTime.ToString("dd MMMM");
-                    training.TimeString = training.DateDateTime.ToString("HH:mm");
+                    // addedTime.
+                    try
+                    {
+                        training.DateDateTime = DateTime.ParseExact(training.Date, "yyyy.MM.dd HH:mm", System.Globalization.CultureInfo.InvariantCulture);
+                        training.DateString = training.DateDateTime.ToString("dd MMMM");
+                        training.TimeString = training.DateDateTime.ToString("HH:mm");
+                    }
+                    catch
+                    {
+                        // A date in any other shape is placed at noon today and shown without a
+                        // date or time, as team matches are.
+                        training.DateDateTime = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 12, 0, 0);
+                        training.DateString = "";
+                        training.TimeString = "";
+                    }
                     // Presents and Absents are plain strings searched with Contains. An ID that is
                     // a substring of another member's ID would therefore match too.
                     if (training.Presents.Contains(User.playerFirebase.ID)) training.PlayerPresence = "tick.png";
