@@ -21,6 +21,11 @@ namespace DalnoLia.Droid.Dependencies
         public static bool readingLeagueInfo = true;
         bool hasReadPosts = false;
         /// <summary>
+        /// The league info query, so that its answer is told from the team list's also when it
+        /// comes after its wait has ended.
+        /// </summary>
+        Android.Gms.Tasks.Task leagueInfoQuery;
+        /// <summary>
         /// The team name doubles as the document id, so inserting an existing name overwrites that
         /// team.
         /// </summary>
@@ -53,8 +58,7 @@ namespace DalnoLia.Droid.Dependencies
         }
 
         /// <summary>
-        /// Shared callback for both queries in Read; readingLeagueInfo picks which one is being
-        /// answered, so it must not change while a query is in flight.
+        /// Shared callback for both queries in Read; the task tells which one is being answered.
         /// </summary>
         public void OnComplete(Android.Gms.Tasks.Task task)
         {
@@ -63,7 +67,7 @@ namespace DalnoLia.Droid.Dependencies
                 QuerySnapshot snapshot = (QuerySnapshot)task.Result;
                 foreach (DocumentSnapshot postItemsDoc in snapshot.Documents)
                 {
-                    if (readingLeagueInfo)
+                    if (task == leagueInfoQuery)
                     {
                         // Only the document with id "LeagueTeams" holds the league name and the
                         // two links; every other document in the season collection is skipped.
@@ -104,11 +108,13 @@ namespace DalnoLia.Droid.Dependencies
             {
                 if (Constants.Academy == "")
                 {
-                    FirebaseFirestore.Instance.Collection(Constants.Season).Get().AddOnCompleteListener(this);
+                    leagueInfoQuery = FirebaseFirestore.Instance.Collection(Constants.Season).Get();
+                    leagueInfoQuery.AddOnCompleteListener(this);
                 }
                 else
                 {
-                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Get().AddOnCompleteListener(this);
+                    leagueInfoQuery = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Get();
+                    leagueInfoQuery.AddOnCompleteListener(this);
                 }
                 // Polls every 100 ms for at most 50 rounds, so the wait ends after about five
                 // seconds even if OnComplete never sets hasReadPosts.
