@@ -153,16 +153,20 @@ namespace DalnoLia.Droid.Renderers
         {
         }
 
+        Android.Widget.ImageView bar;
+
         /// <summary>
-        /// Base styling is applied first; the extra view is added on top of it.
+        /// Base styling is applied first; the extra view is added on top of it, once.
         /// </summary>
         public override void SetAppearance(BottomNavigationView bottomView, IShellAppearanceElement appearance)
         {
             base.SetAppearance(bottomView, appearance);
+            if (bar != null)
+                return;
             var displayMetrics = bottomView.Resources.DisplayMetrics;
             int width = displayMetrics.WidthPixels;
 
-            var bar = new Android.Widget.ImageView(bottomView.Context);
+            bar = new Android.Widget.ImageView(bottomView.Context);
             var layoutparams = new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
             var layoutparams1 = new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
             var layoutparams2 = new Android.Views.ViewGroup.MarginLayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
@@ -177,7 +181,7 @@ namespace DalnoLia.Droid.Renderers
             bar.SetBackgroundColor(Color.Red);
 
 
-            // Runs every time the appearance is applied, and each run adds one more bar view.
+            // Added by the first run only; later runs keep the bar already on the view.
             bottomView.AddView(bar);
         }
     }
