@@ -123,6 +123,7 @@ namespace DalnoLia.Tests
             ["/laczynaspilka/rozgrywki/klasa-a"] = Encoding.UTF8.GetBytes(LaczyNasPilka(withTable)),
             ["/laczynaspilka/rozgrywki-tabela/klasa-a"] = Encoding.UTF8.GetBytes(LaczyNasPilkaTable()),
         };
+            ["/90minut/bez-tabeli"] = Encoding.UTF8.GetBytes("<html><body><p>Brak tabeli</p></body></html>"),
 
         // Both layouts with eleven matchdays, one game each: the club wins matchday n n-0.
         static Dictionary<string, byte[]> ElevenMatchdays()
@@ -349,16 +350,20 @@ namespace DalnoLia.Tests
             }
         }
 
-        [Fact]
-        public void A_league_address_the_app_cannot_read_hides_the_tabs_and_shows_the_not_found_animation()
+        [Theory]
+        [InlineData("/inna-strona/liga")]
+        [InlineData("/90minut/bez-tabeli")]
+        [InlineData("/90minut/brak-strony")]
+        public void A_league_address_the_app_cannot_read_hides_the_tabs_and_shows_the_not_found_animation(string path)
         {
             using (var site = new LeagueSite(Pages()))
             {
-                var host = OpenLeague(site, "/inna-strona/liga");
+                var host = OpenLeague(site, path);
                 Assert.Null(host.Find<ListView>("Leaderboard").ItemsSource);
                 Assert.Equal(0, host.Find<View>("TopSwitcher").Opacity);
                 Assert.True(host.Find<ScrollView>("ScheduleView").IsVisible);
                 Assert.True(host.Find<View>("NoMatchesAnim").IsVisible);
+                Assert.False(host.Find<ActivityIndicator>("Loading").IsVisible);
                 Assert.False(host.Find<View>("PausedTeamsView").IsVisible);
             }
         }

@@ -81,8 +81,9 @@ namespace DalnoLia.Views
 
         /// <summary>
         /// Tries up to four times and stops at the first attempt that yields a non-null table. Only
-        /// the laczynaspilka scraper returns null on failure. A URL matching neither site leaves
-        /// ItemsSource null after all four passes, which shows the no-matches state.
+        /// the laczynaspilka scraper returns null on failure; a 90minut attempt that throws counts as
+        /// failed here. A URL matching neither site, or a failure on every pass, leaves ItemsSource
+        /// null after all four passes, which shows the no-matches state.
         /// </summary>
         public async Task InitialSetup()
         {
@@ -92,7 +93,16 @@ namespace DalnoLia.Views
             for (int i = 0; i < 4; i++)
             {
                 if (Constants.leagueUrl.Contains("90minut"))
-                    Leaderboard.ItemsSource = await ScrapDataFrom90Minut();
+                {
+                    try
+                    {
+                        Leaderboard.ItemsSource = await ScrapDataFrom90Minut();
+                    }
+                    catch
+                    {
+
+                    }
+                }
                 else if (Constants.leagueUrl.Contains("laczynaspilka"))
                     Leaderboard.ItemsSource = await ScrapDataFromLaczyNasPilka();
                 if (Leaderboard.ItemsSource != null)
@@ -364,6 +374,7 @@ namespace DalnoLia.Views
                 {
                     // Rows added before the failure are discarded so positions restart cleanly.
                     teamsInLeaderboards.Clear();
+                    position = 1;
                     response = await httpClient.GetStringAsync(Constants.leagueUrl.Replace("rozgrywki", "rozgrywki-tabela"));
                     document.LoadHtml(response);
                     foreach (HtmlNode row in document.DocumentNode.SelectNodes("//table[@class='table-template table-pro']/tbody/tr"))
