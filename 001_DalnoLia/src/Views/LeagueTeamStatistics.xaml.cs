@@ -137,19 +137,19 @@ namespace DalnoLia.Views
                 int noMatchesAsAGuestPercent = 100 - noMatchesAsAHostPercent;
 
                 this.NumberOfWinsPercent.Text = winsPercent.ToString() + "%";
-                this.NumberOfWinsProgress.Progress = winsPercent;
+                this.NumberOfWinsProgress.Progress = winsPercent / 100.0;
 
                 this.NumberOfDrawsPercent.Text = drawsPercent.ToString() + "%";
-                this.NumberOfDrawsProgress.Progress = drawsPercent;
+                this.NumberOfDrawsProgress.Progress = drawsPercent / 100.0;
 
                 this.NumberOfLosesPercent.Text = losesPercent.ToString() + "%";
-                this.NumberOfLosesProgress.Progress = losesPercent;
+                this.NumberOfLosesProgress.Progress = losesPercent / 100.0;
 
                 this.NumberOfMatchesAsAHostLabelPercent.Text = noMatchesAsAHostPercent.ToString() + "%";
-                this.NumberOfMatchesAsAHostProgress.Progress = noMatchesAsAHostPercent;
+                this.NumberOfMatchesAsAHostProgress.Progress = noMatchesAsAHostPercent / 100.0;
 
                 this.NumberOfMatchesAsAGuestPercent.Text = noMatchesAsAGuestPercent.ToString() + "%";
-                this.NumberOfMatchesAsAGuestProgress.Progress = noMatchesAsAGuestPercent;
+                this.NumberOfMatchesAsAGuestProgress.Progress = noMatchesAsAGuestPercent / 100.0;
             }
 
             this.NumberOfGoalsScoredLabel.Text = NoOfGoalsScored.ToString();

@@ -210,19 +210,19 @@ namespace DalnoLia.Views
                 int NoOfGuests = 100 - NoOfHosts;
 
                 NumberOfWinsPercent.Text = NoWinsPercent.ToString() + "%";
-                NumberOfWinsProgress.Progress = NoWinsPercent;
+                NumberOfWinsProgress.Progress = NoWinsPercent / 100.0;
 
                 NumberOfDrawsPercent.Text = NoDrawsPercent.ToString() + "%";
-                NumberOfDrawsProgress.Progress = NoDrawsPercent;
+                NumberOfDrawsProgress.Progress = NoDrawsPercent / 100.0;
 
                 NumberOfLosesPercent.Text = NoLosesPercent.ToString() + "%";
-                NumberOfLosesProgress.Progress = NoLosesPercent;
+                NumberOfLosesProgress.Progress = NoLosesPercent / 100.0;
 
                 NumberOfMatchesAsAHostLabelPercent.Text = NoOfHosts.ToString() + "%";
-                NumberOfMatchesAsAHostProgress.Progress = NoOfHosts;
+                NumberOfMatchesAsAHostProgress.Progress = NoOfHosts / 100.0;
 
                 NumberOfMatchesAsAGuestPercent.Text = NoOfGuests.ToString() + "%";
-                NumberOfMatchesAsAGuestProgress.Progress = NoOfGuests;
+                NumberOfMatchesAsAGuestProgress.Progress = NoOfGuests / 100.0;
             }
 
 
