@@ -24,6 +24,7 @@ namespace DalnoLia.Renderers
 
         public void SelectMangedIndex(int index)
         {
+            SelectedIndexChanged -= new EventHandler(OCSelectedIndexChanged);
             SelectedIndexChanged += new EventHandler(OCSelectedIndexChanged);
             SelectedIndex = index;
         }
@@ -41,8 +42,9 @@ namespace DalnoLia.Renderers
                 if (selectedIdx != cmdParam.Value)
                 {
                     SelectedIndex = cmdParam.Value;
-                    // Runs again if the assignment did not take effect.
-                    if (SelectedIndex != cmdParam.Value)
+                    // Runs again if the assignment did not take effect; an index past the items
+                    // is clamped by the picker and never can, so it is not retried.
+                    if (SelectedIndex != cmdParam.Value && cmdParam.Value < Items.Count)
                         OCSelectedIndexChanged(sender, args);
                 }
         }
