@@ -45,7 +45,7 @@ namespace DalnoLia.Views
                 // comma. Text that is not a number throws.
                 float grade = float.Parse(label.Text.TrimEnd('%'));
                 // A zero value stays plain black and bold. Any other value also starts black and
-                // then runs the grey pulse.
+                // then turns to green.
                 if (grade == 0)
                 {
                     label.TextColor = Color.Black;
@@ -61,11 +61,11 @@ namespace DalnoLia.Views
 
             void ColorAnimation(Label label, Color color)
             {
-                // Both animations drive the same grey from 200 to 255 over 2505 ms, in 16 ms
-                // steps. The two different handles keep one Commit from cancelling the other.
-                var WhiteToBlack = new Animation(v => label.TextColor = Color.FromRgb((int)v, (int)v, (int)v), 200, 255);
+                // Both animations drive the text from black to the given colour over 2505 ms, in 16
+                // ms steps. The two different handles keep one Commit from cancelling the other.
+                var WhiteToBlack = new Animation(v => label.TextColor = Color.FromRgb(color.R * v, color.G * v, color.B * v), 0, 1);
                 WhiteToBlack.Commit(label, "ColorAnimationBlack", 16, 2505, Easing.Linear);
-                var BlackToWhite = new Animation(v => label.TextColor = Color.FromRgb((int)v, (int)v, (int)v), 200, 255);
+                var BlackToWhite = new Animation(v => label.TextColor = Color.FromRgb(color.R * v, color.G * v, color.B * v), 0, 1);
                 BlackToWhite.Commit(label, "ColorAnimationWhite", 16, 2505, Easing.Linear, (v, c) => label.FadeTo(1, 0));
             }
         }
