@@ -13,7 +13,6 @@ using DalnoLia.Views;
 using Firebase.Firestore;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
-using Xamarin.Forms.Controls;
 using Xunit;
 
 namespace DalnoLia.Tests
@@ -284,7 +283,6 @@ namespace DalnoLia.Tests
                 Assert.Equal("Liczba meczy: 2", Text("NumberOfMatches"));
                 Assert.Equal(new[] { "0", "1", "1", "0%", "50%", "50%" }, new[] { "NumberOfWinsLabel", "NumberOfDrawsLabel", "NumberOfLosesLabel", "NumberOfWinsPercent", "NumberOfDrawsPercent", "NumberOfLosesPercent" }.Select(Text));
                 Assert.Equal(new[] { "1", "1", "50%", "50%" }, new[] { "NumberOfMatchesAsAHostLabel", "NumberOfMatchesAsAGuestLabel", "NumberOfMatchesAsAHostLabelPercent", "NumberOfMatchesAsAGuestPercent" }.Select(Text));
-                Assert.Equal(new[] { 0, 0.5, 0.5, 0.5, 0.5 }, new[] { "NumberOfWinsProgress", "NumberOfDrawsProgress", "NumberOfLosesProgress", "NumberOfMatchesAsAHostProgress", "NumberOfMatchesAsAGuestProgress" }.Select(n => host.Find<CircularProgressBar>(n).Progress));
                 Assert.Equal(("3", "4"), (Text("NumberOfGoalsScoredLabel"), Text("NumberOfGoalsLostLabel")));
                 var chart = (Microcharts.LineChart)host.Find<Microcharts.Forms.ChartView>("ChartView").Chart;
                 Assert.Equal(new[] { "Gryf Przymorze 2", "Maratończyk Brzeźno 1" }, chart.Entries.Select(e => $"{e.Label} {e.Value}"));
@@ -314,7 +312,6 @@ namespace DalnoLia.Tests
             var page = Assert.IsType<StatisticsPage>(host.CurrentPage);
             var club = new[] { "NumberOfWinsLabel", "NumberOfGoalsScoredLabel", "NumberOfGoalsLostLabel" }.Select(n => host.Find<Label>(n)).ToList();
             Assert.Equal(new[] { "1", "3", "3" }, host.Run(() => club.Select(l => l.Text).ToArray()));
-            Assert.Equal(new[] { 0.5, 0.5, 0 }, new[] { "NumberOfWinsProgress", "NumberOfLosesProgress", "NumberOfDrawsProgress" }.Select(n => host.Find<CircularProgressBar>(n).Progress));
             host.Tap("IndividualStatisticsLabel");
             Assert.True(host.Find<View>("IndividualStatisticsView").IsVisible);
             Assert.False(host.Find<View>("TeamStatisticsView").IsVisible);

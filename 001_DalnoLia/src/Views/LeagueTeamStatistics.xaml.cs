@@ -137,19 +137,19 @@ namespace DalnoLia.Views
                 int noMatchesAsAGuestPercent = 100 - noMatchesAsAHostPercent;
 
                 this.NumberOfWinsPercent.Text = winsPercent.ToString() + "%";
-                this.NumberOfWinsProgress.Progress = winsPercent / 100.0;
+                this.NumberOfWinsProgress.Progress = winsPercent;
 
                 this.NumberOfDrawsPercent.Text = drawsPercent.ToString() + "%";
-                this.NumberOfDrawsProgress.Progress = drawsPercent / 100.0;
+                this.NumberOfDrawsProgress.Progress = drawsPercent;
 
                 this.NumberOfLosesPercent.Text = losesPercent.ToString() + "%";
-                this.NumberOfLosesProgress.Progress = losesPercent / 100.0;
+                this.NumberOfLosesProgress.Progress = losesPercent;
 
                 this.NumberOfMatchesAsAHostLabelPercent.Text = noMatchesAsAHostPercent.ToString() + "%";
-                this.NumberOfMatchesAsAHostProgress.Progress = noMatchesAsAHostPercent / 100.0;
+                this.NumberOfMatchesAsAHostProgress.Progress = noMatchesAsAHostPercent;
 
                 this.NumberOfMatchesAsAGuestPercent.Text = noMatchesAsAGuestPercent.ToString() + "%";
-                this.NumberOfMatchesAsAGuestProgress.Progress = noMatchesAsAGuestPercent / 100.0;
+                this.NumberOfMatchesAsAGuestProgress.Progress = noMatchesAsAGuestPercent;
             }
 
             this.NumberOfGoalsScoredLabel.Text = NoOfGoalsScored.ToString();

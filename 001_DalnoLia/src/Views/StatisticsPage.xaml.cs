@@ -210,19 +210,19 @@ namespace DalnoLia.Views
                 int NoOfGuests = 100 - NoOfHosts;
 
                 NumberOfWinsPercent.Text = NoWinsPercent.ToString() + "%";
-                NumberOfWinsProgress.Progress = NoWinsPercent / 100.0;
+                NumberOfWinsProgress.Progress = NoWinsPercent;
 
                 NumberOfDrawsPercent.Text = NoDrawsPercent.ToString() + "%";
-                NumberOfDrawsProgress.Progress = NoDrawsPercent / 100.0;
+                NumberOfDrawsProgress.Progress = NoDrawsPercent;
 
                 NumberOfLosesPercent.Text = NoLosesPercent.ToString() + "%";
-                NumberOfLosesProgress.Progress = NoLosesPercent / 100.0;
+                NumberOfLosesProgress.Progress = NoLosesPercent;
 
                 NumberOfMatchesAsAHostLabelPercent.Text = NoOfHosts.ToString() + "%";
-                NumberOfMatchesAsAHostProgress.Progress = NoOfHosts / 100.0;
+                NumberOfMatchesAsAHostProgress.Progress = NoOfHosts;
 
                 NumberOfMatchesAsAGuestPercent.Text = NoOfGuests.ToString() + "%";
-                NumberOfMatchesAsAGuestProgress.Progress = NoOfGuests / 100.0;
+                NumberOfMatchesAsAGuestProgress.Progress = NoOfGuests;
             }
 
 
