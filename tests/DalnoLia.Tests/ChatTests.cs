@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Specialized;
 using System.Linq;
+using System.Threading;
 using DalnoLia.Droid;
 using DalnoLia.Helpers;
 using DalnoLia.Models;
@@ -24,9 +26,10 @@ namespace DalnoLia.Tests
         // The conversation document of two members: the larger id first, as the app keys it.
         static string Conversation(string a, string b) => string.CompareOrdinal(a, b) > 0 ? a + b : b + a;
 
-        // 22 group messages a minute apart, the admin's private talks with Piotr (new) and Adam (read on this device).
+        // 22 group messages a minute apart, the admin's private talks with Piotr (new) and Adam (read on this device), a post.
         static void Chats(JObject season)
         {
+            Club.Docs(season, "Posts", "Posts")["p1"] = JObject.FromObject(new { title = "Nowy trener", content = "Witamy trenera.", image = "post.png", date = "2024.09.10", addedTime = "2024.09.10.12.00" });
             var group = Club.Docs(season, "Group Chat", "Group Chat");
             for (int i = 0; i < 22; i++)
                 group["g" + i] = JObject.FromObject(new { authorID = i % 2 == 0 ? Club.Piotr : Club.Adam, content = "Wiadomość " + i, date = Stamp(DateTime.Now.AddMinutes(i - 60)) });
@@ -57,6 +60,18 @@ namespace DalnoLia.Tests
             return host;
         }
 
+        // Whether a change of the list came off the main thread, from now on.
+        static Func<bool> OffMainThread(AppHost host, INotifyCollectionChanged list)
+        {
+            var off = false;
+            host.Run(() => list.CollectionChanged += (s, e) => off |= Device.IsInvokeRequired);
+            return () => off;
+        }
+
+        // Whether each row of a message list shows its date header, the rows made in order as the list scrolls down.
+        static bool[] DateHeaders(AppHost host, ListView list) => host.Run(() => Enumerable.Range(0, list.TemplatedItems.Count)
+            .Select(i => ((StackLayout)((ViewCell)list.TemplatedItems[i]).View).Children[0].IsVisible).ToArray());
+
         static void Post(string node, string author, string text) => new FirebaseClient(Database).Child(node)
             .PostAsync(new MessageFirebase { ID = Guid.NewGuid().ToString(), AuthorID = author, Content = text, Date = Stamp(DateTime.Now), Time = DateTime.Now.ToString("HH:mm"), PlayerFirebase = Constants.TeamMembers[author] }).Wait();
 
@@ -83,9 +98,11 @@ namespace DalnoLia.Tests
             Assert.Equal(pushes, FirebaseAdmin.Messaging.FirebaseMessaging.Outbox.Count);
 
             var vibrations = Vibration.Count;
+            var offMain = OffMainThread(host, page.Messages);
             Post("Everyone", Club.Piotr, "Będę");
             Club.Until(host, () => page.Messages.Last().Content == "Będę" && Vibration.Count > vibrations);
             Assert.Equal(24, page.Messages.Count);
+            Assert.False(offMain());
         }
 
         [Fact]
@@ -135,12 +152,22 @@ namespace DalnoLia.Tests
             Assert.Equal(3, Club.Read(Club.Stored("Private Chats", "Private Chats", id, "Messages")).Count);
             Assert.Equal("Tak, będę§" + Club.Admin, Club.Field(Club.Stored("Private Chats", "Private Chats").Document(id), "lastMessageContent"));
 
+            var offMain = OffMainThread(host, page.Messages);
             Post(id, Club.Piotr, "Super");
             Club.Until(host, () => page.Messages.Last().Content == "Super");
+            Assert.False(offMain());
 
             Assert.True(host.Find<View>("CallButton").IsVisible);
             host.Tap("CallButton");
             Assert.Equal("600100200", PhoneDialer.Dialed.Last());
+
+            // Left for good, the chat no longer takes his messages (no vibration for a closed page).
+            MatchTests.Back(host);
+            Assert.Same(menu, host.CurrentPage);
+            var vibrations = Vibration.Count;
+            Post(id, Club.Piotr, "Jesteś?");
+            Thread.Sleep(500);
+            Assert.Equal(vibrations, Vibration.Count);
         }
 
         [Fact]
@@ -153,6 +180,21 @@ namespace DalnoLia.Tests
             var menu = Assert.IsType<ChatMenu>(host.CurrentPage);
             Assert.True(host.Find<View>("PrivateView").IsVisible);
             Assert.False(host.Find<View>("AllView").IsVisible);
+            Club.Until(host, () => menu.Messages.Count == 20);
+            Assert.True(DateHeaders(host, host.Find<ListView>("ListOfMessages"))[0]);
+
+            // Back home, the admin deletes the post; home reloads and the popup leads to a chat menu loaded again.
+            MatchTests.Back(host);
+            var home = Assert.IsType<HomePage>(host.CurrentPage);
+            host.Execute(home.OpenPostPageCommand, home.TheLatestPost);
+            host.Tap("EditPostButton");
+            host.Answer("Tak", "Ok", "Nie");
+            host.Tap("DeletePostButton");
+            popup = Assert.IsType<NewMessagesPopup>(host.CurrentPage);
+            host.Tap(Club.All(popup).OfType<Button>().Single(b => b.Text == "Zobacz wiadomości"));
+            menu = Assert.IsType<ChatMenu>(host.CurrentPage);
+            Club.Until(host, () => menu.Messages.Count == 20 && menu.Players.Count == 2);
+            Assert.True(DateHeaders(host, host.Find<ListView>("ListOfMessages"))[0]);
         }
 
         [Fact]

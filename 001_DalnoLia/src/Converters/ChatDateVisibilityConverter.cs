@@ -10,7 +10,7 @@ namespace DalnoLia.Converters
     {
         public static Dictionary<string, int> previousDate = new Dictionary<string, int>();
         public static string previousDateString = "";
-        public static string currentDate = DateTime.Now.ToString("yyyy.MM.dd");
+        public static string currentDate => DateTime.Now.ToString("yyyy.MM.dd");
         public object Convert(object value, System.Type targetType, object parameter, CultureInfo culture)
         {
 

@@ -24,11 +24,13 @@ namespace DalnoLia.Views
         List<PlayerFirebase> PlayersAndStaff;
 
         /// <summary>
-        /// Static so the history load, node reset and live subscription happen once per app run,
-        /// not once per page instance; a second ChatMenu skips them and PlayersAndStaff stays null
-        /// there.
+        /// Set once this page starts its history load, node reset and live subscription; each new
+        /// ChatMenu clears it in its constructor, so every page loads its own messages.
         /// </summary>
         public static bool LoadedMessages = false;
+
+        // The live group chat subscription, released when the page is removed for good.
+        IDisposable subscription;
 
         FirebaseClient firebaseClient = new FirebaseClient("https://club-chat-default-rtdb.example");
 
@@ -43,6 +45,11 @@ namespace DalnoLia.Views
         {
             // Builds the XAML list; the ChatPagee field is null until this runs.
             InitializeComponent();
+            LoadedMessages = false;
+            // The date converter keeps static state between pages, so it is reset here or the
+            // first date header of this list could be hidden by the previous list's last date.
+            ChatDateVisibilityConverter.previousDateString = "";
+            ChatDateVisibilityConverter.previousDate.Clear();
             ListOfMessages.ItemTemplate = new ChatSelector
             {
                 UserChatted = CreateUserMessageTemplate(),
@@ -80,7 +87,7 @@ namespace DalnoLia.Views
                     LoadedMessages = true;
                     try
                     {
-                        // The live node is emptied once per app run before subscribing, so the
+                        // The live node is emptied once per page before subscribing, so the
                         // subscription below replays only messages posted after this point; stored
                         // history comes from FirestoreGroupChat instead. A failed delete is
                         // ignored and loading continues.
@@ -109,6 +116,14 @@ namespace DalnoLia.Views
             // Runs on every appearance so recent private conversations are fresh after returning
             // from a private chat.
             ReloadMessages();
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            // A page popped off the stack loses its parent and is not shown again.
+            if (Parent == null)
+                subscription?.Dispose();
         }
 
         async void ReloadMessages()
@@ -172,20 +187,19 @@ namespace DalnoLia.Views
             foreach (var message in list) try { Messages.Add(message); } catch { }
 
             // New messages
-            firebaseClient.Child("Everyone").AsObservable<MessageFirebase>().Subscribe(dbevent =>
+            subscription = firebaseClient.Child("Everyone").AsObservable<MessageFirebase>().Subscribe(dbevent =>
             {
                 // Own messages are skipped because ExecuteSendMessage already adds them locally
                 // before posting to the live node.
                 if (dbevent.Object != null)
                     if (dbevent.Object.AuthorID != User.ID)
                     {
-                        // This callback may run off the UI thread, yet these two lines touch the
-                        // view and bound collection directly; only the scroll and vibration are
-                        // marshalled.
-                        LackOfMessages.IsVisible = false;
-                        Messages.Add(dbevent.Object);
+                        // This callback may run off the UI thread, so the view and the bound
+                        // collection are changed on it, with the scroll and vibration.
                         Device.BeginInvokeOnMainThread(() =>
                         {
+                            LackOfMessages.IsVisible = false;
+                            Messages.Add(dbevent.Object);
                             Vibration.Vibrate();
                             ListOfMessages.ScrollTo(Messages[Messages.Count - 1], ScrollToPosition.End, animated: false);
 
@@ -281,18 +295,15 @@ namespace DalnoLia.Views
                     ListOfMessages.ScrollTo(Messages[Messages.Count - 1], ScrollToPosition.End, animated: false);
 
                     await firebaseClient.Child("Everyone").PostAsync(message, true);
-                    // Notification, timestamp and property saving run on a background thread so
-                    // the send returns without waiting; exceptions thrown there are not caught by
-                    // the surrounding try.
-                    new Thread(async () => { 
-                    Thread.CurrentThread.IsBackground = true;
-                        SendPushNotification.SendNotification("Messages", User.playerFirebase.Name + ": " + message.Content, "Wiadomość dla wszystkich");
-                        LastAddedTimes.LastMessagesTime = DateTime.Now.ToString("yyyy.MM.dd.HH:mm:ss");
-                        await FirestoreNotifications.Update();
+                    // The notification runs on a background thread without holding up the UI;
+                    // it is awaited, so what it throws is caught by the surrounding try, and the
+                    // timestamp and property saving follow on the UI thread.
+                    await Task.Run(() => SendPushNotification.SendNotification("Messages", User.playerFirebase.Name + ": " + message.Content, "Wiadomość dla wszystkich"));
+                    LastAddedTimes.LastMessagesTime = DateTime.Now.ToString("yyyy.MM.dd.HH:mm:ss");
+                    await FirestoreNotifications.Update();
 
                     Application.Current.Properties[Constants.Academy + "Everyone"] = DateTime.Now.ToString("yyyy.MM.dd.HH:mm:ss");
-                        await Application.Current.SavePropertiesAsync();
-                    }).Start();
+                    await Application.Current.SavePropertiesAsync();
                 }
             }
             catch

@@ -24,6 +24,8 @@ namespace DalnoLia.Views
         string conversationID;
         bool loadedMessages;
         bool pageWasOpened;
+        // The live conversation subscription, released when the page is removed for good.
+        IDisposable subscription;
 
         public ChatWithThePlayerPage(PlayerFirebase playerFirebase)
         {
@@ -67,6 +69,14 @@ namespace DalnoLia.Views
             }
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            // A page popped off the stack loses its parent and is not shown again.
+            if (Parent == null)
+                subscription?.Dispose();
+        }
+
 
         private async void LoadMessages()
         {
@@ -80,17 +90,17 @@ namespace DalnoLia.Views
                 catch { }
             }
 
-            firebaseClient.Child(conversationID).AsObservable<MessageFirebase>().Subscribe(dbevent =>
+            subscription = firebaseClient.Child(conversationID).AsObservable<MessageFirebase>().Subscribe(dbevent =>
             {
                 // The sender's own posts also come back through the shared node; they are skipped
                 // because ExecuteSendMessage has already added them locally.
                 if (dbevent.Object != null && (dbevent.Object.AuthorID != User.ID))  //jesli obiekt wiadomosci nie jest null oraz ID autora jest rozne od poprawnego
                 {
 
-                    LackOfTheLatestMessagesAnim.IsVisible = false; //ukryj label z animacja (zakladamy ze pojawil sie obiekt wiadomosci)
-                    Messages.Add(dbevent.Object); // i dodaj obiekt wiadomosci
                     Device.BeginInvokeOnMainThread(() => //glowny wątek
                     {
+                        LackOfTheLatestMessagesAnim.IsVisible = false; //ukryj label z animacja (zakladamy ze pojawil sie obiekt wiadomosci)
+                        Messages.Add(dbevent.Object); // i dodaj obiekt wiadomosci
                         Vibration.Vibrate(); //wibracja
                         ListOfMessages.ScrollTo(Messages[Messages.Count - 1], ScrollToPosition.MakeVisible, false);//scroll do najnowszego elementu listy
                         // Stores the time of the last read message under the conversation key, so
@@ -190,15 +200,12 @@ namespace DalnoLia.Views
                     await firebaseClient.Child(conversationID).PostAsync(messageFirebase, true);  //Ma byc u odbiorcy. Dla niego chat to ten sam chat  (dlatego takie same conversationID)
 
 
-                    // The push notification and the read time update run on a background thread so
-                    // sending does not hold up the UI.
-                    new Thread(() =>
-                    {
-                        Thread.CurrentThread.IsBackground = true;
-                        SendPushNotification.SendNotification(PlayerFirebase.ID, User.name + ": " + messageFirebase.Content, "Nowa prywatna wiadomość");
-                        Application.Current.Properties[conversationID] = DateTime.Now.ToString("yyyy.MM.dd.HH:mm:ss");
-                        Application.Current.SavePropertiesAsync();
-                    }).Start();
+                    // The push notification runs on a background thread so sending does not hold
+                    // up the UI; it is awaited, so what it throws is caught below, and the read time
+                    // is updated on the UI thread.
+                    await Task.Run(() => SendPushNotification.SendNotification(PlayerFirebase.ID, User.name + ": " + messageFirebase.Content, "Nowa prywatna wiadomość"));
+                    Application.Current.Properties[conversationID] = DateTime.Now.ToString("yyyy.MM.dd.HH:mm:ss");
+                    Application.Current.SavePropertiesAsync();
 
                 }
             }
