@@ -188,6 +188,12 @@ namespace DalnoLia.Tests
             Back(host);
             host.Tap(Child<View>(host, null, x => x.GestureRecognizers.Count > 0 && x.BindingContext is PostFirebase post && post.Title == "Nowe stroje"));
             Assert.IsType<PostPage>(host.CurrentPage);
+
+            // The app opened again in the same process (Android keeps it after Back): the new home page loads too.
+            host = AppHost.Start<MainActivity>(deviceDir: host.DeviceDir);
+            home = Assert.IsType<HomePage>(host.CurrentPage);
+            Assert.Equal(("Wygrana z Orłem", "m1"), (home.TheLatestPost.Title, home.TheLatestMatch?.ID));
+            Assert.False(host.Find<ActivityIndicator>("LoadingScreen").IsVisible);
         }
 
         [Fact]
@@ -227,6 +233,13 @@ namespace DalnoLia.Tests
             Assert.Equal(("m2", "m3"), (page.TheLatestMatch.ID, page.TheNextMatch.ID));
             Assert.Empty(Months(future));
             Assert.Equal(3, Months(results).Length);
+
+            // The app opened again in the same process: the new matches page loads its lists too.
+            host = AppHost.Start<MainActivity>(deviceDir: host.DeviceDir);
+            host.Run(() => Shell.Current.GoToAsync("//MatchesPage"));
+            page = (MatchesPage)host.CurrentPage;
+            Assert.Equal(("m2", "m3"), (page.TheLatestMatch.ID, page.TheNextMatch.ID));
+            Assert.False(host.Find<ActivityIndicator>("Loading").IsVisible);
         }
 
         [Fact]

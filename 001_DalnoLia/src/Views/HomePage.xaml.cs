@@ -49,6 +49,8 @@ namespace DalnoLia.Views
 
         public HomePage()
         {
+            // A new page (the app opened again in the same process) has loaded nothing yet.
+            pageWasOpened = false;
             InitializeComponent();
             Commands();
             MessagingCenters();
@@ -75,7 +77,7 @@ namespace DalnoLia.Views
 
         protected override async void OnAppearing()
         {
-            // Static flag, so the load runs once per process rather than on every appearance; the
+            // Static flag, so the load runs once per page rather than on every appearance; the
             // loading screen stays up until it finishes.
             if (!pageWasOpened)
             {

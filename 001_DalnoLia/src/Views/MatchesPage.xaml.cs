@@ -14,7 +14,7 @@ namespace DalnoLia.Views
     public partial class MatchesPage : ContentPage
     {
         /// <summary>
-        /// This is static, so only the first appearance of any MatchesPage loads the lists. Later
+        /// This is static, so only the first appearance of a MatchesPage loads the lists. Later
         /// refreshes arrive through the "LoadMatchesView" message.
         /// </summary>
         public static bool pageWasOpened = false;
@@ -48,6 +48,8 @@ namespace DalnoLia.Views
 
         public MatchesPage()
         {
+            // A new page (the app opened again in the same process) has loaded nothing yet.
+            pageWasOpened = false;
             InitializeComponent();
 
             Commads();
