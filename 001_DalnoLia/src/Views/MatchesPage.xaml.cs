@@ -116,9 +116,9 @@ namespace DalnoLia.Views
 
                 string number, position, allsquad = match.Squad;
                 // Each pass consumes one "number(position)" pair. For example, "7(GK)9(CB)" gives
-                // 7, then 9. A remainder without '(' or ')' makes IndexOf return -1, and Substring
-                // then throws here outside any try.
-                while (!string.IsNullOrWhiteSpace(allsquad))
+                // 7, then 9. A remainder without a '(' followed by a ')' (the '§' shape) holds no
+                // pair and ends the loop.
+                while (allsquad.IndexOf('(') >= 0 && allsquad.IndexOf(')') > allsquad.IndexOf('('))
                 {
                     number = allsquad.Substring(0, allsquad.IndexOf('('));
                     allsquad = allsquad.Remove(0, number.Length + 1);
@@ -182,7 +182,7 @@ namespace DalnoLia.Views
                     foreach (var match in Constants.TeamMatches.Where(x => x.HostGoals != -1 && x.GuestGoals != -1 && x.MatchType == Constants.MainLeague))
                     {
                         tempMinutes = 0;
-                        if (match.Squad.Contains(player.ID)) appearances++;
+                        if ((")" + match.Squad).Contains(")" + player.ID + "(")) appearances++;
 
                         string eventType, playerNumber, playerMinute, events = match.Events;
 
@@ -190,8 +190,9 @@ namespace DalnoLia.Views
 
                         // Events are chained as "type|number(minute)". For example, "Gol|9(34)"
                         // yields type "Gol", number 9 and minute 34. Any parse error is swallowed
-                        // by the catch below.
-                        while (!string.IsNullOrWhiteSpace(events))
+                        // by the catch below; a remainder without '|' holds no event and ends the
+                        // loop.
+                        while (!string.IsNullOrWhiteSpace(events) && events.IndexOf('|') >= 0)
                         {
                             try
                             {
@@ -286,7 +287,7 @@ namespace DalnoLia.Views
                         }
                         else
                         {
-                            if (match.Squad.Contains(player.ID))
+                            if ((")" + match.Squad).Contains(")" + player.ID + "("))
                             {
                                 pl2 = new MatchEvent(player.ID, player.Name, 0, "90'");
                                 tempMinutes = 90;
