@@ -92,7 +92,8 @@ namespace DalnoLia.Tests
         {
             var host = Start();
             PlayerLogin(host, AdminEmail, "wrong");
-            Assert.Contains(host.Alerts, a => a.Contains("Nie znaleziono takiej osoby w zespole!"));
+            PlayerLogin(host, AdminEmail, AdminPassword.ToUpper());
+            Assert.Equal(2, host.Alerts.Count(a => a.Contains("Nie znaleziono takiej osoby w zespole!")));
             Login(host);
 
             PlayerLogin(host, AdminEmail.ToUpper(), AdminPassword);

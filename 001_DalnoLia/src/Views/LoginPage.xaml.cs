@@ -286,7 +286,7 @@ namespace DalnoLia.Views
                 {
                     LoadingScreen.IsVisible = true;
 
-                    var member = Constants.TeamMembers.FirstOrDefault(x => x.Value.Email.ToLower() == PlayerEmail.ToLower() && x.Value.Password.ToLower() == PlayerPassword.ToLower()).Value;
+                    var member = Constants.TeamMembers.FirstOrDefault(x => x.Value.Email.ToLower() == PlayerEmail.ToLower() && x.Value.Password == PlayerPassword).Value;
                     if (member != null && member.StillInTheTeam == 1)
                     {
                         SetAndSaveNotifications(new[] { member.ID, "Matches", "Trainings", "Posts", "Messages", "Presences" });
