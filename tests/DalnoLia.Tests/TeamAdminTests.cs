@@ -337,9 +337,11 @@ namespace DalnoLia.Tests
 
             Back(host);
             Menu(host, "Ustawienia");
-            host.Answer("Tak", "Ok", "Nie");
+            var asked = host.Alerts.Count;
+            host.Answer("Tak", "Ok");
             host.Tap(Seek<Button>(host, host.CurrentPage, b => b.Text == "Usuń konto"));
             Assert.IsType<LoginPage>(host.CurrentPage);
+            Assert.DoesNotContain(host.Alerts.Skip(asked), a => a.Contains("Czy chcesz zapisać zmiany?"));
             Assert.Equal("", host.Run(() => Application.Current.Properties["PlayerID"]));
             var again = AppHost.Start<MainActivity>(deviceDir: host.DeviceDir);
             Assert.IsType<LoginPage>(again.CurrentPage);

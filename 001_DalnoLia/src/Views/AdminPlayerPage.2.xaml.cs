@@ -20,6 +20,7 @@ namespace DalnoLia.Views
                 // must finish before navigating away.
                 await Application.Current.SavePropertiesAsync();
                 await DisplayAlert("Sukces!", "Twoje konto zostało pomyślnie usunięte?", "Ok");
+                savedChanges = true;
                 // Animation is passed only when not Android; App.isAndroid decides it.
                 await Shell.Current.GoToAsync("//LoginPage", !App.isAndroid);
                 Navigation.RemovePage(this);
