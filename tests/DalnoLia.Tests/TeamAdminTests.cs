@@ -62,7 +62,7 @@ namespace DalnoLia.Tests
                   {{Member("gone", "Karol Były", "Defender", "5", inTeam: 0)}} },
                 "Matches": {
                   {{Match("m1", 11, "Klasa A", 2, 1, "def(#)mid(#)", "", "Gol|def(30)Żółta kartka|def(50)Zejście na ławkę|def(70)")}},
-                  {{Match("m2", 12, "Klasa A", 0, 1, "mid(#)", "def", "Wejście na boisko|def(60)")}},
+                  {{Match("m2", 12, "Klasa A", 0, 1, "mid(#)", "def", "Wejście na boisko|def(60)Gol|def")}},
                   {{Match("m3", 13, "Sparing", 0, 0, "mid(#)", "", "")}},
                   {{Match("m4", 14, "Klasa A", 1, 1, "mid(#)", "", "Żółta kartka|mid(40)Żółta kartka|mid(75)")}},
                   {{Match("m5", 15, "Klasa A", 3, 0, "cb(#)", "mid", "Wejście na boisko|mid(20)Czerwona kartka|mid(80)")}} },

@@ -163,8 +163,8 @@ namespace DalnoLia.Views
 						if (match.Squad.Contains(playerFirebase.ID))
 							numberOfMatchesInSquad++;
 						// Events is parsed as repeated "type|player(minute)" records. A record
-						// that fails to parse is swallowed by the empty catch and the loop just
-						// goes on to the next one.
+						// that fails to parse ends the loop, so the records after it are not
+						// read.
 						string events = match.Events;
 						while (!string.IsNullOrWhiteSpace(events))
 						{
@@ -196,7 +196,7 @@ namespace DalnoLia.Views
 								}
 							}
 							catch
-							{ }
+							{ break; }
 						}
 						try
 						{
