@@ -177,7 +177,16 @@ namespace DalnoLia.Views
                         Shell.Current.FlyoutIsPresented = false;
                     }
                 }
-                catch{}
+                catch
+                {
+                    // A failure after the loading page was shown leaves it with a notice, so the
+                    // user is not kept there.
+                    if (Shell.Current.CurrentPage is LoadingPage)
+                    {
+                        await Shell.Current.DisplayAlert("Błąd!", "Nie udało się wczytać sezonu!", "Ok");
+                        await Shell.Current.GoToAsync("//MainPage");
+                    }
+                }
             };
         }
     }
