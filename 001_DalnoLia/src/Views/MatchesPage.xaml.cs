@@ -182,7 +182,7 @@ namespace DalnoLia.Views
                     foreach (var match in Constants.TeamMatches.Where(x => x.HostGoals != -1 && x.GuestGoals != -1 && x.MatchType == Constants.MainLeague))
                     {
                         tempMinutes = 0;
-                        if ((")" + match.Squad).Contains(")" + player.ID + "(")) appearances++;
+                        if (match.Squad.Contains(player.ID)) appearances++;
 
                         string eventType, playerNumber, playerMinute, events = match.Events;
 
@@ -287,7 +287,7 @@ namespace DalnoLia.Views
                         }
                         else
                         {
-                            if ((")" + match.Squad).Contains(")" + player.ID + "("))
+                            if (match.Squad.Contains(player.ID))
                             {
                                 pl2 = new MatchEvent(player.ID, player.Name, 0, "90'");
                                 tempMinutes = 90;
