@@ -96,17 +96,25 @@ namespace DalnoLia.Tests
             var before = new[] { "p2", "p3", "p4" }.Select(Stats).ToList();
             Open(host, "m1");
             host.Tap("EditMatchButton");
+            host.Type("HostGoals", "x");
+            host.Tap("EditMatchButton");
             host.Type("HostGoals", "3");
             var time = host.Find<TimePicker>("MatchTime");
             host.Run(() => time.Time = new TimeSpan(18, 0, 0));
             host.Answer("Tak");
             host.Tap("EditMatchButton");
             Assert.Equal(("3", "2024.12.07 18:00"), (Field("Matches/m1", "hostGoals"), Field("Matches/m1", "date")));
+            Assert.Contains("Błąd!: Podano nieprawidłowy wynik! [/Ok] -> Ok", host.Alerts);
             Assert.Contains("Sukces!: Zmiany zostały zapisane! [/Ok] -> Ok", host.Alerts);
             Assert.Equal(("Zmiany w meczu!", MatchTests.Club + " - Orzeł Oliwa"), (Pushed("Matches").Notification.Title, Pushed("Matches").Notification.Body));
             Assert.False(Visible(host, "HostGoals"));
 
             host.Tap("EditMatchButton");
+            // Unsaved edits: p3, who scored, leaves the line-up and p2 gets a goal; only what was saved is taken back.
+            host.Tap("SquadEditButton");
+            host.Tap(Row(host, "PlayersToBeChoosen", "p3"));
+            host.Tap(Child<ImageButton>(host, "AboutMatchView"));
+            AddEvent(host, "p2", "Gol", "50");
             host.Answer("Tak");
             host.Tap("DeleteTheMatch");
             Assert.Contains("Sukces!: Mecz został usunięty! [/Ok] -> Ok", host.Alerts);

@@ -38,9 +38,9 @@ namespace DalnoLia.Views
             }
 
             // Both goal boxes must be filled even for a future match, where the goals are later
-            // stored as -1. int.Parse further down still throws on non-numeric text in a played
-            // match.
-            if (string.IsNullOrWhiteSpace(HostGoals.Text) || string.IsNullOrWhiteSpace(GuestGoals.Text))
+            // stored as -1. A played match needs a whole number of goals, 0 or more, on each side.
+            if (string.IsNullOrWhiteSpace(HostGoals.Text) || string.IsNullOrWhiteSpace(GuestGoals.Text)
+                || (PlayedFuture == "Rozegrany" && (!int.TryParse(HostGoals.Text, out int hostGoals) || !int.TryParse(GuestGoals.Text, out int guestGoals) || hostGoals < 0 || guestGoals < 0)))
             {
                 await DisplayAlert("Błąd!", "Podano nieprawidłowy wynik!", "Ok");
                 return;
@@ -299,20 +299,20 @@ namespace DalnoLia.Views
             }
             else
             {
-                // Saving does not check whether it succeeded. If validation failed, the slots are
-                // still hidden and the page stays in save mode.
+                // A save that passed leaves edit mode (editor false); if validation failed, the
+                // page stays in edit mode and its empty slots stay shown.
                 await AddOrUpdateMatch();
                 foreach (var p in playersOnThePitch)
                 {
                     // Only empty "plus.png" slots are hidden again; slots that hold players keep
                     // their opacity.
-                    if (p.PlayerImage == "plus.png")
+                    if (p.PlayerImage == "plus.png" && !editor)
                     {
                         p.Opacity = 0;
                     }
                 }
 
-                ThePitch.IsVisible = Squad.Count > 0 && PitchSwitcher.IsToggled;
+                ThePitch.IsVisible = (Squad.Count > 0 || editor) && PitchSwitcher.IsToggled;
             }
         }
 

@@ -547,8 +547,9 @@ namespace DalnoLia.Views
                         player.NewNumberOfMinutes = 90;
                         player.playerFirebase.NumberOfMatchesInSquad--;
                     }
-                    // Each event stands for one unit of the matching total, so every event of the
-                    // player takes one away.
+                    // Each saved event stands for one unit of the matching total. The player's events
+                    // hold the unsaved edits too, whose net count the New* values keep, so every event
+                    // takes one away and the New* values give back what was never saved.
                     foreach (MatchEvent ev in player.PlayerEvents)
                     {
                         if (ev.Type == "Gol")
@@ -568,6 +569,10 @@ namespace DalnoLia.Views
                             player.playerFirebase.NumberOfRedCards--;
                         }
                     }
+                    player.playerFirebase.NumberOfGoals += player.NewNumberOfGoals;
+                    player.playerFirebase.NumberOfAssists += player.NewNumberOfAssists;
+                    player.playerFirebase.NumberOfYellowCards += player.NewNumberOfYellowCards;
+                    player.playerFirebase.NumberOfRedCards += player.NewNumberOfRedCards;
                     // OldNumberOfMinutes holds what the last save added; the 90 set just above is
                     // not what is subtracted here.
                     player.playerFirebase.NumberOfMinutes -= player.OldNumberOfMinutes;
