@@ -173,7 +173,9 @@ namespace DalnoLia.Tests
         [Fact]
         public void Presence_is_marked_by_the_player_changed_by_an_admin_who_reminds_an_undecided_player()
         {
-            var host = Start("piotr");
+            // Ten chat notices newer than any answer: the answers are on the feed's second page.
+            var host = Start("piotr", Seed(club => club.Root["2024_2025"]["Activities"] = JObject.FromObject(new { __collections__ = new { Activities = new JObject(Enumerable.Range(0, 10).Select(i =>
+                new JProperty("n" + i, JObject.FromObject(new { date = DateTime.Now.AddHours(1).ToString("yyyy.MM.dd.HH.mm"), title = "Adam Nowak: Hej", content = "Sokół Wrzeszcz - " + MatchTests.Club, authorID = "p1", tag = "Match Message" })))) } })));
             host.Tap(Card(host, "m2"));
             Tab(host, "Obecność");
             var page = (MatchPage)host.CurrentPage;

@@ -213,11 +213,12 @@ public partial class MatchPage : ContentPage
 				var matchDate = teamMatchFirebase.DateDateTime.AddDays(-15);
 				var i = -1;
 				// Pages are read with an increasing index until a message older than the window is
-				// found, or until a page comes back empty.
+				// found, or until a page comes back empty. They are read unfiltered: a tag filter
+				// empties a page that holds no presence, while older pages still follow.
 				while (conti)
 				{
 					i ++;
-					var messages = await FirestoreActivity.ReadActivities(i, "Match Presence");
+					var messages = await FirestoreActivity.ReadActivities(i, "");
 					if (messages.Count == 0)
 					{
 						break;
@@ -237,9 +238,9 @@ public partial class MatchPage : ContentPage
 								conti = false;
 								break;
 							}
-							// A message counts only when its content names the opponent, which is
-							// the guest when the club hosts and the host otherwise.
-							if (message.Content.Contains(team))
+							// A message counts only when it is a presence whose content names the
+							// opponent, which is the guest when the club hosts and the host otherwise.
+							if (message.Tag.Contains("Match Presence") && message.Content.Contains(team))
 							{
 								// The title is read as two name words followed by a verb: "będzie"
 								// marks the player present and "nie" marks them absent. Other
