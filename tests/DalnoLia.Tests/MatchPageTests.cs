@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DalnoLia.Controls;
 using DalnoLia.Models;
 using DalnoLia.Views;
@@ -249,8 +250,11 @@ namespace DalnoLia.Tests
         {
             using var site = new Site();
             var league = AppHost.RepoFile("stubs", "league", "laczynaspilka");
-            site.Pages["/terminarz"] = File.ReadAllText(Path.Combine(league, "terminarz", "klasa-a.html")).Replace("http://127.0.0.1:5180/laczynaspilka", site.Url);
-            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = File.ReadAllText(Path.Combine(league, "mecz", "maratonczyk-brzezno-orzel-oliwa.html"));
+            // A postponed game with no date yet stands before the match; the report writes two of the club's names in capitals.
+            var postponed = "<article class=\"season__game grid\">\n<div><span></span><span></span><span></span></div>\n<div><div></div><div><a href=\"#\">Fala Jelitkowo</a><span>-</span><a href=\"#\">Sokół Wrzeszcz</a></div></div>\n</article>\n";
+            var schedule = File.ReadAllText(Path.Combine(league, "terminarz", "klasa-a.html")).Replace("http://127.0.0.1:5180/laczynaspilka", site.Url);
+            site.Pages["/terminarz"] = schedule.Insert(schedule.IndexOf("<article"), postponed);
+            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = File.ReadAllText(Path.Combine(league, "mecz", "maratonczyk-brzezno-orzel-oliwa.html")).Replace("<div>Adam Nowak</div>", "<div>ADAM NOWAK</div>").Replace("<div>Paweł Zieliński</div>", "<div>PAWEŁ ZIELIŃSKI</div>");
             var host = Start("admin", Seed(club =>
             {
                 club.Root["2024_2025"]["LeagueTeams"]["scheduleUrl"] = site.Url + "/terminarz";
@@ -271,6 +275,7 @@ namespace DalnoLia.Tests
             Assert.Equal("Gol|Dawid Piotrowski(45)", Field("Matches/m1", "opponentEvents"));
             var added = Constants.TeamMembers.Values.Single(x => x.Name == "Tomasz Wójcik");
             Assert.Equal(("Tomasz.Wójcik", "Not defined", "60"), (Field("Players/" + added.ID, "email"), Field("Players/" + added.ID, "position"), Field("Players/" + added.ID, "numberOfMinutes")));
+            Assert.NotEqual("Wójcik", Field("Players/" + added.ID, "password"));
         }
 
         [Fact]
@@ -333,9 +338,24 @@ namespace DalnoLia.Tests
             host.Tap("AutoFilling");
             host.Answer("Nie");
             Back(host);
+            // The report without its line-ups, then the schedule itself not served.
+            var report = File.ReadAllText(AppHost.RepoFile("stubs", "league", "laczynaspilka", "mecz", "maratonczyk-brzezno-orzel-oliwa.html"));
+            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = Regex.Replace(report, "<section class=\"report-teams-players\">[\\s\\S]*?</section>", "");
+            void Fill()
+            {
+                host.Tap(Card(host, "m1"));
+                host.Tap("EditMatchButton");
+                host.Tap("AutoFilling");
+                Assert.True(Visible(host, "EditMatchButton"));
+                host.Answer("Nie");
+                Back(host);
+            }
+            Fill();
+            site.Pages.Remove("/terminarz");
+            Fill();
             Assert.Equal(new[] { "Błąd!: Nie udało się odnaleść tego meczu. Uzupełnij go manualnie [/Ok] -> Ok", "Uwaga!: Czy chcesz zapisać zmiany? [Tak/Nie] -> Nie" }, host.Alerts.Take(2));
-            Assert.StartsWith("Nie powodzenie!: Nie udało się uzupełnić automatycznie.", host.Alerts[2]);
-            Assert.Equal(4, host.Alerts.Count);
+            Assert.All(new[] { 2, 4, 6 }, i => Assert.StartsWith("Nie powodzenie!: Nie udało się uzupełnić automatycznie.", host.Alerts[i]));
+            Assert.Equal(8, host.Alerts.Count);
             Assert.Equal(("", "2"), (Field("Matches/m1", "squad"), Field("Matches/m1", "hostGoals")));
         }
     }

@@ -110,9 +110,9 @@ namespace DalnoLia.Views
         {
             EditMatchButton.IsVisible = AutoFilling.IsVisible = false;
             AutoFillingLoadingScreen.IsVisible = true;
-            matchUrl = await GetMatchLinkFromLaczyNasPilka();
             try
             {
+                matchUrl = await GetMatchLinkFromLaczyNasPilka();
                 if (matchUrl == "")
                 {
                     await DisplayAlert("Błąd!", "Nie udało się odnaleść tego meczu. Uzupełnij go manualnie", "Ok");
@@ -152,8 +152,8 @@ namespace DalnoLia.Views
 
                                 try
                                 {
-                                    player_nameSurname[0] = culture.ToTitleCase(player_nameSurname[0]);
-                                    player_nameSurname[1] = culture.ToTitleCase(player_nameSurname[1]);
+                                    player_nameSurname[0] = culture.ToTitleCase(player_nameSurname[0].ToLower());
+                                    player_nameSurname[1] = culture.ToTitleCase(player_nameSurname[1].ToLower());
                                     string name = player_nameSurname[0] + " " + player_nameSurname[1];
                                     PlayerFirebase playerFirebase;
                                     if (!Constants.TeamMembers.Any(x => x.Value.Name == name))
@@ -182,8 +182,8 @@ namespace DalnoLia.Views
 
                                 try
                                 {
-                                    player_nameSurname[0] = culture.ToTitleCase(player_nameSurname[0]);
-                                    player_nameSurname[1] = culture.ToTitleCase(player_nameSurname[1]);
+                                    player_nameSurname[0] = culture.ToTitleCase(player_nameSurname[0].ToLower());
+                                    player_nameSurname[1] = culture.ToTitleCase(player_nameSurname[1].ToLower());
                                     string name = player_nameSurname[0] + " " + player_nameSurname[1];
                                     PlayerFirebase playerFirebase;
                                     if (!Constants.TeamMembers.Any(x => x.Value.Name == name))
@@ -210,7 +210,11 @@ namespace DalnoLia.Views
                             PlayersToBeChoosen.ItemsSource = ListOfPlayers2;
                             AllPlayersInEditedMatch = new HashSet<Player>(PlayersAvailabeForEvents.ToList());
                         }
-                        catch { }
+                        catch
+                        {
+                            // Line-ups that cannot be read fail the auto-fill, as the rest of the report does.
+                            throw;
+                        }
                         MatchEvent matchEvent = null;
                         foreach (var e in document.DocumentNode.SelectNodes("//div[contains(@class, 'report-tracking-action')]"))
                         {
@@ -321,7 +325,7 @@ namespace DalnoLia.Views
             {
                 var day = m.SelectSingleNode("./div[1]/span[1]").InnerText;
                 var hour = m.SelectSingleNode("./div[1]/span[2]").InnerText;
-                DateTime date = DateTime.ParseExact(day + "/" + hour, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+                DateTime.TryParseExact(day + "/" + hour, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date);
                 string host = culture.ToTitleCase(m.SelectSingleNode("./div[2]/div[2]/a[1]").InnerText.ToLower());
                 string guest = culture.ToTitleCase(m.SelectSingleNode("./div[2]/div[2]/a[2]").InnerText.ToLower());
                 if (host.ToLower().Contains(teamMatchFirebase.Host.ToLower()) && guest.ToLower().Contains(teamMatchFirebase.Guest.ToLower()))
@@ -370,7 +374,7 @@ namespace DalnoLia.Views
                 NumberOfRedCards = 0,
                 NumberOfUndefiniedsTrainings = 0,
                 NumberOfYellowCards = 0,
-                Password = surname,
+                Password = Guid.NewGuid().ToString().Substring(0, 8),
                 Position = "Not defined",
                 StillInTheTeam = 1
             };
