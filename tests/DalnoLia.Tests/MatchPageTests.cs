@@ -296,6 +296,7 @@ namespace DalnoLia.Tests
             host.Tap(Named<Label>(host, "Dodaj zmianę"));
             host.Tap(Named<Button>(host, "Dodaj zmianę"));
             host.Tap(Row(host, "PlayersForSubstitute", "p4"));
+            host.Tap(Named<Button>(host, "Dodaj zmianę"));
             host.Tap(Row(host, "PlayersForSubstitute", "p4"));
             host.Tap(Named<Button>(host, "Dodaj zmianę"));
             host.Tap(Row(host, "PlayersForSubstitute", "p3"));
@@ -308,8 +309,8 @@ namespace DalnoLia.Tests
             host.Tap("EditMatchButton");
 
             var refusals = new[] { "Musisz podać minutę, rodzaj wydarzenia i zawodnika!", "Zawodnik nie może wejść na boisko więcej niż jeden raz!", "Zawodnik na boisku nie może na nie wejść!", "Podano nieprawidłową minutę!", "Nowe wydarzenie zostało dodane",
-                "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Zawodnik nie może wejść za samego siebie", "Zawodnik na boisku nie może na nie wejść!" };
-            Assert.Equal(refusals, host.Alerts.Take(8).Select(x => x.Substring(x.IndexOf(": ") + 2).Replace(" [/Ok] -> Ok", "")));
+                "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Zawodnik nie może wejść za samego siebie", "Zawodnik na boisku nie może na nie wejść!" };
+            Assert.Equal(refusals, host.Alerts.Take(9).Select(x => x.Substring(x.IndexOf(": ") + 2).Replace(" [/Ok] -> Ok", "")));
             Assert.Equal("Gol|Jakub Mazur(45)Gol|Orzeł Oliwa(88)", Field("Matches/m1", "opponentEvents"));
             Assert.Equal("Żółta kartka|p2(38)Zejście na ławkę|p2(60)Wejście na boisko|p4(60)Gol|p4(77)", Field("Matches/m1", "events"));
             Assert.Equal(new[] { -1, 0, 0, 0, 0 }, Change(before, "p3"));
