@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DalnoLia.Controls;
 using DalnoLia.Models;
 using DalnoLia.Views;
@@ -96,17 +97,25 @@ namespace DalnoLia.Tests
             var before = new[] { "p2", "p3", "p4" }.Select(Stats).ToList();
             Open(host, "m1");
             host.Tap("EditMatchButton");
+            host.Type("HostGoals", "x");
+            host.Tap("EditMatchButton");
             host.Type("HostGoals", "3");
             var time = host.Find<TimePicker>("MatchTime");
             host.Run(() => time.Time = new TimeSpan(18, 0, 0));
             host.Answer("Tak");
             host.Tap("EditMatchButton");
             Assert.Equal(("3", "2024.12.07 18:00"), (Field("Matches/m1", "hostGoals"), Field("Matches/m1", "date")));
+            Assert.Contains("Błąd!: Podano nieprawidłowy wynik! [/Ok] -> Ok", host.Alerts);
             Assert.Contains("Sukces!: Zmiany zostały zapisane! [/Ok] -> Ok", host.Alerts);
             Assert.Equal(("Zmiany w meczu!", MatchTests.Club + " - Orzeł Oliwa"), (Pushed("Matches").Notification.Title, Pushed("Matches").Notification.Body));
             Assert.False(Visible(host, "HostGoals"));
 
             host.Tap("EditMatchButton");
+            // Unsaved edits: p3, who scored, leaves the line-up and p2 gets a goal; only what was saved is taken back.
+            host.Tap("SquadEditButton");
+            host.Tap(Row(host, "PlayersToBeChoosen", "p3"));
+            host.Tap(Child<ImageButton>(host, "AboutMatchView"));
+            AddEvent(host, "p2", "Gol", "50");
             host.Answer("Tak");
             host.Tap("DeleteTheMatch");
             Assert.Contains("Sukces!: Mecz został usunięty! [/Ok] -> Ok", host.Alerts);
@@ -165,7 +174,9 @@ namespace DalnoLia.Tests
         [Fact]
         public void Presence_is_marked_by_the_player_changed_by_an_admin_who_reminds_an_undecided_player()
         {
-            var host = Start("piotr");
+            // Ten chat notices newer than any answer: the answers are on the feed's second page.
+            var host = Start("piotr", Seed(club => club.Root["2024_2025"]["Activities"] = JObject.FromObject(new { __collections__ = new { Activities = new JObject(Enumerable.Range(0, 10).Select(i =>
+                new JProperty("n" + i, JObject.FromObject(new { date = DateTime.Now.AddHours(1).ToString("yyyy.MM.dd.HH.mm"), title = "Adam Nowak: Hej", content = "Sokół Wrzeszcz - " + MatchTests.Club, authorID = "p1", tag = "Match Message" })))) } })));
             host.Tap(Card(host, "m2"));
             Tab(host, "Obecność");
             var page = (MatchPage)host.CurrentPage;
@@ -239,8 +250,11 @@ namespace DalnoLia.Tests
         {
             using var site = new Site();
             var league = AppHost.RepoFile("stubs", "league", "laczynaspilka");
-            site.Pages["/terminarz"] = File.ReadAllText(Path.Combine(league, "terminarz", "klasa-a.html")).Replace("http://127.0.0.1:5180/laczynaspilka", site.Url);
-            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = File.ReadAllText(Path.Combine(league, "mecz", "maratonczyk-brzezno-orzel-oliwa.html"));
+            // A postponed game with no date yet stands before the match; the report writes two of the club's names in capitals.
+            var postponed = "<article class=\"season__game grid\">\n<div><span></span><span></span><span></span></div>\n<div><div></div><div><a href=\"#\">Fala Jelitkowo</a><span>-</span><a href=\"#\">Sokół Wrzeszcz</a></div></div>\n</article>\n";
+            var schedule = File.ReadAllText(Path.Combine(league, "terminarz", "klasa-a.html")).Replace("http://127.0.0.1:5180/laczynaspilka", site.Url);
+            site.Pages["/terminarz"] = schedule.Insert(schedule.IndexOf("<article"), postponed);
+            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = File.ReadAllText(Path.Combine(league, "mecz", "maratonczyk-brzezno-orzel-oliwa.html")).Replace("<div>Adam Nowak</div>", "<div>ADAM NOWAK</div>").Replace("<div>Paweł Zieliński</div>", "<div>PAWEŁ ZIELIŃSKI</div>");
             var host = Start("admin", Seed(club =>
             {
                 club.Root["2024_2025"]["LeagueTeams"]["scheduleUrl"] = site.Url + "/terminarz";
@@ -261,6 +275,7 @@ namespace DalnoLia.Tests
             Assert.Equal("Gol|Dawid Piotrowski(45)", Field("Matches/m1", "opponentEvents"));
             var added = Constants.TeamMembers.Values.Single(x => x.Name == "Tomasz Wójcik");
             Assert.Equal(("Tomasz.Wójcik", "Not defined", "60"), (Field("Players/" + added.ID, "email"), Field("Players/" + added.ID, "position"), Field("Players/" + added.ID, "numberOfMinutes")));
+            Assert.NotEqual("Wójcik", Field("Players/" + added.ID, "password"));
         }
 
         [Fact]
@@ -281,6 +296,7 @@ namespace DalnoLia.Tests
             host.Tap(Named<Label>(host, "Dodaj zmianę"));
             host.Tap(Named<Button>(host, "Dodaj zmianę"));
             host.Tap(Row(host, "PlayersForSubstitute", "p4"));
+            host.Tap(Named<Button>(host, "Dodaj zmianę"));
             host.Tap(Row(host, "PlayersForSubstitute", "p4"));
             host.Tap(Named<Button>(host, "Dodaj zmianę"));
             host.Tap(Row(host, "PlayersForSubstitute", "p3"));
@@ -293,8 +309,8 @@ namespace DalnoLia.Tests
             host.Tap("EditMatchButton");
 
             var refusals = new[] { "Musisz podać minutę, rodzaj wydarzenia i zawodnika!", "Zawodnik nie może wejść na boisko więcej niż jeden raz!", "Zawodnik na boisku nie może na nie wejść!", "Podano nieprawidłową minutę!", "Nowe wydarzenie zostało dodane",
-                "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Zawodnik nie może wejść za samego siebie", "Zawodnik na boisku nie może na nie wejść!" };
-            Assert.Equal(refusals, host.Alerts.Take(8).Select(x => x.Substring(x.IndexOf(": ") + 2).Replace(" [/Ok] -> Ok", "")));
+                "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Podaj zawodnika wchodzącego na i zchodzącego z boiska!", "Zawodnik nie może wejść za samego siebie", "Zawodnik na boisku nie może na nie wejść!" };
+            Assert.Equal(refusals, host.Alerts.Take(9).Select(x => x.Substring(x.IndexOf(": ") + 2).Replace(" [/Ok] -> Ok", "")));
             Assert.Equal("Gol|Jakub Mazur(45)Gol|Orzeł Oliwa(88)", Field("Matches/m1", "opponentEvents"));
             Assert.Equal("Żółta kartka|p2(38)Zejście na ławkę|p2(60)Wejście na boisko|p4(60)Gol|p4(77)", Field("Matches/m1", "events"));
             Assert.Equal(new[] { -1, 0, 0, 0, 0 }, Change(before, "p3"));
@@ -323,9 +339,24 @@ namespace DalnoLia.Tests
             host.Tap("AutoFilling");
             host.Answer("Nie");
             Back(host);
+            // The report without its line-ups, then the schedule itself not served.
+            var report = File.ReadAllText(AppHost.RepoFile("stubs", "league", "laczynaspilka", "mecz", "maratonczyk-brzezno-orzel-oliwa.html"));
+            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = Regex.Replace(report, "<section class=\"report-teams-players\">[\\s\\S]*?</section>", "");
+            void Fill()
+            {
+                host.Tap(Card(host, "m1"));
+                host.Tap("EditMatchButton");
+                host.Tap("AutoFilling");
+                Assert.True(Visible(host, "EditMatchButton"));
+                host.Answer("Nie");
+                Back(host);
+            }
+            Fill();
+            site.Pages.Remove("/terminarz");
+            Fill();
             Assert.Equal(new[] { "Błąd!: Nie udało się odnaleść tego meczu. Uzupełnij go manualnie [/Ok] -> Ok", "Uwaga!: Czy chcesz zapisać zmiany? [Tak/Nie] -> Nie" }, host.Alerts.Take(2));
-            Assert.StartsWith("Nie powodzenie!: Nie udało się uzupełnić automatycznie.", host.Alerts[2]);
-            Assert.Equal(4, host.Alerts.Count);
+            Assert.All(new[] { 2, 4, 6 }, i => Assert.StartsWith("Nie powodzenie!: Nie udało się uzupełnić automatycznie.", host.Alerts[i]));
+            Assert.Equal(8, host.Alerts.Count);
             Assert.Equal(("", "2"), (Field("Matches/m1", "squad"), Field("Matches/m1", "hostGoals")));
         }
     }
