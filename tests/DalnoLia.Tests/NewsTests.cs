@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using DalnoLia.Controls;
 using DalnoLia.Dependencies;
@@ -164,6 +165,11 @@ namespace DalnoLia.Tests
             DeviceGallery.PhotoPath = host.Photo(2000, 1200);
             host.Tap(host.Run(() => Descendant<Button>(post, b => b.Text == "Wybierz zdjęcie z galerii")));
             Assert.Equal(new SKSizeI(1000, 600), StoredSize(post.Post.Image));
+            using (var preview = SKBitmap.Decode(((StreamImageSource)host.Find<Image>("PostImage").Source).Stream(CancellationToken.None).Result))
+            {
+                Assert.NotNull(preview);
+                Assert.Equal(new SKSizeI(1000, 600), new SKSizeI(preview.Width, preview.Height));
+            }
             var date = host.Find<DatePicker>("PostDate");
             host.Run(() =>
             {
@@ -202,9 +208,10 @@ namespace DalnoLia.Tests
 
             post = OpenPost(host, page, "Post 5 poprawiony");
             host.Tap("EditPostButton");
-            host.Answer("Tak", "Ok", "Nie");
+            host.Answer("Tak", "Ok");
             host.Tap("DeletePostButton");
             Assert.Same(page, host.CurrentPage);
+            Assert.Equal("Sukces!: Post został usunięty", Alerts(host).Last());
             Assert.Equal(new[] { "Post 4", "Post 3", "Post 2" }, Titles(host, page));
             Assert.DoesNotContain("Post 5 poprawiony", StoredTitles());
         }

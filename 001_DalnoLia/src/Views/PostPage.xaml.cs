@@ -109,8 +109,11 @@ namespace DalnoLia.Views
                 LoadingPhotoBox.IsVisible = LoadingPhotoIndicator.IsVisible = true;
                 // The image is scaled to fit within 1000×1000 keeping its proportions before
                 // upload; the stored value is whatever the storage helper returns.
-                Post.Image = await FirebaseStorageHelper.saveFile(new MemoryStream(await CrossImageResizer.Current.ResizeImageWithAspectRatioAsync(stream, 1000, 1000)), "posts");
-                PostImage.Source = ImageSource.FromStream(() => { return stream; });
+                // The resizer reads the picked stream to its end, so the preview shows the resized
+                // bytes, a fresh stream each time the image asks.
+                byte[] resized = await CrossImageResizer.Current.ResizeImageWithAspectRatioAsync(stream, 1000, 1000);
+                Post.Image = await FirebaseStorageHelper.saveFile(new MemoryStream(resized), "posts");
+                PostImage.Source = ImageSource.FromStream(() => { return new MemoryStream(resized); });
                 LoadingPhotoBox.IsVisible = LoadingPhotoIndicator.IsVisible = false;
             }
             catch { }
@@ -142,10 +145,9 @@ namespace DalnoLia.Views
             else await DisplayAlert("Błąd!", "Musisz podać adres URL zdjęcia!", "Ok");
         }
         /// <summary>
-        /// async void: SavePost_Clicked cannot await it or catch its exceptions, so its try/catch
-        /// does not cover an insert failure here.
+        /// Awaited by its callers, so their try/catch covers an insert failure here.
         /// </summary>
-        private async void AddThePost(bool leavePage = true)
+        private async System.Threading.Tasks.Task AddThePost(bool leavePage = true)
         {
             if (string.IsNullOrWhiteSpace(Post.Title))
             {
@@ -215,7 +217,7 @@ namespace DalnoLia.Views
                     if (EditPostButton.Source.ToString().Contains("saveButton"))
                         await SaveChanges();
                     else
-                        AddThePost();
+                        await AddThePost();
                 }
                 catch
                 {
@@ -257,6 +259,8 @@ namespace DalnoLia.Views
                     await FirestorePost.Delete(Post);
                     await DisplayAlert("Sukces!", "Post został usunięty", "Ok");
                     MessagingCenter.Send<object>(Application.Current, "ReloadPosts");
+                    // Leaves edit mode, so leaving the page offers no save of the deleted post.
+                    EditPostButton.Source = "editButton.png";
                     await Navigation.PopAsync(App.isAndroid == false);
                 }
                 catch
@@ -435,7 +439,14 @@ namespace DalnoLia.Views
                 {
                     // Passes false because the page is already being navigated away from; popping
                     // again here would pop a second page.
-                    AddThePost(false);
+                    try
+                    {
+                        await AddThePost(false);
+                    }
+                    catch
+                    {
+                        await DisplayAlert("Błąd!", "Nie udało się dodać posta", "Ok");
+                    }
                 }
             }
             base.OnDisappearing();
