@@ -221,6 +221,10 @@ namespace DalnoLia.Tests
         public void Training_details_admin_adds_a_training_with_title_and_place_edits_and_deletes_it()
         {
             var host = Open();
+            // The page left by its back button and opened again: only the new one takes the reloads.
+            var left = (TrainingPage)host.CurrentPage;
+            host.Execute(left.BackCommand);
+            Club.Menu(host, "Treningi");
             var list = (TrainingPage)host.CurrentPage;
             host.Tap("AddTrainingAdminButton");
             var page = Assert.IsType<TrainingDetailsPage>(host.CurrentPage);
@@ -251,6 +255,7 @@ namespace DalnoLia.Tests
             Assert.Equal(DateTime.Today.AddDays(3).ToString("yyyy.MM.dd") + " 19:30", added.Get("date").ToString());
             Assert.Contains(added.Id, Club.Field(Club.Stored("Maratończyk Brzeźno", "Players").Document(Club.Adam), "undefiniedTrainingsList"));
             Assert.Equal("Trening wieczorny", list.FutureTrainings[0].Title);
+            Assert.Equal("Trening 2", left.FutureTrainings[0].Title);
             Club.Until(host, () => Club.Read(Club.Stored("Activities", "Activities")).Any(a => a.Get("title").ToString() == "Nowy trening!"));
 
             host.Tap((View)host.Find<StackLayout>("RestFutureTrainings").Children[0]);

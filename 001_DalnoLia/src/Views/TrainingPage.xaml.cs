@@ -188,7 +188,7 @@ namespace DalnoLia.Views
             // The future/past switcher is shown only when the selected season is the latest one.
             TrainingsSwitcher.IsVisible = Constants.Season == Constants.TheLatestSeason;
 
-            try { MessagingCenter.Unsubscribe<object, int>(App.Current, "ReloadTrainings"); }
+            try { MessagingCenter.Unsubscribe<object>(App.Current, "ReloadTrainings"); }
             catch { }
             MessagingCenter.Subscribe<object>(App.Current, "ReloadTrainings", e =>
             {
