@@ -374,7 +374,9 @@ namespace DalnoLia.Tests
             host.Run(() => list.SendCellAppearing(list.TemplatedItems[9]));
             Shows("0,1,2,3,4,5,6,7,8,9,10,11");
 
-            Club.Tab(host, "TrainingsLabel");
+            // Two tabs tapped quickly: the second before the first one's entries arrive.
+            var tabs = new[] { "MatchesLabel", "TrainingsLabel" }.Select(l => host.Find<View>(l)).Select(v => v.GestureRecognizers.Count > 0 ? v : (View)v.Parent).ToList();
+            host.Run(() => tabs.ForEach(t => ((TapGestureRecognizer)t.GestureRecognizers[0]).SendTapped(t)));
             Shows("0,2,4,6,8");
             Assert.True(host.Find<View>("DetailedNavigation").IsVisible);
             Club.Tab(host, "PresencesLabel");

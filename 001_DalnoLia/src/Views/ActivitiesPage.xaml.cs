@@ -1,6 +1,8 @@
 using DalnoLia.Models;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -27,6 +29,12 @@ namespace DalnoLia.Views
 
         private ObservableCollection<ActivityFirebase> _activities = new ObservableCollection<ActivityFirebase>();
         private bool pageWasOpened;
+        // Counts the loads started, so a load overtaken by a newer one (a quick second tap) drops
+        // what it read.
+        private int loadNumber;
+        // The last read started, by a load or by paging. The activity service shares one result
+        // list between its reads, so a load starts its read only once the one before has ended.
+        private Task<List<ActivityFirebase>> reading = Task.FromResult(new List<ActivityFirebase>());
 
         public ActivitiesPage()
         {
@@ -62,12 +70,17 @@ namespace DalnoLia.Views
         {
             // Each call starts from an empty list, so switching filters replaces the entries
             // instead of adding to them.
+            int thisLoad = ++loadNumber;
             Activities.Clear();
             // Tries checkType 0 to 9 in turn and stops at the first that returns any entries, so
             // an empty list after the loop means all ten calls returned nothing.
             for (int checkType = 0; checkType < 10; checkType++)
             {
-                var activities = await Dependencies.FirestoreActivity.ReadActivities(checkType, tag);
+                while (!reading.IsCompleted)
+                    await Task.WhenAny(reading);
+                var activities = await (reading = Dependencies.FirestoreActivity.ReadActivities(checkType, tag));
+                if (thisLoad != loadNumber)
+                    return;
                 foreach (var s in activities)
                 {
                     try
@@ -103,9 +116,12 @@ namespace DalnoLia.Views
                 if (canLoad && e.Item == Activities[Activities.Count - 1])
                 {
                     canLoad = false;
+                    int thisLoad = loadNumber;
                     // Further pages are always requested with checkType 1, whichever value filled
                     // the first page.
-                    var activities = await Dependencies.FirestoreActivity.ReadActivities(1, tag);
+                    var activities = await (reading = Dependencies.FirestoreActivity.ReadActivities(1, tag));
+                    if (thisLoad != loadNumber)
+                        return;
                     foreach (var s in activities)
                     {
                         Activities.Add(s);
@@ -116,7 +132,8 @@ namespace DalnoLia.Views
             }
             catch
             {
-                // ignored
+                // A failed fetch frees paging again, so the next scroll to the end retries it.
+                canLoad = true;
             }
         }
 
