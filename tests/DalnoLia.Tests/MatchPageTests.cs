@@ -265,7 +265,6 @@ namespace DalnoLia.Tests
             Assert.True(Visible(host, "AutoFilling"));
             host.Answer("Nie");
             host.Tap("AutoFilling");
-            File.WriteAllLines("/tmp/af.txt", host.Log);
             Assert.Contains("Sukces!: Zmiany zostały zapisane! [/Ok] -> Ok", host.Alerts);
             Assert.Equal(("2", "1"), (Field("Matches/m1", "hostGoals"), Field("Matches/m1", "guestGoals")));
             string Names(string stored) => Constants.TeamMembers.Values.Aggregate(Field("Matches/m1", stored), (text, member) => text.Replace(member.ID, member.Name));

@@ -164,7 +164,8 @@ namespace DalnoLia.Views
                 }
             }
             string events = teamMatchFirebase.Events;
-            while (!string.IsNullOrWhiteSpace(events))
+            // A remainder without '|' holds no event and ends the loop.
+            while (!string.IsNullOrWhiteSpace(events) && events.IndexOf('|') >= 0)
             {
                 try
                 {

@@ -175,7 +175,8 @@ namespace DalnoLia.Views
                                 }
                                 catch { }
                             }
-                            foreach (var p in document.DocumentNode.SelectNodes("//section[contains(@class, 'report-teams-players')]/div[" + ind + "]/div[2]/a"))
+                            // A side with no reserves has an empty bench, which is no failure.
+                            foreach (var p in document.DocumentNode.SelectNodes("//section[contains(@class, 'report-teams-players')]/div[" + ind + "]/div[2]/a") ?? Enumerable.Empty<HtmlNode>())
                             {
                                 var player_number = p.SelectSingleNode("./div/div[2]").InnerText.Trim();
                                 var player_nameSurname = p.SelectSingleNode("./div/div[3]").InnerText.Trim().Split(' ');
