@@ -326,21 +326,6 @@ namespace DalnoLia.Tests
                 club.Root["2024_2025"]["LeagueTeams"]["scheduleUrl"] = site.Url + "/terminarz";
                 club["Matches"]["m1"]["squad"] = club["Matches"]["m1"]["bench"] = "";
             }));
-            host.Tap(Card(host, "m1"));
-            host.Tap("EditMatchButton");
-            host.Tap("AutoFilling");
-            Assert.True(Visible(host, "EditMatchButton"));
-            host.Answer("Nie");
-            Back(host);
-            site.Pages["/terminarz"] = schedule;
-            host.Tap(Card(host, "m1"));
-            host.Tap("EditMatchButton");
-            host.Tap("AutoFilling");
-            host.Answer("Nie");
-            Back(host);
-            // The report without its line-ups, then the schedule itself not served.
-            var report = File.ReadAllText(AppHost.RepoFile("stubs", "league", "laczynaspilka", "mecz", "maratonczyk-brzezno-orzel-oliwa.html"));
-            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = Regex.Replace(report, "<section class=\"report-teams-players\">[\\s\\S]*?</section>", "");
             void Fill()
             {
                 host.Tap(Card(host, "m1"));
@@ -350,6 +335,12 @@ namespace DalnoLia.Tests
                 host.Answer("Nie");
                 Back(host);
             }
+            Fill();
+            site.Pages["/terminarz"] = schedule;
+            Fill();
+            // The report without its line-ups, then the schedule itself not served.
+            var report = File.ReadAllText(AppHost.RepoFile("stubs", "league", "laczynaspilka", "mecz", "maratonczyk-brzezno-orzel-oliwa.html"));
+            site.Pages["/mecz/maratonczyk-brzezno-orzel-oliwa"] = Regex.Replace(report, "<section class=\"report-teams-players\">[\\s\\S]*?</section>", "");
             Fill();
             site.Pages.Remove("/terminarz");
             Fill();
