@@ -83,7 +83,8 @@ namespace DalnoLia.Tests
             Assert.Equal(new[] { "FutureMatch", "PreparationsView" }, Shown(host, views));
             Assert.Equal(new[] { "Zbiórka o 16:00" }, Texts(host, "InfoForThePlayersText"));
 
-            host = Start("fan", "");
+            // The stored events end in a part without '|', which is passed over.
+            host = Start("fan", Seed(club => club["Matches"]["m1"]["events"] += "Gol"));
             Assert.False(Card(host, "m2").IsEnabled);
             host.Tap(Card(host, "m1"));
             Assert.Equal(new[] { "ThePitch", "PlayedMatch", "AboutMatchView", "OnlyForFansMatch" }, Shown(host, views));
