@@ -5,20 +5,20 @@ namespace DalnoLia.Renderers
 {
     public class CustomPicker : Picker
     {
-        public static readonly BindableProperty SelectedIndexChangedCommandProperty =
-            BindableProperty.Create(nameof(SelectedIndexChangedCommand), typeof(int?), typeof(CustomPicker), null);
+        public static readonly BindableProperty PinnedIndexProperty =
+            BindableProperty.Create(nameof(PinnedIndex), typeof(int?), typeof(CustomPicker), null);
 
 
 
         /// <summary>
         /// Null means no pinned index; otherwise the index this picker is held to.
         /// </summary>
-        public int? SelectedIndexChangedCommand
+        public int? PinnedIndex
         {
-            get => (int?)GetValue(SelectedIndexChangedCommandProperty);
+            get => (int?)GetValue(PinnedIndexProperty);
             set
             {
-                SetValue(SelectedIndexChangedCommandProperty, value);
+                SetValue(PinnedIndexProperty, value);
             }
         }
 
@@ -31,20 +31,20 @@ namespace DalnoLia.Renderers
 
 
         /// <summary>
-        /// Snaps the selection back to SelectedIndexChangedCommand when it is set and an item is
+        /// Snaps the selection back to PinnedIndex when it is set and an item is
         /// selected; null or -1 leaves the selection alone.
         /// </summary>
         public void OCSelectedIndexChanged(object sender, EventArgs args)
         {
             int selectedIdx = SelectedIndex;
-            int? cmdParam = SelectedIndexChangedCommand;
-            if (cmdParam.HasValue && selectedIdx >= 0)
-                if (selectedIdx != cmdParam.Value)
+            int? pinnedIndex = PinnedIndex;
+            if (pinnedIndex.HasValue && selectedIdx >= 0)
+                if (selectedIdx != pinnedIndex.Value)
                 {
-                    SelectedIndex = cmdParam.Value;
+                    SelectedIndex = pinnedIndex.Value;
                     // Runs again if the assignment did not take effect; an index past the items
                     // is clamped by the picker and never can, so it is not retried.
-                    if (SelectedIndex != cmdParam.Value && cmdParam.Value < Items.Count)
+                    if (SelectedIndex != pinnedIndex.Value && pinnedIndex.Value < Items.Count)
                         OCSelectedIndexChanged(sender, args);
                 }
         }
