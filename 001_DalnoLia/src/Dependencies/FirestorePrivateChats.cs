@@ -10,7 +10,7 @@ namespace DalnoLia.Dependencies
 {
     public class FirestorePrivateChats
     {
-        static string SetID(string id1, string id2)
+        static string ConversationID(string id1, string id2)
         {
             if (string.Compare(id1,id2)>0)
             {
@@ -22,7 +22,7 @@ namespace DalnoLia.Dependencies
         private static IFirestorePrivateChats firestore = DependencyService.Get<IFirestorePrivateChats>();
         public static async Task<List<MessageFirebase>> ReadMessages(string id1, string id2, int index = 0)
         {
-            return await firestore.ReadMessages(SetID(id1,id2), index);
+            return await firestore.ReadMessages(ConversationID(id1,id2), index);
             
         }
 
@@ -38,7 +38,7 @@ namespace DalnoLia.Dependencies
         public static async Task<bool> Insert(string id1, string id2, MessageFirebase messageFirebase)
         {
 
-            return await firestore.Insert(SetID(id1, id2), messageFirebase);
+            return await firestore.Insert(ConversationID(id1, id2), messageFirebase);
 
         }
 
