@@ -9,12 +9,10 @@ namespace DalnoLia.Dependencies
     {
         public static async Task<string> saveFile(Stream file, string path)
         {
-            string r = Guid.NewGuid().ToString();
-            var imageUrl = await new FirebaseStorage("your-project-id.appspot.com")
+            return await new FirebaseStorage("your-project-id.appspot.com")
                                .Child(path)
-                               .Child(r)
+                               .Child(Guid.NewGuid().ToString())
                                .PutAsync(file);
-            return imageUrl;
         }
     }
 }
