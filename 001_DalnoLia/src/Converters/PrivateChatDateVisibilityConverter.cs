@@ -17,15 +17,15 @@ namespace DalnoLia.Converters
 
             try
             {
-                string message = value as string;
-                message = message.Substring(0, 10);
-                if (previousDateString == message)
+                string date = value as string;
+                date = date.Substring(0, 10);
+                if (previousDateString == date)
                 {
                     return false;
                 }
-                previousDateString = message;
-                if (previousDate.ContainsKey(message) && message == currentDate) { return false; }
-                previousDate[message] = 1;
+                previousDateString = date;
+                if (previousDate.ContainsKey(date) && date == currentDate) { return false; }
+                previousDate[date] = 1;
                 return true;
             }
             catch { return false; }
