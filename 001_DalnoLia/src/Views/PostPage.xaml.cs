@@ -11,6 +11,7 @@ using System.Net;
 using System.Threading;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace DalnoLia.Views
 {
