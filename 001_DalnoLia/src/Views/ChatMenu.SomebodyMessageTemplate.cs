@@ -21,7 +21,7 @@ namespace DalnoLia.Views
         /// sender's bubble. The factory runs once per created cell, so each row gets its own label
         /// and bubble.
         /// </summary>
-        private DataTemplate CreateMessageTemplate()
+        private DataTemplate CreateSomebodyMessageTemplate()
         {
             return new DataTemplate(() =>
             {

@@ -53,7 +53,7 @@ namespace DalnoLia.Views
             ListOfMessages.ItemTemplate = new ChatSelector
             {
                 UserChatted = CreateUserMessageTemplate(),
-                SomebodyChatted = CreateMessageTemplate()
+                SomebodyChatted = CreateSomebodyMessageTemplate()
             };
             ListOfConversations.ItemTemplate = new DataTemplate(CreateLastMessageCell);
             OpenChatWithCommand = new Command((parametr) =>

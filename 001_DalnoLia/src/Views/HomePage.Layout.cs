@@ -215,7 +215,7 @@ namespace DalnoLia.Views
 
             var postsList = new StackLayout();
             postsList.SetBinding(BindableLayout.ItemsSourceProperty, "Posts");
-            BindableLayout.SetItemTemplate(postsList, new DataTemplate(LoadDataTemplate));
+            BindableLayout.SetItemTemplate(postsList, new DataTemplate(CreatePostCard));
             PostsLayout.Children.Add(postsList);
             contentStack.Children.Add(PostsLayout);
 

@@ -10,7 +10,7 @@ namespace DalnoLia.Views
         /// Builds a new card each time it is called, so every post gets its own views and its own
         /// tap recognizer. Sizes given as OnIdiom use the larger tablet values on tablets.
         /// </summary>
-        private object LoadDataTemplate()
+        private object CreatePostCard()
         {
             var openPostGesture = new TapGestureRecognizer();
             // Binding "." passes the whole post as the parameter, so the command gets the post
