@@ -130,9 +130,9 @@ namespace DalnoLia.Views
                     WebClient wc = new WebClient();
                     // The download is synchronous, so the UI waits until it finishes.
                     byte[] downloadBytes = wc.DownloadData(UrlEntry.Text);
-                    string downloadTask = await FirebaseStorageHelper.saveFile(new MemoryStream(await CrossImageResizer.Current.ResizeImageWithAspectRatioAsync(downloadBytes, 1000, 1000)), "posts");
-                    Post.Image = downloadTask;
-                    PostImage.Source = downloadTask;
+                    string imageUrl = await FirebaseStorageHelper.saveFile(new MemoryStream(await CrossImageResizer.Current.ResizeImageWithAspectRatioAsync(downloadBytes, 1000, 1000)), "posts");
+                    Post.Image = imageUrl;
+                    PostImage.Source = imageUrl;
                     LoadingPhotoBox.IsVisible = LoadingPhotoIndicator.IsVisible = false;
                 }
                 catch
@@ -319,7 +319,7 @@ namespace DalnoLia.Views
             // changes, so previousDay must persist across the loading and sending of comments.
             if (previousDay != newDay)
             {
-                ListOfComments.Children.Add(AddANewDate(DateTime.ParseExact(newDay, "yyyy.MM.dd", CultureInfo.InvariantCulture).ToString("dd MMMM")));
+                ListOfComments.Children.Add(CreateDateLabel(DateTime.ParseExact(newDay, "yyyy.MM.dd", CultureInfo.InvariantCulture).ToString("dd MMMM")));
                 previousDay = newDay;
             }
         }
@@ -383,7 +383,7 @@ namespace DalnoLia.Views
                     newDay = DateTime.Now.ToString("yyyy.MM.dd");
                     if (previousDay != newDay)
                     {
-                        ListOfComments.Children.Add(AddANewDate(DateTime.Now.ToString("dd MMMM")));
+                        ListOfComments.Children.Add(CreateDateLabel(DateTime.Now.ToString("dd MMMM")));
                         previousDay = newDay;
                     }
                     MessageFirebase message = new MessageFirebase
@@ -410,7 +410,7 @@ namespace DalnoLia.Views
             }
             catch { }
         }
-        private Label AddANewDate(string date)
+        private Label CreateDateLabel(string date)
         {
             return new Label
             {
