@@ -130,8 +130,7 @@ namespace DalnoLia.Views
         {
             // Latest conversations
             LastMessages.Clear();
-            var latestMessages = await FirestorePrivateChats.ReadLastMessages();
-            LastMessages = new List<LastMessageFirebase>(latestMessages);
+            LastMessages = new List<LastMessageFirebase>(await FirestorePrivateChats.ReadLastMessages());
             // Setting null first forces the list to rebind, since LastMessages is a plain List
             // with no change notification.
             ListOfConversations.ItemsSource = null;
