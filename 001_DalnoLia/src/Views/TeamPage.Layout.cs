@@ -19,7 +19,7 @@ namespace DalnoLia.Views
         private ActivityIndicator Loading;
 
         /// <summary>
-        /// Builds one row of the player list from the template in TeamPage.3.
+        /// Builds one row of the player list from the template in TeamPage.PlayerTemplate.cs.
         /// </summary>
         private sealed class em
         {
