@@ -3,13 +3,17 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using DalnoLia.Dependencies;
+using DalnoLia.Helpers;
 using DalnoLia.Models;
+using Lottie.Forms;
 using Microcharts;
 using Microcharts.Forms;
 using Rg.Plugins.Popup.Extensions;
 using SkiaSharp;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using MatchEvent = DalnoLia.Models.MatchEvent;
 
 namespace DalnoLia.Views
 {
