@@ -21,7 +21,7 @@ namespace DalnoLia.Views
         /// <summary>
         /// Builds one row of the player list from the template in TeamPage.PlayerTemplate.cs.
         /// </summary>
-        private sealed class em
+        private sealed class PlayerRowTemplate
         {
             internal TeamPage root;
             internal object[] parentValues;
@@ -111,7 +111,7 @@ namespace DalnoLia.Views
             };
             Grid.SetRow(PlayersList, 2);
 
-            var templateLoader = new em { root = this };
+            var templateLoader = new PlayerRowTemplate { root = this };
             var playerTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
             templateLoader.parentValues = new object[] { playerTemplate, PlayersList, contentGrid, this };
             PlayersList.ItemTemplate = playerTemplate;

@@ -152,27 +152,25 @@ namespace DalnoLia.Views
             // Both group bindings take the whole item, so each converter decides per entry whether
             // a heading shows and what it reads; they are looked up here, so they must exist in
             // page or application resources.
-            var BindGROUPX = new Binding(".", converter: (IValueConverter)GetStaticResource("PositionGroupVisibilityConverter"));
-            groupLabel.SetBinding(IsVisibleProperty, BindGROUPX);
+            groupLabel.SetBinding(IsVisibleProperty, new Binding(".", converter: (IValueConverter)GetStaticResource("PositionGroupVisibilityConverter")));
 
-            var BindGROUPAliasX = new Binding(".", converter: (IValueConverter)GetStaticResource("PositionGroupAliasConverter"));
-            groupLabel.SetBinding(Label.TextProperty, BindGROUPAliasX);
+            groupLabel.SetBinding(Label.TextProperty, new Binding(".", converter: (IValueConverter)GetStaticResource("PositionGroupAliasConverter")));
 
             panel.Children.Add(groupLabel);
             panel.Children.Add(border);
 
             cell.View = panel;
 
-            TapGestureRecognizer grstd1 = new TapGestureRecognizer();
+            TapGestureRecognizer openPlayerTap = new TapGestureRecognizer();
 
-            grstd1.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+            openPlayerTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             // The command comes from the page's binding context, not the item's, found through the
             // element named TeamPg; the tapped item itself is passed as the parameter.
-            grstd1.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenPlayerDetailsPageCommand", source: this.FindByName<Element>("TeamPg")));
+            openPlayerTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenPlayerDetailsPageCommand", source: this.FindByName<Element>("TeamPg")));
 
             // The tap is attached to the whole panel, so tapping the heading also opens the detail
             // page.
-            panel.GestureRecognizers.Add(grstd1);
+            panel.GestureRecognizers.Add(openPlayerTap);
 
             return cell;
         });
