@@ -404,7 +404,7 @@ namespace DalnoLia.Views
                 string TeamHosts;
                 string LeagueDay = "";
                 string score;
-                string hosts;
+                string TeamGuests;
                 int scoreHost = 0;
                 int scoreGuest = 0;
                 string previousLeagueDayToSet = "";
@@ -422,7 +422,7 @@ namespace DalnoLia.Views
                         DateTime date = DateTime.ParseExact($"{Day}/{datePart}", "dd/MM/yyyy", CultureInfo.InvariantCulture);
                         string MonthOfTheMatch = date.ToString("MMMM yyyy");
                         TeamHosts = textInfo.ToTitleCase(parent.SelectSingleNode("./div[2]/div[2]/a[1]").InnerText.ToLower());
-                        hosts = textInfo.ToTitleCase(parent.SelectSingleNode("./div[2]/div[2]/a[2]").InnerText.ToLower());
+                        TeamGuests = textInfo.ToTitleCase(parent.SelectSingleNode("./div[2]/div[2]/a[2]").InnerText.ToLower());
                         score = parent.SelectSingleNode("./div[2]/div[2]/span").InnerText.Trim();
 
                         try
@@ -446,14 +446,14 @@ namespace DalnoLia.Views
                         {
                             Date = date.ToString("dd MMMM"),
                             OrderDate = date.ToString("yyyy.MM.dd"),
-                            Guest = hosts,
+                            Guest = TeamGuests,
                             Host = TeamHosts,
                             Time = time,
                             GuestGoals = scoreGuest,
                             HostGoals = scoreHost,
                             Month = MonthOfTheMatch,
                             HostLogo = Constants.LeagueTeams[TeamHosts].Logo,
-                            GuestLogo = Constants.LeagueTeams[hosts].Logo
+                            GuestLogo = Constants.LeagueTeams[TeamGuests].Logo
                         };
                         if (!Matches.ContainsKey(LeagueDay))
                         {
@@ -461,7 +461,7 @@ namespace DalnoLia.Views
                             matchdays.Add(LeagueDay);
                         }
                         Constants.LeagueTeams[TeamHosts].matches.Add(match);
-                        Constants.LeagueTeams[hosts].matches.Add(match);
+                        Constants.LeagueTeams[TeamGuests].matches.Add(match);
                         Matches[LeagueDay].Add(match);
                         // Same latest-matchday rule as in the 90minut scraper, keyed by LeagueDay.
                         if (previousLeagueDayToSet == LeagueDay && scoreHost != -1 && scoreGuest != -1)
