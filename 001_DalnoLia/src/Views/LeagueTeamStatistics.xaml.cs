@@ -52,12 +52,12 @@ namespace DalnoLia.Views
 
             this.TeamImage.Source = Constants.LeagueTeams[team].Logo;
 
-            var teamMatchesReverse = Constants.LeagueTeams[team].matches;
+            var storedMatches = Constants.LeagueTeams[team].matches;
 
             // A goal value of -1 on either side marks a match with no result yet; only matches
             // with both scores set count as played. Reversing the stored order makes the results
             // tab list them in the opposite order to the fixtures tab.
-            var teamMatches = teamMatchesReverse.Where(x => x.HostGoals != -1 && x.GuestGoals != -1).Reverse().ToList();
+            var teamMatches = storedMatches.Where(x => x.HostGoals != -1 && x.GuestGoals != -1).Reverse().ToList();
 
             noResults = teamMatches.Count == 0 ? true : false;
             this.NoMatchesAnim.IsVisible = noResults;
@@ -66,17 +66,17 @@ namespace DalnoLia.Views
 
 
             // Unplayed matches keep the stored order, unlike the reversed results list above.
-            var teamMatches2 = teamMatchesReverse.Where(x => x.HostGoals == -1 || x.GuestGoals == -1).ToList();
+            var unplayedMatches = storedMatches.Where(x => x.HostGoals == -1 || x.GuestGoals == -1).ToList();
 
-            noMatches = teamMatches2.Count == 0 ? true : false;
-            BindableLayout.SetItemsSource(this.MatchesList, teamMatches2);
+            noMatches = unplayedMatches.Count == 0 ? true : false;
+            BindableLayout.SetItemsSource(this.MatchesList, unplayedMatches);
 
 
 
 
             // The list is rebuilt without the reverse; the totals below do not depend on order, so
             // this only resets the variable.
-            teamMatches = teamMatchesReverse.Where(x => x.HostGoals != -1 && x.GuestGoals != -1).ToList();
+            teamMatches = storedMatches.Where(x => x.HostGoals != -1 && x.GuestGoals != -1).ToList();
             NoMatches = teamMatches.Count();
 
             NoWins = teamMatches.Where(x => (x.Guest == team && x.GuestGoals > x.HostGoals) || (x.Host == team && x.HostGoals > x.GuestGoals)).Count();
@@ -158,7 +158,7 @@ namespace DalnoLia.Views
             var activityValues = new List<ChartEntry>();
             // The chart orders played matches by OrderDate, newest first, independently of the
             // stored order used by the lists.
-            var teamMatchesChart = new List<MatchFirebase>(teamMatchesReverse
+            var teamMatchesChart = new List<MatchFirebase>(storedMatches
                                                     .OrderByDescending(x => x.OrderDate)
                                                     .Where(x => x.GuestGoals != -1 && x.HostGoals != -1));
 
