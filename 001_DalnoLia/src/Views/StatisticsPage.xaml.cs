@@ -203,11 +203,11 @@ namespace DalnoLia.Views
                 // truncate to 42 and 42, which leaves 16 for losses.
                 int NoLosesPercent = 100 - NoWinsPercent - NoDrawsPercent;
 
-                int NoOfHosts = (int)((float)NoMatchesAsAHost / NoMatches * 100);
+                int NoMatchesAsAHostPercent = (int)((float)NoMatchesAsAHost / NoMatches * 100);
                 // Guest share is 100 minus the host share, so the two always add up to 100. This
                 // matches the real split only when the club appears as host or guest in every
                 // counted match.
-                int NoOfGuests = 100 - NoOfHosts;
+                int NoMatchesAsAGuestPercent = 100 - NoMatchesAsAHostPercent;
 
                 NumberOfWinsPercent.Text = NoWinsPercent.ToString() + "%";
                 NumberOfWinsProgress.Progress = NoWinsPercent;
@@ -218,11 +218,11 @@ namespace DalnoLia.Views
                 NumberOfLosesPercent.Text = NoLosesPercent.ToString() + "%";
                 NumberOfLosesProgress.Progress = NoLosesPercent;
 
-                NumberOfMatchesAsAHostLabelPercent.Text = NoOfHosts.ToString() + "%";
-                NumberOfMatchesAsAHostProgress.Progress = NoOfHosts;
+                NumberOfMatchesAsAHostLabelPercent.Text = NoMatchesAsAHostPercent.ToString() + "%";
+                NumberOfMatchesAsAHostProgress.Progress = NoMatchesAsAHostPercent;
 
-                NumberOfMatchesAsAGuestPercent.Text = NoOfGuests.ToString() + "%";
-                NumberOfMatchesAsAGuestProgress.Progress = NoOfGuests;
+                NumberOfMatchesAsAGuestPercent.Text = NoMatchesAsAGuestPercent.ToString() + "%";
+                NumberOfMatchesAsAGuestProgress.Progress = NoMatchesAsAGuestPercent;
             }
 
 
