@@ -23,7 +23,7 @@ namespace DalnoLia.Views
         /// </summary>
         private DataTemplate CreateMatchTemplate()
         {
-            DataTemplate dt = new DataTemplate(() =>
+            return new DataTemplate(() =>
             {
                 // Each tablet size is about 1.75 times the phone size, for example 25 to 43 for
                 // row height and 56 to 98 for column width. Column 2 takes the remaining width, so
@@ -202,8 +202,6 @@ namespace DalnoLia.Views
 
                 return grid;
             });
-
-            return dt;
         }
     }
 }

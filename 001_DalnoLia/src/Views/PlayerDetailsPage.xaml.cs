@@ -421,13 +421,13 @@ namespace DalnoLia.Views
 				PresentsNumber.Text = presentsNumberInt.ToString();
 				// Percentages are truncated toward zero, so the three may add up to less than 100.
 				// For example, 1 of 3 gives 33.
-				int presentNumberPercent = (int)((float)(presentsNumberInt / (float)amount) * 100);
+				int presentNumberPercent = (int)(presentsNumberInt / (float)amount * 100);
 				PresentsPercent.Text = presentNumberPercent.ToString() + "%";
 				PresentsProgressBar.Progress = presentNumberPercent;
 
 				int absentsNumberInt = AllAbsents.Count;
 				AbsentsNumber.Text = absentsNumberInt.ToString();
-				int absentsNumberPercent = (int)((float)(absentsNumberInt / (float)amount) * 100);
+				int absentsNumberPercent = (int)(absentsNumberInt / (float)amount * 100);
 				AbsentsPercent.Text = absentsNumberPercent.ToString() + "%";
 				AbsentsProgressBar.Progress = absentsNumberPercent;
 
@@ -435,7 +435,7 @@ namespace DalnoLia.Views
 				// to the number of trainings.
 				int undefiniedNumberInt = amount - (absentsNumberInt + presentsNumberInt);
 				UndefiniedsNumber.Text = undefiniedNumberInt.ToString();
-				int undefinedNumberPercent = (int)((float)(undefiniedNumberInt / (float)amount) * 100);
+				int undefinedNumberPercent = (int)(undefiniedNumberInt / (float)amount * 100);
 				UndefiniedsPercent.Text = undefinedNumberPercent.ToString() + "%";
 				UndefiniedsProgressBar.Progress = undefinedNumberPercent;
 			}
@@ -532,42 +532,42 @@ namespace DalnoLia.Views
 
 		private void AddMoreAbsentsTrainings()
 		{
-			bool empty = false;
-			// The variable "empty" is actually true when items were added. An empty page marks
+			bool anyAdded = false;
+			// anyAdded stays false on an empty page, which marks
 			// this list as fully loaded, and scrolling then stops calling this method.
 			foreach (var training in AllAbsents.Skip(absentsTrainingsIndex).Take(numberToTake))
 			{
-				empty = true;
+				anyAdded = true;
 				Absents.Add(training);
 			}
 			absentsTrainingsIndex += numberToTake;
-			if (!empty)
+			if (!anyAdded)
 				loadedAllAbsents = true;
 		}
 
 		private void AddMorePresentsTrainings()
 		{
-			bool empty = false;
+			bool anyAdded = false;
 			foreach (var training in AllPresents.Skip(presentsTrainingsIndex).Take(numberToTake))
 			{
-				empty = true;
+				anyAdded = true;
 				Presents.Add(training);
 			}
 			presentsTrainingsIndex += numberToTake;
-			if (!empty)
+			if (!anyAdded)
 				loadedAllPresents = true;
 		}
 
 		private void AddMoreUndefiniedTrainings()
 		{
-			bool empty = false;
+			bool anyAdded = false;
 			foreach (var training in AllUndefinieds.Skip(undefiniedTrainingsIndex).Take(numberToTake))
 			{
-				empty = true;
+				anyAdded = true;
 				Undefinieds.Add(training);
 			}
 			undefiniedTrainingsIndex += numberToTake;
-			if (!empty)
+			if (!anyAdded)
 				loadedAllUndefinied = true;
 		}
 
