@@ -206,16 +206,14 @@ namespace DalnoLia.Views
                     }
                 }
 
-                var chartEntry = new ChartEntry(value)
+                activityValues.Add(new ChartEntry(value)
                 {
                     Label = match.Host == team ? match.Guest : match.Host,
                     ValueLabelColor = SKColor.Parse("#333333"),
                     Color = SKColor.Parse(color),
                     TextColor = SKColor.Parse("#333333"),
                     ValueLabel = " "
-                };
-
-                activityValues.Add(chartEntry);
+                });
             }
 
             // The chart width grows with the match count, 40 per match on phones and 70 on
