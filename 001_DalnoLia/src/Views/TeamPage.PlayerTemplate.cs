@@ -62,7 +62,7 @@ namespace DalnoLia.Views
             Grid.SetRow(topline, 0);
             Grid.SetColumnSpan(topline, 4);
 
-            var rankLabel = new Label
+            var numberLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
@@ -70,12 +70,12 @@ namespace DalnoLia.Views
                 FontSize = new OnIdiom<double> { Phone = 30, Tablet = 52 },
                 FontFamily = "MainFont",
             };
-            Grid.SetRow(rankLabel, 1);
+            Grid.SetRow(numberLabel, 1);
 
-            rankLabel.SetBinding(Label.TextProperty, new Binding("Number"));
+            numberLabel.SetBinding(Label.TextProperty, new Binding("Number"));
             // The start number and the arrow are shown only for players. The photo and names show
             // on every entry.
-            rankLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPlayer"));
+            numberLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPlayer"));
 
 
             var playerImage = new CircleImage
@@ -142,7 +142,7 @@ namespace DalnoLia.Views
             playerLabel.Children.Add(surname);
 
             grid.Children.Add(topline);
-            grid.Children.Add(rankLabel);
+            grid.Children.Add(numberLabel);
             grid.Children.Add(playerImage);
             grid.Children.Add(playerLabel);
             grid.Children.Add(backImage);
