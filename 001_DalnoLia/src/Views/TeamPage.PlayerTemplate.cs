@@ -62,7 +62,7 @@ namespace DalnoLia.Views
             Grid.SetRow(topline, 0);
             Grid.SetColumnSpan(topline, 4);
 
-            var rankLabel = new Label
+            var numberLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center,
@@ -70,12 +70,12 @@ namespace DalnoLia.Views
                 FontSize = new OnIdiom<double> { Phone = 30, Tablet = 52 },
                 FontFamily = "MainFont",
             };
-            Grid.SetRow(rankLabel, 1);
+            Grid.SetRow(numberLabel, 1);
 
-            rankLabel.SetBinding(Label.TextProperty, new Binding("Number"));
+            numberLabel.SetBinding(Label.TextProperty, new Binding("Number"));
             // The start number and the arrow are shown only for players. The photo and names show
             // on every entry.
-            rankLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPlayer"));
+            numberLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsPlayer"));
 
 
             var playerImage = new CircleImage
@@ -142,7 +142,7 @@ namespace DalnoLia.Views
             playerLabel.Children.Add(surname);
 
             grid.Children.Add(topline);
-            grid.Children.Add(rankLabel);
+            grid.Children.Add(numberLabel);
             grid.Children.Add(playerImage);
             grid.Children.Add(playerLabel);
             grid.Children.Add(backImage);
@@ -152,27 +152,25 @@ namespace DalnoLia.Views
             // Both group bindings take the whole item, so each converter decides per entry whether
             // a heading shows and what it reads; they are looked up here, so they must exist in
             // page or application resources.
-            var BindGROUPX = new Binding(".", converter: (IValueConverter)GetStaticResource("PositionGroupVisibilityConverter"));
-            groupLabel.SetBinding(IsVisibleProperty, BindGROUPX);
+            groupLabel.SetBinding(IsVisibleProperty, new Binding(".", converter: (IValueConverter)GetStaticResource("PositionGroupVisibilityConverter")));
 
-            var BindGROUPAliasX = new Binding(".", converter: (IValueConverter)GetStaticResource("PositionGroupAliasConverter"));
-            groupLabel.SetBinding(Label.TextProperty, BindGROUPAliasX);
+            groupLabel.SetBinding(Label.TextProperty, new Binding(".", converter: (IValueConverter)GetStaticResource("PositionGroupAliasConverter")));
 
             panel.Children.Add(groupLabel);
             panel.Children.Add(border);
 
             cell.View = panel;
 
-            TapGestureRecognizer grstd1 = new TapGestureRecognizer();
+            TapGestureRecognizer openPlayerTap = new TapGestureRecognizer();
 
-            grstd1.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+            openPlayerTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             // The command comes from the page's binding context, not the item's, found through the
             // element named TeamPg; the tapped item itself is passed as the parameter.
-            grstd1.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenPlayerDetailsPageCommand", source: this.FindByName<Element>("TeamPg")));
+            openPlayerTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenPlayerDetailsPageCommand", source: this.FindByName<Element>("TeamPg")));
 
             // The tap is attached to the whole panel, so tapping the heading also opens the detail
             // page.
-            panel.GestureRecognizers.Add(grstd1);
+            panel.GestureRecognizers.Add(openPlayerTap);
 
             return cell;
         });
