@@ -8,9 +8,19 @@ using DalnoLia.Helpers;
 using DalnoLia.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Microcharts;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Microsoft.AppCenter.Analytics;
+using Firebase.Database.Streaming;
+using System.Reactive.Linq;
+using System.Reactive;
+using Rg.Plugins.Popup.Services;
+using Rg.Plugins.Popup.Pages;
 
 namespace DalnoLia.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TrainingDetailsPage : ContentPage
     {
         /// <summary>
