@@ -27,21 +27,11 @@ namespace DalnoLia.Views
             EditTraining.Source = "editButton.png";
             TrainingTitleLabel.Text = TrainingTitle.Text;
             TrainingDescriptionForPlayers.Text = TrainingDescription.Text;
-            ImageButton addTrainingButton = AddTrainingButton;
-            Button deleteTraining = DeleteTraining;
-            CustomEditor trainingPlace = TrainingPlace, trainingDescription = TrainingDescription;
-            CustomTimePicker trainingTime = TrainingTime;
-            CustomEditor trainingTitle = TrainingTitle;
-            CustomDatePicker trainingDate = TrainingDate;
-            Label trainingDescriptionForPlayers = TrainingDescriptionForPlayers, trainingPlaceForPlayers = TrainingPlaceForPlayers, trainingTitleLabel = TrainingTitleLabel;
-            StackLayout precenceListSwitcher = PrecenceListSwitcher, messagesSwitcher = MessagesSwitcher;
-            Grid thePresencesView = ThePresencesView;
-            PancakeView listMessagesSwitcher = ListMessagesSwitcher;
             // The edit controls are hidden and the read-only labels and tabs shown. The messages
             // view stays hidden until the Messages tab is tapped.
-            TheMessagesView.IsVisible = MessageBox.IsVisible = trainingDate.IsVisible = trainingTitle.IsVisible = trainingTime.IsVisible = trainingPlace.IsVisible = deleteTraining.IsVisible = addTrainingButton.IsVisible = trainingDescription.IsVisible = false;
-            ExpandButton.IsVisible = listMessagesSwitcher.IsVisible = thePresencesView.IsVisible = messagesSwitcher.IsVisible = precenceListSwitcher.IsVisible = trainingTitleLabel.IsVisible =
-            trainingPlaceForPlayers.IsVisible = trainingDescriptionForPlayers.IsVisible = true;
+            TheMessagesView.IsVisible = MessageBox.IsVisible = TrainingDate.IsVisible = TrainingTitle.IsVisible = TrainingTime.IsVisible = TrainingPlace.IsVisible = DeleteTraining.IsVisible = AddTrainingButton.IsVisible = TrainingDescription.IsVisible = false;
+            ExpandButton.IsVisible = ListMessagesSwitcher.IsVisible = ThePresencesView.IsVisible = MessagesSwitcher.IsVisible = PrecenceListSwitcher.IsVisible = TrainingTitleLabel.IsVisible =
+            TrainingPlaceForPlayers.IsVisible = TrainingDescriptionForPlayers.IsVisible = true;
 
             // An empty or whitespace description hides the whole description block rather than
             // showing a blank one.
@@ -390,7 +380,7 @@ namespace DalnoLia.Views
         /// Removes this training's ID from every listed player's matching set and saves each player
         /// one by one.
         /// </summary>
-        async void DeletePlayersAfterDeletingTheTraining()
+        async void RemoveTrainingFromPlayers()
         {
             foreach (PlayerFirebase x in UndefiniedPlayers)
             {

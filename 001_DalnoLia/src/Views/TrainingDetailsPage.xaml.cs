@@ -219,7 +219,7 @@ namespace DalnoLia.Views
                 await FirestoreTraining.Delete(trainingFirebase.ID);
                 // The database record is removed first, then the player data tied to this training
                 // is cleaned up, and then the local cache and other screens are refreshed.
-                DeletePlayersAfterDeletingTheTraining();
+                RemoveTrainingFromPlayers();
                 await DisplayAlert("Sukces", "Trening został usunięty", "Ok");
                 // Removes the training from the local cache so lists drawn from it no longer show
                 // it; any error here is ignored.
