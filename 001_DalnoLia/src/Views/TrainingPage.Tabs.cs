@@ -446,11 +446,11 @@ namespace DalnoLia.Views
         /// </summary>
         private void AddMoreFutureTrainings()
         {
-            bool nothingAdded = false;
+            bool anyAdded = false;
 
             foreach (var training in AllFutureTrainings.Skip(FutureTrainingsIndex).Take(numberToTake))
             {
-                nothingAdded = true;
+                anyAdded = true;
                 FutureTrainings.Add(training);
             }
 
@@ -458,24 +458,24 @@ namespace DalnoLia.Views
             // end just yields nothing.
             FutureTrainingsIndex += numberToTake;
 
-            if (!nothingAdded)
+            if (!anyAdded)
             {
                 loaded_all_future = true;
             }
         }
         private void AddMorePastTrainings()
         {
-            bool nothingAdded = false;
+            bool anyAdded = false;
 
             foreach (var training in AllPastTrainings.Skip(PastTrainingsIndex).Take(numberToTake))
             {
-                nothingAdded = true;
+                anyAdded = true;
                 PastTrainings.Add(training);
             }
 
             PastTrainingsIndex += numberToTake;
 
-            if (!nothingAdded)
+            if (!anyAdded)
             {
                 loaded_all_past = true;
             }

@@ -25,7 +25,7 @@ namespace DalnoLia.Views
         public string currentDateString;
         public DateTime currentDatee;
         public static DateTime dateFromPicker;
-        public static bool AddANewMatch;
+        public static bool AddANewTraining;
 
         #region NavigationBar
         private void SetInintialMonth()
@@ -63,8 +63,8 @@ namespace DalnoLia.Views
         bool pageWasOpened;
         private async void AddTraining_Clicked(object sender, EventArgs e)
         {
-            AddANewMatch = true;
-            // A null training opens the details page in "new" mode, and AddANewMatch tells that
+            AddANewTraining = true;
+            // A null training opens the details page in "new" mode, and AddANewTraining tells that
             // page a training is being created.
             await Navigation.PushAsync(new TrainingDetailsPage(null), !App.isAndroid);
         }
