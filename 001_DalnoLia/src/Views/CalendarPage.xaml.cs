@@ -350,7 +350,7 @@ namespace DalnoLia.Views
 
         private void addNamesOfTheWeeks()
         {
-            var wyliczenie = new string[] { "Pon", "Wto", "Śro", "Czw", "Pią", "Sob", "Nie" };
+            var namesOfTheWeeks = new string[] { "Pon", "Wto", "Śro", "Czw", "Pią", "Sob", "Nie" };
 
             for (int i = 0; i < 7; i++)
             {
@@ -361,7 +361,7 @@ namespace DalnoLia.Views
                     BackgroundColor = Color.FromHex("#093A4E"),
                     Padding = new Thickness(0, 0, 0, 10),
                     TextColor = Color.White,
-                    Text = wyliczenie[i],
+                    Text = namesOfTheWeeks[i],
                     Margin = new Thickness(0, 0, 0, 20),
                 };
                 calendar.Children.Add(label, i, 0);
