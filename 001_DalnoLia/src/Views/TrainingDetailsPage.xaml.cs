@@ -8,9 +8,19 @@ using DalnoLia.Helpers;
 using DalnoLia.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Microcharts;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Microsoft.AppCenter.Analytics;
+using Firebase.Database.Streaming;
+using System.Reactive.Linq;
+using System.Reactive;
+using Rg.Plugins.Popup.Services;
+using Rg.Plugins.Popup.Pages;
 
 namespace DalnoLia.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TrainingDetailsPage : ContentPage
     {
         /// <summary>
@@ -209,7 +219,7 @@ namespace DalnoLia.Views
                 await FirestoreTraining.Delete(trainingFirebase.ID);
                 // The database record is removed first, then the player data tied to this training
                 // is cleaned up, and then the local cache and other screens are refreshed.
-                DeletePlayersAfterDeletingTheTraining();
+                RemoveTrainingFromPlayers();
                 await DisplayAlert("Sukces", "Trening został usunięty", "Ok");
                 // Removes the training from the local cache so lists drawn from it no longer show
                 // it; any error here is ignored.
