@@ -107,22 +107,22 @@ namespace DalnoLia.Tests
         public void SavedOpeningTimes_AreRestoredPerAcademy_IntoTheFieldsTheListsCompareWith()
         {
             User.lastTrainingsOpenedTime = User.lastMessagesOpenedTime = "x";
-            User.SaveLastXXXXOpenedTime("lastTimeTrainings");
-            User.SaveLastXXXXOpenedTime("lastTimeMessages");
+            User.SaveLastOpenedTime("lastTimeTrainings");
+            User.SaveLastOpenedTime("lastTimeMessages");
             var trainings = (string)Application.Current.Properties["lastTimeTrainings"];
             var messages = (string)Application.Current.Properties["lastTimeMessages"];
             Assert.Matches(@"^\d{4}\.\d\d\.\d\d\.\d\d\.\d\d$", trainings);
             Assert.Matches(@"^\d{4}\.\d\d\.\d\d\.\d\d:\d\d:\d\d$", messages);
             Assert.Equal(("x", "x"), (User.lastTrainingsOpenedTime, User.lastMessagesOpenedTime));
 
-            User.GetLastXXXOpenedTime("lastTimeTrainings");
-            User.GetLastXXXOpenedTime("lastTimeMessages");
-            User.GetLastXXXOpenedTime("lastTimeMatches");
+            User.LoadLastOpenedTime("lastTimeTrainings");
+            User.LoadLastOpenedTime("lastTimeMessages");
+            User.LoadLastOpenedTime("lastTimeMatches");
             Assert.Equal(trainings, User.lastTrainingsOpenedTime);
             Assert.Equal(messages, User.lastMessagesOpenedTime);
 
             Constants.Academy = "U12";
-            User.GetLastXXXOpenedTime("lastTimeTrainings");
+            User.LoadLastOpenedTime("lastTimeTrainings");
             Assert.Equal("", User.lastTrainingsOpenedTime);
         }
 

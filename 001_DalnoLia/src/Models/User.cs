@@ -32,7 +32,7 @@ namespace DalnoLia.Models
         /// of the current academy, for the next login; the times read at login stay in use.
         /// Group-chat times carry seconds, as the messages they are compared with do.
         /// </summary>
-        public static void SaveLastXXXXOpenedTime(string key)
+        public static void SaveLastOpenedTime(string key)
         {
             string time = DateTime.Now.ToString(key == "lastTimeMessages" ? "yyyy.MM.dd.HH:mm:ss" : "yyyy.MM.dd.HH.mm");
             Application.Current.Properties[Constants.Academy + key] = time;
@@ -42,7 +42,7 @@ namespace DalnoLia.Models
         /// <summary>
         /// Restores the stored last opening of the list named by key; "" when it was never opened.
         /// </summary>
-        public static void GetLastXXXOpenedTime(string key)
+        public static void LoadLastOpenedTime(string key)
         {
             Application.Current.Properties.TryGetValue(Constants.Academy + key, out object time);
             SetLastOpenedTime(key, time as string ?? "");

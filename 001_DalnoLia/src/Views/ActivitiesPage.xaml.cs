@@ -61,7 +61,7 @@ namespace DalnoLia.Views
                     LoadActivities();
                     // Called right after LoadActivities starts, without waiting for the entries to
                     // arrive.
-                    User.SaveLastXXXXOpenedTime("lastTimeActivities");
+                    User.SaveLastOpenedTime("lastTimeActivities");
                 }
             }
         }

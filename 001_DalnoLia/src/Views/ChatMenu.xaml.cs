@@ -65,7 +65,7 @@ namespace DalnoLia.Views
 
             // Marks the messages section as opened so its unread indicator can be based on this
             // time.
-            User.SaveLastXXXXOpenedTime("lastTimeMessages");
+            User.SaveLastOpenedTime("lastTimeMessages");
 
             if (privateChats) SwitchToPrivateMessages();
 

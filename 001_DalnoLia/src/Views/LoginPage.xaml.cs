@@ -324,7 +324,7 @@ namespace DalnoLia.Views
             var whats = new[] { "lastTimeActivities", "lastTimeMessages", "lastTimeTrainings", "lastTimeTeamMatches", "lastTimePosts", "lastTimeMatches" };
             foreach (var what in whats)
             {
-                User.GetLastXXXOpenedTime(what);
+                User.LoadLastOpenedTime(what);
             }
         }
         private void GoToCreateAccount_Tapped(object sender, EventArgs e)

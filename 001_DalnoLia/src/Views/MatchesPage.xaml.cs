@@ -442,7 +442,7 @@ namespace DalnoLia.Views
                 SetMatches();
             }
 
-            User.SaveLastXXXXOpenedTime("lastTimeTeamMatches");
+            User.SaveLastOpenedTime("lastTimeTeamMatches");
             Loading.IsVisible = false;
         }
 

@@ -91,7 +91,7 @@ namespace DalnoLia.Views
                 Posts.Add(item);
             }
             canLoad = true;
-            User.SaveLastXXXXOpenedTime("lastTimePosts");
+            User.SaveLastOpenedTime("lastTimePosts");
         }
 
         async void ListView_ItemAppearing(System.Object sender, Xamarin.Forms.ItemVisibilityEventArgs e)

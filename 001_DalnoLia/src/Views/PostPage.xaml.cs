@@ -187,7 +187,7 @@ namespace DalnoLia.Views
                 // Recording the post time and this user's last-opened time keeps the author's own
                 // post from showing as unread to them.
                 LastAddedTimes.LastPostTime = DateTime.Now.ToString("yyyy.MM.dd.HH.mm");
-                User.SaveLastXXXXOpenedTime("lastTimePosts");
+                User.SaveLastOpenedTime("lastTimePosts");
                 await FirestoreNotifications.Update();
                 if (leavePage)
                     await Navigation.PopAsync(App.isAndroid == false);

@@ -559,7 +559,7 @@ namespace DalnoLia.Views
 
                     }
 
-                    User.SaveLastXXXXOpenedTime("lastTimeTrainings");
+                    User.SaveLastOpenedTime("lastTimeTrainings");
                     await DisplayAlert("Sukces!", "Zmiany zostały zapisane", "Ok");
                     savedChanges = true;
 
@@ -616,7 +616,7 @@ namespace DalnoLia.Views
 
                     await FirestoreNotifications.Update();
 
-                    User.SaveLastXXXXOpenedTime("lastTimeTrainings");
+                    User.SaveLastOpenedTime("lastTimeTrainings");
 
                     await DisplayAlert("Sukces!", string.Format("Trening został dodany"), "Ok");
                     savedChanges = true;

@@ -46,7 +46,7 @@ namespace DalnoLia.Views
             // season year that is not a leap year gives the 28th rather than an invalid date.
             date = new DateTime(yearForInitialMonth, today.Month, Math.Min(today.Day, DateTime.DaysInMonth(yearForInitialMonth, today.Month)));
 
-            User.SaveLastXXXXOpenedTime("lastTimeTrainings");
+            User.SaveLastOpenedTime("lastTimeTrainings");
         }
         #endregion
 
