@@ -5,7 +5,7 @@ namespace DalnoLia.Views
 {
     public partial class MatchPage : ContentPage
     {
-        private sealed partial class MatchEventTemplate
+        private sealed partial class GuestEventTemplate
         {
             /// <summary>
             /// Builds one event row; called per item, so every row gets its own grid, labels and

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace DalnoLia.Views {
     public partial class MatchPage : ContentPage {
-        private sealed partial class dp {
+        private sealed partial class HostEventTemplate {
             /// <summary>
             /// Builds one events-list row: a three-column grid with the short label, the icon and
             /// the content text, sized by idiom.

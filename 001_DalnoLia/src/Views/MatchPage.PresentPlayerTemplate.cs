@@ -5,7 +5,7 @@ namespace DalnoLia.Views
 {
     public partial class MatchPage : ContentPage
     {
-        private sealed partial class dv
+        private sealed partial class PresentPlayerTemplate
         {
             /// <summary>
             /// Builds one player row in code: a swipe container around a photo, the name and an

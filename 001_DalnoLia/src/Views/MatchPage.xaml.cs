@@ -103,11 +103,11 @@ public partial class MatchPage : ContentPage
 		GuestTeamPicker.ItemsSource = hostGuesttemp;
 		playersOnThePitch = new() { pos1, pos2, pos3, pos4, pos5, pos6, pos7, pos8, pos9, pos10, pos11, pos12, pos13, pos14, pos15, pos16, pos17, pos18, pos19, pos20, pos21 };
 		// The lists of the page take the row templates built in code.
-		BindableLayout.SetItemTemplate(HostEventsLayout, new DataTemplate(() => new dp { root = this }.LoadDataTemplate()));
-		BindableLayout.SetItemTemplate(GuestEventsLayout, new DataTemplate(() => new MatchEventTemplate { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(HostEventsLayout, new DataTemplate(() => new HostEventTemplate { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(GuestEventsLayout, new DataTemplate(() => new GuestEventTemplate { root = this }.LoadDataTemplate()));
 		BindableLayout.SetItemTemplate(SquadLayout, CreatePlayerTemplate());
 		BindableLayout.SetItemTemplate(BenchLayout, CreatePlayerTemplate());
-		BindableLayout.SetItemTemplate(ListOfPresentPlayers, new DataTemplate(() => new dv { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(ListOfPresentPlayers, new DataTemplate(() => new PresentPlayerTemplate { root = this }.LoadDataTemplate()));
 		BindableLayout.SetItemTemplate(ListOfUndefiniedPlayers, CreatePresenceItemTemplate());
 		BindableLayout.SetItemTemplate(ListOfAbsentPlayers, CreateAbsentPresenceItemTemplate());
 		PlayersToBeChoosen.ItemTemplate = CreatePlayerChoiceTemplate();
@@ -115,17 +115,17 @@ public partial class MatchPage : ContentPage
 		PlayersForSubstitute.ItemTemplate = CreateSubstitutePlayerTemplate();
 	}
 
-	private sealed partial class dp
+	private sealed partial class HostEventTemplate
 	{
 		internal MatchPage root;
 	}
 
-	private sealed partial class MatchEventTemplate
+	private sealed partial class GuestEventTemplate
 	{
 		internal MatchPage root;
 	}
 
-	private sealed partial class dv
+	private sealed partial class PresentPlayerTemplate
 	{
 		internal MatchPage root;
 	}
