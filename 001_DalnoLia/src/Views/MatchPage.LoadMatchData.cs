@@ -121,10 +121,10 @@ namespace DalnoLia.Views
 
 
             }
-            string player;
+            string eventType;
             string playerName;
             string min;
-            string playerrID;
+            string eventPlayerID;
 
             // Editing stays off while either event string is shorter than 2 characters, and also
             // whenever any event is parsed below.
@@ -143,24 +143,24 @@ namespace DalnoLia.Views
                 // name slot because opponent players are not in ListOfPlayers. These parses are
                 // not wrapped in a try, so a malformed opponent string or non-numeric minute
                 // throws out of this method.
-                player = opponentEvents.Substring(0,opponentEvents.IndexOf('|'));
-                opponentEvents = opponentEvents.Remove(0, player.Length + 1);
-                playerrID = opponentEvents.Substring(0, opponentEvents.IndexOf('('));
-                opponentEvents = opponentEvents.Remove(0, playerrID.Length + 1);
+                eventType = opponentEvents.Substring(0,opponentEvents.IndexOf('|'));
+                opponentEvents = opponentEvents.Remove(0, eventType.Length + 1);
+                eventPlayerID = opponentEvents.Substring(0, opponentEvents.IndexOf('('));
+                opponentEvents = opponentEvents.Remove(0, eventPlayerID.Length + 1);
                 min = opponentEvents.Substring(0, opponentEvents.IndexOf(')'));
                 opponentEvents = opponentEvents.Remove(0, min.Length + 1);
 
-                MatchEvent matchEventt = new MatchEvent("Opponent", playerrID,Int32.Parse(min),player);
+                MatchEvent matchEvent = new MatchEvent("Opponent", eventPlayerID,Int32.Parse(min),eventType);
 
                 // Opponent events go to the side that is not this club. Own-team events below go
                 // to the other side, so the two sides never swap.
                 if(HostTeamName.Text!="Maratończyk Brzeźno")
                 {
-                    HostEvents.Add(matchEventt);
+                    HostEvents.Add(matchEvent);
                 }
                 else
                 {
-                    GuestEvents.Add(matchEventt);
+                    GuestEvents.Add(matchEvent);
                 }
             }
             string events = teamMatchFirebase.Events;
@@ -171,37 +171,37 @@ namespace DalnoLia.Views
                 {
                     ShowHideEditButtons(false);
                     AddAnEventLabel.IsVisible = AddAnEventLabel.IsEnabled = false;
-                    player = events.Substring(0, events.IndexOf('|'));
-                    events = events.Remove(0, player.Length + 1);
-                    playerrID = events.Substring(0, events.IndexOf('('));
-                    events = events.Remove(0, playerrID.Length + 1);
+                    eventType = events.Substring(0, events.IndexOf('|'));
+                    events = events.Remove(0, eventType.Length + 1);
+                    eventPlayerID = events.Substring(0, events.IndexOf('('));
+                    events = events.Remove(0, eventPlayerID.Length + 1);
                     min = events.Substring(0, events.IndexOf(')'));
                     events = events.Remove(0, min.Length + 1);
                     // An event for a player missing from ListOfPlayers throws here, and the whole
                     // event is dropped.
-                    playerName = ListOfPlayers[playerrID].Name;
+                    playerName = ListOfPlayers[eventPlayerID].Name;
 
 
-                    MatchEvent matchEventt = new MatchEvent(playerrID, playerName, Int32.Parse(min), player);
+                    MatchEvent matchEvent = new MatchEvent(eventPlayerID, playerName, Int32.Parse(min), eventType);
                     if (HostTeamName.Text == "Maratończyk Brzeźno")
                     {
-                        HostEvents.Add(matchEventt);
+                        HostEvents.Add(matchEvent);
                     }
                     else
                     {
-                        GuestEvents.Add(matchEventt);
+                        GuestEvents.Add(matchEvent);
                     }
                     try
                     {
                         // The player sits in either Squad or Bench. The lookup in the other list
                         // is null, and the catch swallows the resulting exception.
-                        Squad.FirstOrDefault(x => x.ID == playerrID).PlayerEvents.Add(matchEventt);
+                        Squad.FirstOrDefault(x => x.ID == eventPlayerID).PlayerEvents.Add(matchEvent);
                     }
                     catch { }
 
                     try
                     {
-                        Bench.FirstOrDefault(x => x.ID == playerrID).PlayerEvents.Add(matchEventt);
+                        Bench.FirstOrDefault(x => x.ID == eventPlayerID).PlayerEvents.Add(matchEvent);
                     }
                     catch { }
                 }
@@ -241,14 +241,14 @@ namespace DalnoLia.Views
                         // Two or more yellow cards mean a sending-off at the later card, so the
                         // latest yellow minute ends the player's time, e.g. yellows at 30 and 70
                         // end it at 70.
-                        int gettingx = player1.PlayerEvents.Where(x => x.Type == "Żółta kartka").OrderByDescending(x => x.Minute).FirstOrDefault().Minute;
+                        int minute = player1.PlayerEvents.Where(x => x.Type == "Żółta kartka").OrderByDescending(x => x.Minute).FirstOrDefault().Minute;
                         if (player1.PlayerEvents.Any(x => x.Type == "Wejście na boisko"))
                         {
-                            player1.OldNumberOfMinutes = gettingx - player1.PlayerEvents.FirstOrDefault(x => x.Type == "Wejście na boisko").Minute;
+                            player1.OldNumberOfMinutes = minute - player1.PlayerEvents.FirstOrDefault(x => x.Type == "Wejście na boisko").Minute;
                         }
                         else
                         {
-                            player1.OldNumberOfMinutes = gettingx;
+                            player1.OldNumberOfMinutes = minute;
                         }
                     }
                     else
