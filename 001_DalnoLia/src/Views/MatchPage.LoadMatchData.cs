@@ -314,9 +314,9 @@ namespace DalnoLia.Views
             EditMatchButton.IsVisible = User.IsAdmin;
             InfoForThePlayers.IsVisible = false;
             InfoForThePlayersText.IsVisible = true;
-            DateTimee = teamMatchFirebase.DateDateTime;
-            MatchTerm.Date = DateTimee;
-            MatchTime.Time = DateTimee.TimeOfDay;
+            matchDateTime = teamMatchFirebase.DateDateTime;
+            MatchTerm.Date = matchDateTime;
+            MatchTime.Time = matchDateTime.TimeOfDay;
 
             // The presence list is filled only once per page.
             if (!loadedPresenceList)

@@ -63,7 +63,7 @@ namespace DalnoLia.Views
 
             // Seconds are set to zero so the stored "yyyy.MM.dd HH:mm" string and DateDateTime
             // agree to the minute.
-            DateTimee = new DateTime(MatchTerm.Date.Year, MatchTerm.Date.Month, MatchTerm.Date.Day,
+            matchDateTime = new DateTime(MatchTerm.Date.Year, MatchTerm.Date.Month, MatchTerm.Date.Day,
                 MatchTime.Time.Hours, MatchTime.Time.Minutes, 0);
 
             // Sets OpponentImage first, since OpponentLogo below is read from it.
@@ -79,7 +79,7 @@ namespace DalnoLia.Views
                 Guest = GuestTeamName.Text,
                 HostGoals = PlayedFuture == "Rozegrany" ? int.Parse(HostGoals.Text) : -1,
                 GuestGoals = PlayedFuture == "Rozegrany" ? int.Parse(GuestGoals.Text) : -1,
-                Date = DateTimee.ToString("yyyy.MM.dd HH:mm"),
+                Date = matchDateTime.ToString("yyyy.MM.dd HH:mm"),
                 MatchType = MatchType.Text,
                 Squad = string.Join("", Squad.Select(x => x.ID+"("+x.Position+")").ToList()),
                 Bench = string.Join("", Bench.Select(x => x.ID + "§").ToList()),
@@ -89,11 +89,11 @@ namespace DalnoLia.Views
                 Presents = string.Join("§", PresentPlayers.Select(x => x.ID).ToList()) + "§",
                 About = string.IsNullOrWhiteSpace(InfoForThePlayers.Text)? "": InfoForThePlayers.Text,
                 OpponentLogo = OpponentImage.Image,
-                DateString = DateTimee.ToString("dd MMMM"),
-                TimeString = DateTimee.ToString("HH:mm")
+                DateString = matchDateTime.ToString("dd MMMM"),
+                TimeString = matchDateTime.ToString("HH:mm")
             };
 
-            teamMatchFirebase.DateDateTime = DateTimee;
+            teamMatchFirebase.DateDateTime = matchDateTime;
 
             // Only the opponent's logo is stored per match; the club's side always gets
             // Constants.MainTeamLogo.
@@ -158,15 +158,15 @@ namespace DalnoLia.Views
 
                     UpdateDataOnOtherPages();
 
-                    var giveNot = false;
+                    var notify = false;
 
                     // Players are only asked about being notified for matches in the latest
                     // season.
                     if (Constants.Season == Constants.TheLatestSeason)
                     {
-                        giveNot = await DisplayAlert("Powiadomienie", "Czy chcesz wysłać powiadomienie o dokonancyh zmianach?", "Tak", "Nie");
+                        notify = await DisplayAlert("Powiadomienie", "Czy chcesz wysłać powiadomienie o dokonancyh zmianach?", "Tak", "Nie");
                     }
-                    if (giveNot)
+                    if (notify)
                     {
                         NewActivity.InsertAcrivityForAllPlayers("Zmiany w meczu!", teamMatchFirebase.Host + " - " + teamMatchFirebase.Guest, "Match Adding", "Matches");
                     }

@@ -49,7 +49,7 @@ public partial class MatchPage : ContentPage
 	private PlayerFirebase SelectedPlayerPresence;
 	private PlayerOnThePitch playerOnThePitch;
 	private Label SelectedPlayerEventLabel, SelectedTypeEventLabel, GetInPlayer, GetOutPlayer;
-	private DateTime DateTimee;
+	private DateTime matchDateTime;
 	private string matchID, newDay, newDay2, matchUrl;
 	private bool addANewMatch, pageWasOpened, loadedPresenceList, editor, savedChanges, autoFilling;
 	private bool commentsMessagesOpened, preparationsMessagesOpened, addingNotToThePitch;
@@ -80,13 +80,13 @@ public partial class MatchPage : ContentPage
 		if (teamMatchFirebaseC == null)
 		{
 			// A new match defaults to today at 12:00.
-			DateTimee = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 12, 0, 0);
-			MatchTerm.Date = DateTimee;
-			MatchTime.Time = DateTimee.TimeOfDay;
+			matchDateTime = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 12, 0, 0);
+			MatchTerm.Date = matchDateTime;
+			MatchTime.Time = matchDateTime.TimeOfDay;
 		}
 		else
 		{
-			DateTimee = teamMatchFirebaseC.DateDateTime;
+			matchDateTime = teamMatchFirebaseC.DateDateTime;
 		}
 
 		teamMatchFirebase = teamMatchFirebaseC;
@@ -193,7 +193,7 @@ public partial class MatchPage : ContentPage
 	{
 		try
 		{
-			List<string> worksWords;
+			List<string> titleWords;
 			// Attendance is rebuilt only while the match is less than 15 days in the past; for a
 			// match on the 1st this holds through the 15th, and from the 16th the stored lists are
 			// kept as they are.
@@ -203,14 +203,14 @@ public partial class MatchPage : ContentPage
 				loadedPresenceList = true;
 				var conti = true;
 				var team = teamMatchFirebase.Host == "Maratończyk Brzeźno" ? teamMatchFirebase.Guest : teamMatchFirebase.Host;
-				worksWords = new List<string>();
+				titleWords = new List<string>();
 				var used = new HashSet<string>();
 				AbsentPlayers.Clear();
 				PresentPlayers.Clear();
 				UndefiniedPlayers.Clear();
 				// Activity older than 15 days before the match ends the scan: for a match on the
 				// 20th, the first message dated before the 5th stops the paging.
-				var matchDate = teamMatchFirebase.DateDateTime.AddDays(-15);
+				var windowStart = teamMatchFirebase.DateDateTime.AddDays(-15);
 				var i = -1;
 				// Pages are read with an increasing index until a message older than the window is
 				// found, or until a page comes back empty. They are read unfiltered: a tag filter
@@ -233,7 +233,7 @@ public partial class MatchPage : ContentPage
 							// with a shorter or different date throws and is skipped by the empty
 							// catch.
 							var s = DateTime.ParseExact(message.Date.Substring(0, 10), "yyyy.MM.dd", System.Globalization.CultureInfo.InvariantCulture);
-							if (DateTime.Compare(s, matchDate) < 0)
+							if (DateTime.Compare(s, windowStart) < 0)
 							{
 								conti = false;
 								break;
@@ -245,9 +245,9 @@ public partial class MatchPage : ContentPage
 								// The title is read as two name words followed by a verb: "będzie"
 								// marks the player present and "nie" marks them absent. Other
 								// titles are ignored.
-								worksWords = new List<string>(message.Title.Split(' '));
-								var name = worksWords[0] + " " + worksWords[1];
-								if (worksWords[2] == "będzie")
+								titleWords = new List<string>(message.Title.Split(' '));
+								var name = titleWords[0] + " " + titleWords[1];
+								if (titleWords[2] == "będzie")
 								{
 									if (!used.Contains(name))
 									{
@@ -258,7 +258,7 @@ public partial class MatchPage : ContentPage
 										used.Add(name);
 									}
 								}
-								else if (worksWords[2] == "nie")
+								else if (titleWords[2] == "nie")
 								{
 									if (!used.Contains(name))
 									{
