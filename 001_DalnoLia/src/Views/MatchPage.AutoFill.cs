@@ -30,9 +30,7 @@ namespace DalnoLia.Views
 
                     IImageResizer resizer = CrossImageResizer.Current;
                     var imageBytes500 = await resizer.ResizeImageWithAspectRatioAsync(imageBytes, 500, 500);
-                    string resultUrl = await FirebaseStorageHelper.saveFile(new MemoryStream(imageBytes500), "logos");
-
-                    opponentLoadedImg = resultUrl;
+                    opponentLoadedImg = await FirebaseStorageHelper.saveFile(new MemoryStream(imageBytes500), "logos");
                     LoadedLogo.Source = opponentLoadedImg;
                 }
                 catch
@@ -135,8 +133,7 @@ namespace DalnoLia.Views
                         Squad.Clear();
                         Bench.Clear();
 
-                        var s = await client.GetStringAsync(matchUrl);
-                        document.LoadHtml(s);
+                        document.LoadHtml(await client.GetStringAsync(matchUrl));
                         var result = document.DocumentNode.SelectSingleNode("//section[contains(@class, 'report-result-logos')]/div[2]").InnerText.Trim();
                         HostGoals.Text = result.Substring(0, result.IndexOf(":"));
                         GuestGoals.Text = result.Substring(result.IndexOf(":")+1);
@@ -207,8 +204,7 @@ namespace DalnoLia.Views
                                 }
                                 catch { }
                             }
-                            var ListOfPlayers2 = ListOfPlayers.Values.ToList().Where(x => x.playerFirebase.StillInTheTeam == 1);
-                            PlayersToBeChoosen.ItemsSource = ListOfPlayers2;
+                            PlayersToBeChoosen.ItemsSource = ListOfPlayers.Values.ToList().Where(x => x.playerFirebase.StillInTheTeam == 1);
                             AllPlayersInEditedMatch = new HashSet<Player>(PlayersAvailabeForEvents.ToList());
                         }
                         catch
@@ -319,8 +315,7 @@ namespace DalnoLia.Views
         private async Task<string> GetMatchLinkFromLaczyNasPilka()
         {
             var client = new HttpClient();
-            var s = await client.GetStringAsync(Constants.scheduleUrl);
-            document.LoadHtml(s);
+            document.LoadHtml(await client.GetStringAsync(Constants.scheduleUrl));
             TextInfo culture = new CultureInfo("en-US", false).TextInfo;
             foreach (var m in document.DocumentNode.SelectNodes("//article[contains(@class, 'season__game')]"))
             {

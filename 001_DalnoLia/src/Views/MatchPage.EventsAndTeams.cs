@@ -156,10 +156,8 @@ namespace DalnoLia.Views
             {
                 // "Show less" keeps the first three events of each side. The collections are
                 // already sorted by minute, so these are the earliest events.
-                var guestList = GuestEvents.Take(3);
-                var hostList = HostEvents.Take(3);
-                BindableLayout.SetItemsSource(GuestEventsLayout, guestList);
-                BindableLayout.SetItemsSource(HostEventsLayout, hostList);
+                BindableLayout.SetItemsSource(GuestEventsLayout, GuestEvents.Take(3));
+                BindableLayout.SetItemsSource(HostEventsLayout, HostEvents.Take(3));
                 ShowMoreLess.Text = "Pokaż więcej";
             }
             else

@@ -97,11 +97,9 @@ namespace DalnoLia.Views
 
 
             }
-            string bench = teamMatchFirebase.Bench;
             // Bench IDs are separated by '§'. Empty or unknown IDs throw on the dictionary lookup
             // and are skipped by the catch.
-            string[] arrayBench = bench.Split('§');
-            foreach (string s in arrayBench)
+            foreach (string s in teamMatchFirebase.Bench.Split('§'))
             {
                 try
                 {

@@ -538,9 +538,8 @@ namespace DalnoLia.Views
                 {
                     AllPlayersInEditedMatch.Add(p);
                 }
-                List <Player> PlayersList = AllPlayersInEditedMatch.ToList();
 
-                foreach (Player player in PlayersList)
+                foreach (Player player in AllPlayersInEditedMatch.ToList())
                 {
                     if (player.OldSquadOrBench == "Squad")
                     {

@@ -308,8 +308,7 @@ public partial class MatchPage : ContentPage
 			{
 				// Players are keyed by ID, so one Player wrapper exists per member for the squad,
 				// bench and events.
-				var ListOfPlayersTemp = Constants.TeamMembers.Values.Where(x => HelpFunctions.CheckIfPlayer(x.Position));
-				foreach (var p in ListOfPlayersTemp)
+				foreach (var p in Constants.TeamMembers.Values.Where(x => HelpFunctions.CheckIfPlayer(x.Position)))
 				{
 					ListOfPlayers[p.ID] = new Player(p);
 				}
