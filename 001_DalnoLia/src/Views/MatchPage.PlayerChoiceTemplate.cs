@@ -20,11 +20,11 @@ namespace DalnoLia.Views
         public List<string> interestingLinks_list;
         public ObservableCollection<Dictionary<int,Player>> a_player = new ObservableCollection<Dictionary<int,Player>>();
         public Dictionary<int, Player> home_player = new Dictionary<int, Player> { };
-        public Dictionary<int, Player> away_player = new Dictionary<int, Player> { };
+        public Dictionary<int, Player> ospa_player = new Dictionary<int, Player> { };
         public Dictionary<int, Player> home_bench = new Dictionary<int, Player> { };
-        public Dictionary<int, Player> away_bench = new Dictionary<int, Player> { };
+        public Dictionary<int, Player> ospa_bench = new Dictionary<int, Player> { };
         public Dictionary<int, Player> selectedPlayersHome = new Dictionary<int, Player> { };
-        public Dictionary<int, Player> selectedPlayersAway = new Dictionary<int, Player> { };
+        public Dictionary<int, Player> selectedPlayersOspa = new Dictionary<int, Player> { };
         public bool transfer = true;
         public ObservableCollection<Player> players1 = new ObservableCollection<Player>();
         public ObservableCollection<Player> players2 = new ObservableCollection<Player>();
