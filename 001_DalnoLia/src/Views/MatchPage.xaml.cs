@@ -49,7 +49,7 @@ public partial class MatchPage : ContentPage
 	private PlayerFirebase SelectedPlayerPresence;
 	private PlayerOnThePitch playerOnThePitch;
 	private Label SelectedPlayerEventLabel, SelectedTypeEventLabel, GetInPlayer, GetOutPlayer;
-	private DateTime DateTimee;
+	private DateTime matchDateTime;
 	private string matchID, newDay, newDay2, matchUrl;
 	private bool addANewMatch, pageWasOpened, loadedPresenceList, editor, savedChanges, autoFilling;
 	private bool commentsMessagesOpened, preparationsMessagesOpened, addingNotToThePitch;
@@ -80,13 +80,13 @@ public partial class MatchPage : ContentPage
 		if (teamMatchFirebaseC == null)
 		{
 			// A new match defaults to today at 12:00.
-			DateTimee = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 12, 0, 0);
-			MatchTerm.Date = DateTimee;
-			MatchTime.Time = DateTimee.TimeOfDay;
+			matchDateTime = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 12, 0, 0);
+			MatchTerm.Date = matchDateTime;
+			MatchTime.Time = matchDateTime.TimeOfDay;
 		}
 		else
 		{
-			DateTimee = teamMatchFirebaseC.DateDateTime;
+			matchDateTime = teamMatchFirebaseC.DateDateTime;
 		}
 
 		teamMatchFirebase = teamMatchFirebaseC;
@@ -103,11 +103,11 @@ public partial class MatchPage : ContentPage
 		GuestTeamPicker.ItemsSource = hostGuesttemp;
 		playersOnThePitch = new() { pos1, pos2, pos3, pos4, pos5, pos6, pos7, pos8, pos9, pos10, pos11, pos12, pos13, pos14, pos15, pos16, pos17, pos18, pos19, pos20, pos21 };
 		// The lists of the page take the row templates built in code.
-		BindableLayout.SetItemTemplate(HostEventsLayout, new DataTemplate(() => new dp { root = this }.LoadDataTemplate()));
-		BindableLayout.SetItemTemplate(GuestEventsLayout, new DataTemplate(() => new MatchEventTemplate { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(HostEventsLayout, new DataTemplate(() => new HostEventTemplate { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(GuestEventsLayout, new DataTemplate(() => new GuestEventTemplate { root = this }.LoadDataTemplate()));
 		BindableLayout.SetItemTemplate(SquadLayout, CreatePlayerTemplate());
 		BindableLayout.SetItemTemplate(BenchLayout, CreatePlayerTemplate());
-		BindableLayout.SetItemTemplate(ListOfPresentPlayers, new DataTemplate(() => new dv { root = this }.LoadDataTemplate()));
+		BindableLayout.SetItemTemplate(ListOfPresentPlayers, new DataTemplate(() => new PresentPlayerTemplate { root = this }.LoadDataTemplate()));
 		BindableLayout.SetItemTemplate(ListOfUndefiniedPlayers, CreatePresenceItemTemplate());
 		BindableLayout.SetItemTemplate(ListOfAbsentPlayers, CreateAbsentPresenceItemTemplate());
 		PlayersToBeChoosen.ItemTemplate = CreatePlayerChoiceTemplate();
@@ -115,17 +115,17 @@ public partial class MatchPage : ContentPage
 		PlayersForSubstitute.ItemTemplate = CreateSubstitutePlayerTemplate();
 	}
 
-	private sealed partial class dp
+	private sealed partial class HostEventTemplate
 	{
 		internal MatchPage root;
 	}
 
-	private sealed partial class MatchEventTemplate
+	private sealed partial class GuestEventTemplate
 	{
 		internal MatchPage root;
 	}
 
-	private sealed partial class dv
+	private sealed partial class PresentPlayerTemplate
 	{
 		internal MatchPage root;
 	}
@@ -193,7 +193,7 @@ public partial class MatchPage : ContentPage
 	{
 		try
 		{
-			List<string> worksWords;
+			List<string> titleWords;
 			// Attendance is rebuilt only while the match is less than 15 days in the past; for a
 			// match on the 1st this holds through the 15th, and from the 16th the stored lists are
 			// kept as they are.
@@ -203,14 +203,14 @@ public partial class MatchPage : ContentPage
 				loadedPresenceList = true;
 				var conti = true;
 				var team = teamMatchFirebase.Host == "Maratończyk Brzeźno" ? teamMatchFirebase.Guest : teamMatchFirebase.Host;
-				worksWords = new List<string>();
+				titleWords = new List<string>();
 				var used = new HashSet<string>();
 				AbsentPlayers.Clear();
 				PresentPlayers.Clear();
 				UndefiniedPlayers.Clear();
 				// Activity older than 15 days before the match ends the scan: for a match on the
 				// 20th, the first message dated before the 5th stops the paging.
-				var matchDate = teamMatchFirebase.DateDateTime.AddDays(-15);
+				var windowStart = teamMatchFirebase.DateDateTime.AddDays(-15);
 				var i = -1;
 				// Pages are read with an increasing index until a message older than the window is
 				// found, or until a page comes back empty. They are read unfiltered: a tag filter
@@ -233,7 +233,7 @@ public partial class MatchPage : ContentPage
 							// with a shorter or different date throws and is skipped by the empty
 							// catch.
 							var s = DateTime.ParseExact(message.Date.Substring(0, 10), "yyyy.MM.dd", System.Globalization.CultureInfo.InvariantCulture);
-							if (DateTime.Compare(s, matchDate) < 0)
+							if (DateTime.Compare(s, windowStart) < 0)
 							{
 								conti = false;
 								break;
@@ -245,9 +245,9 @@ public partial class MatchPage : ContentPage
 								// The title is read as two name words followed by a verb: "będzie"
 								// marks the player present and "nie" marks them absent. Other
 								// titles are ignored.
-								worksWords = new List<string>(message.Title.Split(' '));
-								var name = worksWords[0] + " " + worksWords[1];
-								if (worksWords[2] == "będzie")
+								titleWords = new List<string>(message.Title.Split(' '));
+								var name = titleWords[0] + " " + titleWords[1];
+								if (titleWords[2] == "będzie")
 								{
 									if (!used.Contains(name))
 									{
@@ -258,7 +258,7 @@ public partial class MatchPage : ContentPage
 										used.Add(name);
 									}
 								}
-								else if (worksWords[2] == "nie")
+								else if (titleWords[2] == "nie")
 								{
 									if (!used.Contains(name))
 									{
@@ -308,8 +308,7 @@ public partial class MatchPage : ContentPage
 			{
 				// Players are keyed by ID, so one Player wrapper exists per member for the squad,
 				// bench and events.
-				var ListOfPlayersTemp = Constants.TeamMembers.Values.Where(x => HelpFunctions.CheckIfPlayer(x.Position));
-				foreach (var p in ListOfPlayersTemp)
+				foreach (var p in Constants.TeamMembers.Values.Where(x => HelpFunctions.CheckIfPlayer(x.Position)))
 				{
 					ListOfPlayers[p.ID] = new Player(p);
 				}
