@@ -22,7 +22,7 @@ namespace DalnoLia.Droid.Dependencies
     /// </summary>
     public class FirestoreAcademy : Java.Lang.Object, IFirestoreAcademy, IOnCompleteListener
     {
-        bool hasReadPosts = false;
+        bool hasReadAcademies = false;
         /// <summary>
         /// A new list for each call, so repeated calls return each ID once.
         /// </summary>
@@ -42,24 +42,24 @@ namespace DalnoLia.Droid.Dependencies
                 }
                 catch { }
             }
-            hasReadPosts = true;
+            hasReadAcademies = true;
         }
         
         public async Task<List<string>> ReadAvailableAcademies()
         {
             academies = new List<string>();
-            hasReadPosts = false;
+            hasReadAcademies = false;
             try
             {
                 FirebaseFirestore.Instance.Collection("Academy").Get().AddOnCompleteListener(this);
             }
-            catch { hasReadPosts = true; }
+            catch { hasReadAcademies = true; }
 
             // Polls for up to about 5 s.
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts) break;
+                if (hasReadAcademies) break;
             }
             return academies;
         }

@@ -51,7 +51,7 @@ namespace DalnoLia.Droid.Dependencies
             }
         }
 
-        bool hasReadPosts = false;
+        bool hasReadActivities = false;
         /// <summary>
         /// Advanced past every post read, kept or not, so the next page follows this one also
         /// when a tag filter kept none of its posts.
@@ -116,13 +116,13 @@ namespace DalnoLia.Droid.Dependencies
                 }
                 catch { }
             }
-            hasReadPosts = true;
+            hasReadActivities = true;
         }
         
         public async Task<List<ActivityFirebase>> ReadActivities(int index, string tagg)
         {
             list.Clear();
-            hasReadPosts = false;
+            hasReadActivities = false;
             tag = tagg;
             try
             {
@@ -143,12 +143,12 @@ namespace DalnoLia.Droid.Dependencies
                         FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Activities").Collection("Activities").OrderBy("date", Query.Direction.Descending).StartAfter(lastVisible).Limit(10).Get().AddOnCompleteListener(this);
                 }
             }
-            catch { hasReadPosts = true; }
+            catch { hasReadActivities = true; }
 
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts) break;
+                if (hasReadActivities) break;
             }
             // The same list instance is cleared on the next call, so callers must copy it before
             // reading again.

@@ -13,7 +13,7 @@ namespace DalnoLia.Droid.Dependencies
     public class FirestoreFan : Java.Lang.Object, IFirestoreFan, IOnCompleteListener
     {
         FanFirebase fan = new FanFirebase();
-        bool hasReadPosts;
+        bool hasReadFan;
 
         public async Task<bool> Insert(FanFirebase fanFirebase)
         {
@@ -54,12 +54,12 @@ namespace DalnoLia.Droid.Dependencies
             {
                 fan = null;
             }
-            hasReadPosts = true;
+            hasReadFan = true;
         }
 
         public async Task<FanFirebase> ReadTheFan(string id)
         {
-            hasReadPosts = false;
+            hasReadFan = false;
             try
             {
                 FirebaseFirestore.Instance.Collection("Fans").Document(id).Get().AddOnCompleteListener(this);
@@ -67,13 +67,13 @@ namespace DalnoLia.Droid.Dependencies
             catch
             {
 
-                hasReadPosts = true;
+                hasReadFan = true;
             }
 
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts) break;
+                if (hasReadFan) break;
             }
 
             return fan;

@@ -37,7 +37,7 @@ namespace DalnoLia.Droid.Dependencies
             }
         }
 
-        bool hasReadPosts;
+        bool hasReadMessages;
 
         public void OnComplete(Android.Gms.Tasks.Task task)
         {
@@ -84,12 +84,12 @@ namespace DalnoLia.Droid.Dependencies
             {
                 list.Clear();
             }
-            hasReadPosts = true;
+            hasReadMessages = true;
         }
 
         public async Task<List<MessageFirebase>> ReadMessages(int index)
         {
-            hasReadPosts = false;
+            hasReadMessages = false;
             list.Clear();
             try
             {
@@ -111,13 +111,13 @@ namespace DalnoLia.Droid.Dependencies
             }
             catch
             {
-                hasReadPosts = true;
+                hasReadMessages = true;
             }
 
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts) break;
+                if (hasReadMessages) break;
             }
 
             if (index == 0)

@@ -19,7 +19,7 @@ namespace DalnoLia.Droid.Dependencies
         /// instance loads only the team list.
         /// </summary>
         public static bool readingLeagueInfo = true;
-        bool hasReadPosts = false;
+        bool hasReadLeague = false;
         /// <summary>
         /// The league info query, so that its answer is told from the team list's also when it
         /// comes after its wait has ended.
@@ -77,8 +77,8 @@ namespace DalnoLia.Droid.Dependencies
                         Constants.MainLeague = postItemsDoc.Get("league").ToString();
                         Constants.leagueUrl = postItemsDoc.Get("url").ToString();
                         Constants.scheduleUrl = postItemsDoc.Get("scheduleUrl").ToString();
-                        hasReadPosts = true;
-                        // Returns early, so hasReadPosts is set here rather than by the line at
+                        hasReadLeague = true;
+                        // Returns early, so hasReadLeague is set here rather than by the line at
                         // the end of the method.
                         return;
                     }
@@ -98,11 +98,11 @@ namespace DalnoLia.Droid.Dependencies
             }
             // Set even when the task failed, so Read stops waiting at once instead of running out
             // the full poll.
-            hasReadPosts = true;
+            hasReadLeague = true;
         }
         public async Task Read()
         {
-            hasReadPosts = false;
+            hasReadLeague = false;
 
             if (readingLeagueInfo)
             {
@@ -117,11 +117,11 @@ namespace DalnoLia.Droid.Dependencies
                     leagueInfoQuery.AddOnCompleteListener(this);
                 }
                 // Polls every 100 ms for at most 50 rounds, so the wait ends after about five
-                // seconds even if OnComplete never sets hasReadPosts.
+                // seconds even if OnComplete never sets hasReadLeague.
                 for (int i = 0; i < 50; i++)
                 {
                     await Task.Delay(100);
-                    if (hasReadPosts)
+                    if (hasReadLeague)
                         break;
                 }
 
@@ -131,7 +131,7 @@ namespace DalnoLia.Droid.Dependencies
             }
             // Reset before the team query so the signal from the league read cannot end this
             // second wait.
-            hasReadPosts = false;
+            hasReadLeague = false;
 
             if (Constants.Academy == "")
                 FirebaseFirestore.Instance.Collection(Constants.Season).Document("LeagueTeams").Collection("LeagueTeams").Get().AddOnCompleteListener(this);
@@ -140,7 +140,7 @@ namespace DalnoLia.Droid.Dependencies
             for (int i = 0; i < 50; i++)
             {
                 await Task.Delay(100);
-                if (hasReadPosts)
+                if (hasReadLeague)
                     break;
             }
         }

@@ -14,7 +14,7 @@ namespace DalnoLia.Droid.Dependencies
 {
     public class FirestoreMatch : Java.Lang.Object, IFirestoreMatch, IOnCompleteListener
     {
-        private bool hasReadPosts = false;
+        private bool hasReadMatches = false;
         private MatchFirebase matchFirebasee;
         private string matchday;
         private List<MatchFirebase> list;
@@ -110,7 +110,7 @@ namespace DalnoLia.Droid.Dependencies
 
             LeaguePage.Matches[matchday] = list;
 
-            hasReadPosts = true;
+            hasReadMatches = true;
         }
 
         public async System.Threading.Tasks.Task Read(string matchday)
@@ -118,7 +118,7 @@ namespace DalnoLia.Droid.Dependencies
             // A matchday cached empty (its read failed, timed out or found nothing yet) is read again.
             if (!LeaguePage.Matches.ContainsKey(matchday) || LeaguePage.Matches[matchday].Count == 0)
             {
-                hasReadPosts = false;
+                hasReadMatches = false;
                 this.matchday = matchday;
 
                 list = new List<MatchFirebase>();
@@ -133,7 +133,7 @@ namespace DalnoLia.Droid.Dependencies
                 {
                     await System.Threading.Tasks.Task.Delay(100);
 
-                    if (hasReadPosts)
+                    if (hasReadMatches)
                         break;
                 }
             }

@@ -17,7 +17,7 @@ namespace DalnoLia.Droid.Dependencies
     public class FirestoreMessage : Java.Lang.Object, IFirestoreMessage, IOnCompleteListener
     {
         private List<MessageFirebase> list = new List<MessageFirebase>();
-        bool hasReadPosts;
+        bool hasReadMessages;
         /// <summary>
         /// The first argument picks the target subcollection. "Preparations" maps to
         /// Matches/Messages, "Comments" to Matches/Comments, "Training" to Trainings/Comments and
@@ -110,7 +110,7 @@ namespace DalnoLia.Droid.Dependencies
                 list.Clear();
             }
 
-            hasReadPosts = true;
+            hasReadMessages = true;
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace DalnoLia.Droid.Dependencies
         public async Task<List<MessageFirebase>> ReadMessages(string training_preparations_comments, string trainingMatchId)
         {
             list.Clear();
-            hasReadPosts = false;
+            hasReadMessages = false;
             try
             {
                 if (Constants.Academy == "")
@@ -170,7 +170,7 @@ namespace DalnoLia.Droid.Dependencies
                 }
             }
 
-            catch { hasReadPosts = true; }
+            catch { hasReadMessages = true; }
 
 
             // Waits up to about 5 s in 100 ms steps. Results arriving after that still go into the
@@ -178,7 +178,7 @@ namespace DalnoLia.Droid.Dependencies
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts)
+                if (hasReadMessages)
                     break;
             }
             return list;

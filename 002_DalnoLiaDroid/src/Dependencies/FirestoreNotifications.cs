@@ -24,7 +24,7 @@ namespace DalnoLia.Droid.Dependencies
     /// </summary>
     public class FirestoreNotifications : Java.Lang.Object, IFirestoreNotifications, IOnCompleteListener
     {
-        bool hasReadPosts = false;
+        bool hasReadTimes = false;
         public void OnComplete(Android.Gms.Tasks.Task task)
         {
             if (task.IsSuccessful)
@@ -57,11 +57,11 @@ namespace DalnoLia.Droid.Dependencies
                     }
                 }
             }
-            hasReadPosts = true;
+            hasReadTimes = true;
         }
         public async System.Threading.Tasks.Task Read()
         {
-            hasReadPosts = false;
+            hasReadTimes = false;
             if (Constants.Academy == "")
                 FirebaseFirestore.Instance.Collection("Constants").Get().AddOnCompleteListener(this);
             else
@@ -70,7 +70,7 @@ namespace DalnoLia.Droid.Dependencies
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts) break;
+                if (hasReadTimes) break;
             }
         }
         public async Task<bool> Update()

@@ -15,7 +15,7 @@ namespace DalnoLia.Droid.Dependencies
 {
     public class FirestorePlayer : Java.Lang.Object, IFirestorePlayer, IOnCompleteListener
     {
-        private bool hasReadPosts = false;
+        private bool hasReadPlayers = false;
 
         public async Task<bool> Delete(PlayerFirebase playerFirebase)
         {
@@ -157,12 +157,12 @@ namespace DalnoLia.Droid.Dependencies
                 }
             }
 
-            hasReadPosts = true;
+            hasReadPlayers = true;
         }
 
         public async System.Threading.Tasks.Task ReadAllPlayers()
         {
-            hasReadPosts = false;
+            hasReadPlayers = false;
             if (Constants.Academy == "")
                 FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Get().AddOnCompleteListener(this);
             else
@@ -172,7 +172,7 @@ namespace DalnoLia.Droid.Dependencies
             {
                 await System.Threading.Tasks.Task.Delay(100);
 
-                if (hasReadPosts)
+                if (hasReadPlayers)
                     break;
             }
         }

@@ -30,7 +30,7 @@ namespace DalnoLia.Droid.Dependencies
         public static DocumentSnapshot lastVisible;
         private List<MessageFirebase> listOfMessages = new List<MessageFirebase>();
         private List<LastMessageFirebase> listOfLastMessages = new List<LastMessageFirebase>();
-        bool hasReadPosts, hasReadPosts2;
+        bool hasReadLastMessages, hasReadMessages;
         /// <summary>
         /// Tells OnComplete which kind of result it is handling. It is static and shared, so a
         /// private-chat read and a last-message read running together would mix their results.
@@ -152,9 +152,9 @@ namespace DalnoLia.Droid.Dependencies
             }
             catch { }
             if (!readingLastMessages)
-                hasReadPosts2 = true;
+                hasReadMessages = true;
             else
-                hasReadPosts = true;
+                hasReadLastMessages = true;
         }
         /// <summary>
         /// Runs two queries in sequence, first for chats where the user is player1 and then for
@@ -163,7 +163,7 @@ namespace DalnoLia.Droid.Dependencies
         /// </summary>
         public async Task<List<LastMessageFirebase>> ReadLastMessages()
         {
-            hasReadPosts = false;
+            hasReadLastMessages = false;
             readingLastMessages = true;
             listOfLastMessages.Clear();
             whichPlayer = "player2";
@@ -184,16 +184,16 @@ namespace DalnoLia.Droid.Dependencies
                     .Get().AddOnCompleteListener(this);
                 }
             }
-            catch { hasReadPosts = true; }
+            catch { hasReadLastMessages = true; }
             // Polls every 100 ms for up to 50 rounds, about 5 s. If the query is slower, its
             // results can land in the list after the method has returned.
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts)
+                if (hasReadLastMessages)
                     break;
             }
-            hasReadPosts = false;
+            hasReadLastMessages = false;
             whichPlayer = "player1";
             try
             {
@@ -213,11 +213,11 @@ namespace DalnoLia.Droid.Dependencies
                 }
 
             }
-            catch { hasReadPosts = true; }
+            catch { hasReadLastMessages = true; }
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts)
+                if (hasReadLastMessages)
                     break;
             }
             readingLastMessages = false;
@@ -234,7 +234,7 @@ namespace DalnoLia.Droid.Dependencies
         /// </summary>
         public async Task<List<MessageFirebase>> ReadMessages(string id, int index)
         {
-            hasReadPosts2 = false;
+            hasReadMessages = false;
             readingLastMessages = false;
             listOfMessages.Clear();
             try
@@ -270,12 +270,12 @@ namespace DalnoLia.Droid.Dependencies
                 }
             }
 
-            catch { hasReadPosts2 = true; }
+            catch { hasReadMessages = true; }
 
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts2)
+                if (hasReadMessages)
                     break;
             }
             if (index == 0)

@@ -20,7 +20,7 @@ namespace DalnoLia.Droid.Dependencies
         /// are dropped, so a repeated completion cannot add the same match twice.
         /// </summary>
         public static HashSet<string> matchesSet = new HashSet<string>();
-        bool hasReadPosts;
+        bool hasReadMatches;
         public async Task<bool> Delete(TeamMatchFirebase teamMatchFirebase)
         {
             try
@@ -153,12 +153,12 @@ namespace DalnoLia.Droid.Dependencies
                     }
                 }
             }
-            hasReadPosts = true;
+            hasReadMatches = true;
         }
 
         public async Task ReadAllTeamMatches()
         {
-            hasReadPosts = false;
+            hasReadMatches = false;
             list.Clear();
             // Clearing the seen set is what lets a full reload re-add every match.
             matchesSet.Clear();
@@ -173,7 +173,7 @@ namespace DalnoLia.Droid.Dependencies
             for (int i = 0; i < 50; i++)
             {
                 await Task.Delay(100);
-                if (hasReadPosts)
+                if (hasReadMatches)
                     break;
             }
             try

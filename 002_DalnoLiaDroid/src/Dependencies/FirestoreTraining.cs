@@ -76,10 +76,10 @@ namespace DalnoLia.Droid.Dependencies
         }
 
         /// <summary>
-        /// hasReadPosts is the only signal between the listener callback and the polling loop in
+        /// hasReadTrainings is the only signal between the listener callback and the polling loop in
         /// ReadAllTrainings.
         /// </summary>
-        bool hasReadPosts = false;
+        bool hasReadTrainings = false;
         List<TrainingFirebase> list = new List<TrainingFirebase>();
         /// <summary>
         /// Static, so it is shared by every instance. It keeps one entry per document ID within a
@@ -141,13 +141,13 @@ namespace DalnoLia.Droid.Dependencies
             }
             // Set even when the task failed, so the waiter stops early and publishes whatever is
             // in list.
-            hasReadPosts = true;
+            hasReadTrainings = true;
         }
         public async System.Threading.Tasks.Task ReadAllTrainings()
         {
             // Reset before the query starts, so a stale flag or leftover entries from an earlier
             // read cannot end the wait or leak into the result.
-            hasReadPosts = false;
+            hasReadTrainings = false;
             list.Clear();
             trainingsSet.Clear();
             if (Constants.Academy == "")
@@ -160,7 +160,7 @@ namespace DalnoLia.Droid.Dependencies
             for (int i = 0; i < 50; i++)
             {
                 await System.Threading.Tasks.Task.Delay(100);
-                if (hasReadPosts) break;
+                if (hasReadTrainings) break;
             }
             try
             {
