@@ -35,9 +35,9 @@ namespace DalnoLia.Droid.Dependencies
                 QuerySnapshot documents = (QuerySnapshot)task.Result;
                 try
                 {
-                    foreach (DocumentSnapshot i in documents.Documents)
+                    foreach (DocumentSnapshot document in documents.Documents)
                     {
-                        academies.Add(i.Id);
+                        academies.Add(document.Id);
                     }
                 }
                 catch { }

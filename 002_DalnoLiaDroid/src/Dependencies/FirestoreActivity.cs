@@ -27,7 +27,7 @@ namespace DalnoLia.Droid.Dependencies
         {
             try
             {
-                var postDocument = new Dictionary<string, Java.Lang.Object>
+                var activityDocument = new Dictionary<string, Java.Lang.Object>
                 {
                     { "date", activityFirebase.Date },
                     { "title", activityFirebase.Title },
@@ -35,14 +35,14 @@ namespace DalnoLia.Droid.Dependencies
                     { "authorID", activityFirebase.AuthorID },
                     { "tag",activityFirebase.Tag },
                 };
-                // Each post gets a random GUID document ID, so repeated inserts never overwrite
+                // Each activity gets a random GUID document ID, so repeated inserts never overwrite
                 // each other.
                 if (Constants.Academy == "")
                     FirebaseFirestore.Instance.Collection(Constants.Season).Document("Activities").Collection("Activities")
-                        .Document(Guid.NewGuid().ToString()).Set(new HashMap(postDocument));
+                        .Document(Guid.NewGuid().ToString()).Set(new HashMap(activityDocument));
                 else
                     FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Activities").Collection("Activities")
-                        .Document(Guid.NewGuid().ToString()).Set(new HashMap(postDocument));
+                        .Document(Guid.NewGuid().ToString()).Set(new HashMap(activityDocument));
                 return true;
             }
             catch (Exception ex)
@@ -68,45 +68,45 @@ namespace DalnoLia.Droid.Dependencies
                 QuerySnapshot documents = (QuerySnapshot)task.Result;
                 try
                 {
-                    foreach (DocumentSnapshot i in documents.Documents)
+                    foreach (DocumentSnapshot document in documents.Documents)
                     {
-                        lastVisible = i;
+                        lastVisible = document;
                         try
                         {
-                            ActivityFirebase post = new ActivityFirebase
+                            ActivityFirebase activity = new ActivityFirebase
                             {
-                                Date = i.Get("date").ToString(),
-                                Title = i.Get("title").ToString(),
-                                Content = i.Get("content").ToString(),
-                                AuthorID = i.Get("authorID").ToString(),
-                                Tag = i.Get("tag").ToString()
+                                Date = document.Get("date").ToString(),
+                                Title = document.Get("title").ToString(),
+                                Content = document.Get("content").ToString(),
+                                AuthorID = document.Get("authorID").ToString(),
+                                Tag = document.Get("tag").ToString()
                             };
                             try
                             {
                                 // Activity dates use "yyyy.MM.dd.HH.mm". A post with another
                                 // format, or an author missing from TeamMembers, is dropped
                                 // silently by the catch.
-                                var datetime = DateTime.ParseExact(post.Date, "yyyy.MM.dd.HH.mm", System.Globalization.CultureInfo.InvariantCulture);
-                                post.DateString = datetime.ToString("dd.MM.yyyy, HH:mm");
-                                post.PlayerFirebase = Constants.TeamMembers[post.AuthorID];
+                                var datetime = DateTime.ParseExact(activity.Date, "yyyy.MM.dd.HH.mm", System.Globalization.CultureInfo.InvariantCulture);
+                                activity.DateString = datetime.ToString("dd.MM.yyyy, HH:mm");
+                                activity.PlayerFirebase = Constants.TeamMembers[activity.AuthorID];
 
                                 // Ordinal comparison on the sortable date string marks posts newer
                                 // than the user's last visit.
-                                if (string.Compare(post.Date, User.lastActivitiesOpenedTime) > 0)
-                                    post.IsNew = true;
+                                if (string.Compare(activity.Date, User.lastActivitiesOpenedTime) > 0)
+                                    activity.IsNew = true;
 
                                 // Filtering happens client-side after Limit(10), so a tagged page
                                 // can hold fewer than 10 posts, or none.
                                 if (tag != "")
                                 {
-                                    if (post.Tag.Contains(tag))
+                                    if (activity.Tag.Contains(tag))
                                     {
-                                        list.Add(post);
+                                        list.Add(activity);
                                     }
                                 }
                                 else
                                 {
-                                    list.Add(post);
+                                    list.Add(activity);
                                 }
                             }
                             catch { }
@@ -119,11 +119,11 @@ namespace DalnoLia.Droid.Dependencies
             hasReadActivities = true;
         }
         
-        public async Task<List<ActivityFirebase>> ReadActivities(int index, string tagg)
+        public async Task<List<ActivityFirebase>> ReadActivities(int index, string tag)
         {
             list.Clear();
             hasReadActivities = false;
-            tag = tagg;
+            this.tag = tag;
             try
             {
                 // Index 0 starts from the newest posts. Any other index continues after

@@ -36,19 +36,19 @@ namespace DalnoLia.Droid.Dependencies
                 Dictionary<string, Java.Lang.Object> docData = new Dictionary<string, Java.Lang.Object>();
                 docData.Add("logo", logo);
                 docData.Add("name", name);
-                DocumentReference leagueTeams;
+                DocumentReference teamReference;
                 // An empty Academy means the season collection sits at the root; otherwise it is
                 // nested under that academy's document.
                 if (Constants.Academy == "")
-                    leagueTeams = FirebaseFirestore.Instance.Collection(Constants.Season).Document("LeagueTeams").Collection("LeagueTeams").Document(name);
+                    teamReference = FirebaseFirestore.Instance.Collection(Constants.Season).Document("LeagueTeams").Collection("LeagueTeams").Document(name);
                 else
-                    leagueTeams = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("LeagueTeams").Collection("LeagueTeams").Document(name);
+                    teamReference = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("LeagueTeams").Collection("LeagueTeams").Document(name);
                 // The local cache is updated before the write is started and whatever its outcome,
                 // so true means only that no exception was thrown here.
                 Constants.LeagueTeams[name] = new LeagueTeamFirebase() { Name = name, Logo = logo, matches = new List<MatchFirebase>() };
                 // The Firestore Task is not awaited, so a failed write never reaches the catch
                 // below.
-                leagueTeams.Set(new HashMap(docData));
+                teamReference.Set(new HashMap(docData));
                 return true;
             }
             catch
@@ -65,18 +65,18 @@ namespace DalnoLia.Droid.Dependencies
             if (task.IsSuccessful)
             {
                 QuerySnapshot snapshot = (QuerySnapshot)task.Result;
-                foreach (DocumentSnapshot postItemsDoc in snapshot.Documents)
+                foreach (DocumentSnapshot document in snapshot.Documents)
                 {
                     if (task == leagueInfoQuery)
                     {
                         // Only the document with id "LeagueTeams" holds the league name and the
                         // two links; every other document in the season collection is skipped.
-                        if (postItemsDoc.Id != "LeagueTeams")
+                        if (document.Id != "LeagueTeams")
                             continue;
 
-                        Constants.MainLeague = postItemsDoc.Get("league").ToString();
-                        Constants.leagueUrl = postItemsDoc.Get("url").ToString();
-                        Constants.scheduleUrl = postItemsDoc.Get("scheduleUrl").ToString();
+                        Constants.MainLeague = document.Get("league").ToString();
+                        Constants.leagueUrl = document.Get("url").ToString();
+                        Constants.scheduleUrl = document.Get("scheduleUrl").ToString();
                         hasReadLeague = true;
                         // Returns early, so hasReadLeague is set here rather than by the line at
                         // the end of the method.
@@ -86,13 +86,13 @@ namespace DalnoLia.Droid.Dependencies
                     {
                         LeagueTeamFirebase leagueTeam = new LeagueTeamFirebase()
                         {
-                            Logo = postItemsDoc.Get("logo").ToString(),
-                            Name = postItemsDoc.Get("name").ToString(),
+                            Logo = document.Get("logo").ToString(),
+                            Name = document.Get("name").ToString(),
                             matches = new List<MatchFirebase>()
                         };
                         // Keyed by document id, which Insert sets to the team name, so a reload
                         // replaces entries instead of adding duplicates.
-                        Constants.LeagueTeams[postItemsDoc.Id] = leagueTeam;
+                        Constants.LeagueTeams[document.Id] = leagueTeam;
                     }
                 }
             }

@@ -15,7 +15,6 @@ namespace DalnoLia.Droid.Dependencies
     public class FirestoreMatch : Java.Lang.Object, IFirestoreMatch, IOnCompleteListener
     {
         private bool hasReadMatches = false;
-        private MatchFirebase matchFirebasee;
         private string matchday;
         private List<MatchFirebase> list;
 
@@ -24,12 +23,12 @@ namespace DalnoLia.Droid.Dependencies
             try
             {
                 LeaguePage.Matches[matchFirebase.Matchday].Remove(matchFirebase);
-                DocumentReference data;
+                DocumentReference matchReference;
                 if (Constants.Academy == "")
-                    data = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
+                    matchReference = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
                 else
-                    data = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
-                data.Delete();
+                    matchReference = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
+                matchReference.Delete();
                 return true;
             }
             catch
@@ -56,12 +55,12 @@ namespace DalnoLia.Droid.Dependencies
 
                 LeaguePage.Matches[matchFirebase.Matchday].Add(matchFirebase);
 
-                DocumentReference post;
+                DocumentReference matchReference;
                 if (Constants.Academy == "")
-                    post = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
+                    matchReference = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
                 else
-                    post = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
-                post.Set(new HashMap(data));
+                    matchReference = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
+                matchReference.Set(new HashMap(data));
 
                 return true;
             }
@@ -81,7 +80,7 @@ namespace DalnoLia.Droid.Dependencies
                 {
                     try
                     {
-                        matchFirebasee = new MatchFirebase()
+                        var match = new MatchFirebase()
                         {
                             ID = document.Id,
                             Date = document.Get("date").ToString(),
@@ -91,16 +90,16 @@ namespace DalnoLia.Droid.Dependencies
                             HostGoals = (int)document.Get("hostGoals")
                         };
 
-                        matchFirebasee.Date = string.IsNullOrWhiteSpace(matchFirebasee.Date) 
+                        match.Date = string.IsNullOrWhiteSpace(match.Date) 
                             ? "Brak daty" 
-                            : matchFirebasee.Date;
+                            : match.Date;
 
-                        matchFirebasee.HostLogo = Constants.LeagueTeams[matchFirebasee.Host].Logo;
-                        matchFirebasee.GuestLogo = Constants.LeagueTeams[matchFirebasee.Guest].Logo;
+                        match.HostLogo = Constants.LeagueTeams[match.Host].Logo;
+                        match.GuestLogo = Constants.LeagueTeams[match.Guest].Logo;
 
-                        matchFirebasee.Matchday = matchday;
+                        match.Matchday = matchday;
 
-                        list.Add(matchFirebasee);
+                        list.Add(match);
                     }
                     catch
                     {
@@ -157,12 +156,12 @@ namespace DalnoLia.Droid.Dependencies
 
                 LeaguePage.Matches[matchFirebase.Matchday][LeaguePage.Matches[matchFirebase.Matchday].IndexOf(matchFirebase)] = matchFirebase;
 
-                DocumentReference data2;
+                DocumentReference matchReference;
                 if (Constants.Academy == "")
-                    data2 = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
+                    matchReference = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
                 else
-                    data2 = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
-                data2.Update(data);
+                    matchReference = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Matchdays").Collection(matchFirebase.Matchday).Document(matchFirebase.ID);
+                matchReference.Update(data);
 
                 return true;
             }

@@ -26,11 +26,10 @@ namespace DalnoLia.Droid.Dependencies
         public async Task<bool> Insert(string training_preparations_comments, string trainingMatchId, MessageFirebase messageFirebase)
         {
 
-            var dictionary = new Dictionary<string, Java.Lang.Object>();
-            dictionary.Add("authorID", messageFirebase.AuthorID);
-            dictionary.Add("content", messageFirebase.Content);
-            dictionary.Add("date", messageFirebase.Date);
-            var item = dictionary;
+            var messageDocument = new Dictionary<string, Java.Lang.Object>();
+            messageDocument.Add("authorID", messageFirebase.AuthorID);
+            messageDocument.Add("content", messageFirebase.Content);
+            messageDocument.Add("date", messageFirebase.Date);
 
             // The Set calls are not awaited, so true only means the write was started.
             try
@@ -41,16 +40,16 @@ namespace DalnoLia.Droid.Dependencies
                 {
 
                     if (training_preparations_comments == "Preparations")
-                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Matches").Document(trainingMatchId).Collection("Messages").Document(messageFirebase.ID).Set(new HashMap(item));
+                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Matches").Document(trainingMatchId).Collection("Messages").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
 
                     else if (training_preparations_comments == "Comments")
-                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Matches").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(item));
+                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Matches").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
 
                     else if (training_preparations_comments == "Training")
-                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Trainings").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(item));
+                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Trainings").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
 
                     else if (training_preparations_comments == "Post")
-                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Posts").Collection("Posts").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(item));
+                        FirebaseFirestore.Instance.Collection(Constants.Season).Document("Posts").Collection("Posts").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
 
                     else
                         return false;
@@ -58,16 +57,16 @@ namespace DalnoLia.Droid.Dependencies
                 else
                 {
                     if (training_preparations_comments == "Preparations")
-                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Matches").Document(trainingMatchId).Collection("Messages").Document(messageFirebase.ID).Set(new HashMap(item));
+                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Matches").Document(trainingMatchId).Collection("Messages").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
 
                     else if (training_preparations_comments == "Comments")
-                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Matches").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(item));
+                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Matches").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
 
                     else if (training_preparations_comments == "Training")
-                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Trainings").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(item));
+                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Trainings").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
 
                     else if (training_preparations_comments == "Post")
-                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Posts").Collection("Posts").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(item));
+                        FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Posts").Collection("Posts").Document(trainingMatchId).Collection("Comments").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
 
                     else
                         return false;
@@ -88,8 +87,7 @@ namespace DalnoLia.Droid.Dependencies
             if (task.IsSuccessful)
             {
                 // Documents found
-                var result = task.Result;
-                QuerySnapshot documents = (QuerySnapshot)result; try
+                QuerySnapshot documents = (QuerySnapshot)task.Result; try
                 {
                     foreach (var document in documents.Documents)
                     {

@@ -77,7 +77,7 @@ namespace DalnoLia.Droid.Dependencies
         {
             try
             {
-                var postDocument = new Dictionary<string, Java.Lang.Object>
+                var timesDocument = new Dictionary<string, Java.Lang.Object>
                 {
                     { "LastActivityTime", LastAddedTimes.LastActivityTime },
                     { "LastMessagesTime", LastAddedTimes.LastMessagesTime },
@@ -88,9 +88,9 @@ namespace DalnoLia.Droid.Dependencies
                 // Update() overwrites all five times at once and is not awaited. True only means
                 // the request was sent.
                 if (Constants.Academy == "")
-                    FirebaseFirestore.Instance.Collection("Constants").Document("Constants").Update(postDocument);
+                    FirebaseFirestore.Instance.Collection("Constants").Document("Constants").Update(timesDocument);
                 else
-                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Update(postDocument);
+                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Update(timesDocument);
                 return true;
             }
             catch (Exception ex)

@@ -21,12 +21,12 @@ namespace DalnoLia.Droid.Dependencies
         {
             try
             {
-                DocumentReference data;
+                DocumentReference playerReference;
                 if (Constants.Academy == "")
-                    data = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
+                    playerReference = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
                 else
-                    data = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
-                data.Delete();
+                    playerReference = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
+                playerReference.Delete();
                 return true;
             }
             catch
@@ -80,12 +80,12 @@ namespace DalnoLia.Droid.Dependencies
 
                 Constants.TeamMembers[playerFirebase.ID] = playerFirebase;
 
-                DocumentReference post;
+                DocumentReference playerReference;
                 if (Constants.Academy == "")
-                    post = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
+                    playerReference = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
                 else
-                    post = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
-                post.Set(new HashMap(data));
+                    playerReference = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
+                playerReference.Set(new HashMap(data));
 
                 return true;
             }
@@ -217,12 +217,12 @@ namespace DalnoLia.Droid.Dependencies
             {
             }
             playerFirebase.IsPlayer = HelpFunctions.CheckIfPlayer(playerFirebase.Position);
-            DocumentReference post;
+            DocumentReference playerReference;
             if (Constants.Academy == "")
-                post = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
+                playerReference = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
             else
-                post = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
-            post.Set(new HashMap(data));
+                playerReference = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Players").Document(playerFirebase.ID);
+            playerReference.Set(new HashMap(data));
             return true;
         }
     }

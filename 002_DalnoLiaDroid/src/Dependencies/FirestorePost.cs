@@ -83,40 +83,40 @@ namespace DalnoLia.Droid.Dependencies
                 QuerySnapshot querySnapshot = (QuerySnapshot)task.Result;
                 try
                 {
-                    foreach (var item in querySnapshot.Documents)
+                    foreach (var document in querySnapshot.Documents)
                     {
                         try
                         {
-                            PostFirebase p = new PostFirebase
+                            PostFirebase post = new PostFirebase
                             {
-                                ID = item.Id,
-                                Date = item.Get("date").ToString(),
-                                Content = item.Get("content").ToString(),
-                                Image = item.Get("image").ToString(),
-                                Title = item.Get("title").ToString(),
-                                AddedTime = item.Get("addedTime").ToString()
+                                ID = document.Id,
+                                Date = document.Get("date").ToString(),
+                                Content = document.Get("content").ToString(),
+                                Image = document.Get("image").ToString(),
+                                Title = document.Get("title").ToString(),
+                                AddedTime = document.Get("addedTime").ToString()
                             };
                             try
                             {
-                                DateTime dt = System.DateTime.ParseExact(p.Date, "yyyy.MM.dd", System.Globalization.CultureInfo.InvariantCulture);
+                                DateTime dt = System.DateTime.ParseExact(post.Date, "yyyy.MM.dd", System.Globalization.CultureInfo.InvariantCulture);
                                 // The month name follows the current culture, while parsing uses
                                 // the invariant culture.
-                                p.DateString = dt.ToString("dd MMMM yyyy");
+                                post.DateString = dt.ToString("dd MMMM yyyy");
                             }
                             catch
                             {
-                                p.DateString = "Brak daty";
+                                post.DateString = "Brak daty";
                             }
                             // Both sides are "yyyy.MM.dd.HH.mm" strings, so ordinal order matches
                             // time order. For example, "2023.05.02.10.00" is later than
                             // "2023.05.01.23.59".
-                            if (string.Compare(p.AddedTime, User.lastPostsOpenedTime) > 0)
+                            if (string.Compare(post.AddedTime, User.lastPostsOpenedTime) > 0)
                             {
-                                p.IsNew = true;
+                                post.IsNew = true;
                             }
-                            list.Add(p);
+                            list.Add(post);
                             //śledzenie po czym page
-                            lastVisible = item;
+                            lastVisible = document;
                         }
                         catch
                         {

@@ -36,7 +36,7 @@ namespace DalnoLia.Droid.Dependencies
         /// private-chat read and a last-message read running together would mix their results.
         /// </summary>
         public static bool readingLastMessages;
-        string playerID, whichPlayer = "";
+        string otherPlayerField = "";
 
         /// <summary>
         /// Writes the message into the chat's Messages subcollection, then overwrites the chat
@@ -45,45 +45,43 @@ namespace DalnoLia.Droid.Dependencies
         /// </summary>
         public async Task<bool> Insert(string id, MessageFirebase messageFirebase)
         {
-            var dictionary = new Dictionary<string, Java.Lang.Object>();
-            dictionary.Add("authorID", messageFirebase.AuthorID);
-            dictionary.Add("content", messageFirebase.Content);
-            dictionary.Add("date", messageFirebase.Date);
-            var item = dictionary;
+            var messageDocument = new Dictionary<string, Java.Lang.Object>();
+            messageDocument.Add("authorID", messageFirebase.AuthorID);
+            messageDocument.Add("content", messageFirebase.Content);
+            messageDocument.Add("date", messageFirebase.Date);
             try
             {
                 // An empty Academy selects the root season tree; any other value nests the same
                 // path under Academy/{Academy}.
                 if (Constants.Academy == "")
                 {
-                    FirebaseFirestore.Instance.Collection(Constants.Season).Document("Private Chats").Collection("Private Chats").Document(id).Collection("Messages").Document(messageFirebase.ID).Set(new HashMap(item));
+                    FirebaseFirestore.Instance.Collection(Constants.Season).Document("Private Chats").Collection("Private Chats").Document(id).Collection("Messages").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
                 }
                 else
                 {
-                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Private Chats").Collection("Private Chats").Document(id).Collection("Messages").Document(messageFirebase.ID).Set(new HashMap(item));
+                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Private Chats").Collection("Private Chats").Document(id).Collection("Messages").Document(messageFirebase.ID).Set(new HashMap(messageDocument));
                 }
 
 
-                var dictionary2 = new Dictionary<string, Java.Lang.Object>();
+                var chatDocument = new Dictionary<string, Java.Lang.Object>();
                 // Content and author are joined with '§' so one field can hold both. OnComplete
                 // splits on the first '§', so a '§' inside the content moves part of the text into
                 // the author part.
-                dictionary2.Add("lastMessageContent", messageFirebase.Content + '§' + messageFirebase.AuthorID);
-                dictionary2.Add("lastMessageDate", messageFirebase.Date);
+                chatDocument.Add("lastMessageContent", messageFirebase.Content + '§' + messageFirebase.AuthorID);
+                chatDocument.Add("lastMessageDate", messageFirebase.Date);
                 // The chat id is taken to be the two player ids joined, with equal length. For
                 // example, a 40-character id gives player1 = characters 0–19 and player2 =
                 // characters 20–39. With an odd length, the extra character goes to player2.
-                dictionary2.Add("player1", id.Substring(0, id.Length / 2));
-                dictionary2.Add("player2", id.Substring(id.Length / 2));
-                item = dictionary2;
+                chatDocument.Add("player1", id.Substring(0, id.Length / 2));
+                chatDocument.Add("player2", id.Substring(id.Length / 2));
 
                 if (Constants.Academy == "")
                 {
-                    FirebaseFirestore.Instance.Collection(Constants.Season).Document("Private Chats").Collection("Private Chats").Document(id).Set(new HashMap(item));
+                    FirebaseFirestore.Instance.Collection(Constants.Season).Document("Private Chats").Collection("Private Chats").Document(id).Set(new HashMap(chatDocument));
                 }
                 else
                 {
-                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Private Chats").Collection("Private Chats").Document(id).Set(new HashMap(item));
+                    FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Private Chats").Collection("Private Chats").Document(id).Set(new HashMap(chatDocument));
                 }
 
                 return true;
@@ -103,8 +101,7 @@ namespace DalnoLia.Droid.Dependencies
                 if (task.IsSuccessful)
                 {
                     // Documents found
-                    var result = task.Result;
-                    QuerySnapshot documents = (QuerySnapshot)result;
+                    QuerySnapshot documents = (QuerySnapshot)task.Result;
                     try
                     {
                         foreach (var document in documents.Documents)
@@ -114,10 +111,10 @@ namespace DalnoLia.Droid.Dependencies
                                 try
                                 {
                                     LastMessageFirebase lastMessageFirebase = new LastMessageFirebase() { Content = document.Get("lastMessageContent").ToString(), Date = document.Get("lastMessageDate").ToString() };
-                                    // whichPlayer names the other participant's field: it is
+                                    // otherPlayerField names the other participant's field: it is
                                     // player2 when the current user matched player1, and player1
                                     // when the user matched player2.
-                                    playerID = document.Get(whichPlayer).ToString();
+                                    var playerID = document.Get(otherPlayerField).ToString();
                                     lastMessageFirebase.PlayerFirebase = Constants.TeamMembers[playerID];
                                     var content = lastMessageFirebase.Content.Substring(0, lastMessageFirebase.Content.IndexOf('§'));
                                     var id = lastMessageFirebase.Content.Substring(lastMessageFirebase.Content.IndexOf('§') + 1);
@@ -166,7 +163,7 @@ namespace DalnoLia.Droid.Dependencies
             hasReadLastMessages = false;
             readingLastMessages = true;
             listOfLastMessages.Clear();
-            whichPlayer = "player2";
+            otherPlayerField = "player2";
             try
             {
                 if (Constants.Academy == "")
@@ -194,7 +191,7 @@ namespace DalnoLia.Droid.Dependencies
                     break;
             }
             hasReadLastMessages = false;
-            whichPlayer = "player1";
+            otherPlayerField = "player1";
             try
             {
                 if (Constants.Academy == "")

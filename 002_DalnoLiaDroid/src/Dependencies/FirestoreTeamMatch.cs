@@ -53,7 +53,7 @@ namespace DalnoLia.Droid.Dependencies
 
         public async Task<bool> Insert(TeamMatchFirebase teamMatchFirebase)
         {
-            Dictionary<string, Java.Lang.Object> postDocument = new Dictionary<string, Java.Lang.Object>
+            Dictionary<string, Java.Lang.Object> matchDocument = new Dictionary<string, Java.Lang.Object>
                 {
                     { "bench",          teamMatchFirebase.Bench },
                     { "squad",          teamMatchFirebase.Squad },
@@ -75,11 +75,11 @@ namespace DalnoLia.Droid.Dependencies
             {
                 // The caller supplies the ID, so inserting with an existing ID overwrites that
                 // match document.
-                FirebaseFirestore.Instance.Collection(Constants.Season).Document(Constants.MainTeamName).Collection("Matches").Document(teamMatchFirebase.ID).Set(new HashMap(postDocument));
+                FirebaseFirestore.Instance.Collection(Constants.Season).Document(Constants.MainTeamName).Collection("Matches").Document(teamMatchFirebase.ID).Set(new HashMap(matchDocument));
             }
             else
             {
-                FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document(Constants.MainTeamName).Collection("Matches").Document(teamMatchFirebase.ID).Set(new HashMap(postDocument));
+                FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document(Constants.MainTeamName).Collection("Matches").Document(teamMatchFirebase.ID).Set(new HashMap(matchDocument));
             }
             try
             {
@@ -101,55 +101,55 @@ namespace DalnoLia.Droid.Dependencies
             {
                 QuerySnapshot querySnapshot = (QuerySnapshot)task.Result;
 
-                foreach (var item in querySnapshot.Documents)
+                foreach (var document in querySnapshot.Documents)
                 {
-                    TeamMatchFirebase p = new TeamMatchFirebase
+                    TeamMatchFirebase match = new TeamMatchFirebase
                     {
-                        ID = item.Id,
-                        Date = item.Get("date").ToString(),
-                        Bench = item.Get("bench").ToString(),
-                        Events = item.Get("events").ToString(),
-                        MatchType = item.Get("matchType").ToString(),
-                        OpponentEvents = item.Get("opponentEvents").ToString(),
-                        Squad = item.Get("squad").ToString(),
-                        Host = item.Get("host").ToString(),
-                        Guest = item.Get("guest").ToString(),
-                        HostGoals = (int)item.Get("hostGoals"),
-                        GuestGoals = (int)item.Get("guestGoals"),
-                        AddedTime = item.Get("addedTime").ToString(),
-                        Presents = item.Get("presents").ToString(),
-                        Absents = item.Get("absents").ToString(),
-                        About = item.Get("about").ToString(),
-                        OpponentLogo = item.Get("opponentLogo").ToString()
+                        ID = document.Id,
+                        Date = document.Get("date").ToString(),
+                        Bench = document.Get("bench").ToString(),
+                        Events = document.Get("events").ToString(),
+                        MatchType = document.Get("matchType").ToString(),
+                        OpponentEvents = document.Get("opponentEvents").ToString(),
+                        Squad = document.Get("squad").ToString(),
+                        Host = document.Get("host").ToString(),
+                        Guest = document.Get("guest").ToString(),
+                        HostGoals = (int)document.Get("hostGoals"),
+                        GuestGoals = (int)document.Get("guestGoals"),
+                        AddedTime = document.Get("addedTime").ToString(),
+                        Presents = document.Get("presents").ToString(),
+                        Absents = document.Get("absents").ToString(),
+                        About = document.Get("about").ToString(),
+                        OpponentLogo = document.Get("opponentLogo").ToString()
                     };
-                    if (string.Compare(p.AddedTime, User.lastTeamMatchesOpenedTime) > 0)
+                    if (string.Compare(match.AddedTime, User.lastTeamMatchesOpenedTime) > 0)
                     {
-                        p.IsNew = true;
+                        match.IsNew = true;
                     }
                     try
                     {
-                        p.DateDateTime = DateTime.ParseExact(p.Date, "yyyy.MM.dd HH:mm", System.Globalization.CultureInfo.InvariantCulture);
-                        p.DateString = p.DateDateTime.ToString("dd MMMM");
-                        p.TimeString = p.DateDateTime.ToString("HH:mm");
+                        match.DateDateTime = DateTime.ParseExact(match.Date, "yyyy.MM.dd HH:mm", System.Globalization.CultureInfo.InvariantCulture);
+                        match.DateString = match.DateDateTime.ToString("dd MMMM");
+                        match.TimeString = match.DateDateTime.ToString("HH:mm");
                     }
                     catch
                     {
                         // Matches with an unparsable date are placed at noon today and shown
                         // without a date or time.
-                        p.DateDateTime = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 12, 0, 0);
-                        p.DateString = "";
-                        p.TimeString = "";
+                        match.DateDateTime = new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.Today.Day, 12, 0, 0);
+                        match.DateString = "";
+                        match.TimeString = "";
                     }
 
                     // The opponent has only one logo, so whichever side is not the main team gets
                     // OpponentLogo.
-                    p.HostLogo = p.Host == Constants.MainTeamName ? Constants.MainTeamLogo : p.OpponentLogo;
-                    p.GuestLogo = p.Guest == Constants.MainTeamName ? Constants.MainTeamLogo : p.OpponentLogo;
+                    match.HostLogo = match.Host == Constants.MainTeamName ? Constants.MainTeamLogo : match.OpponentLogo;
+                    match.GuestLogo = match.Guest == Constants.MainTeamName ? Constants.MainTeamLogo : match.OpponentLogo;
 
-                    if (!matchesSet.Contains(p.ID))
+                    if (!matchesSet.Contains(match.ID))
                     {
-                        list.Add(p);
-                        matchesSet.Add(p.ID);
+                        list.Add(match);
+                        matchesSet.Add(match.ID);
                     }
                 }
             }
@@ -193,17 +193,17 @@ namespace DalnoLia.Droid.Dependencies
         /// </summary>
         public async Task<bool> UpdatePresence(TeamMatchFirebase teamMatchFirebase)
         {
-            Dictionary<string, Java.Lang.Object> postDocument = new Dictionary<string, Java.Lang.Object>
+            Dictionary<string, Java.Lang.Object> matchDocument = new Dictionary<string, Java.Lang.Object>
                 {
                     { "presents",           teamMatchFirebase.Presents },
                     { "absents",            teamMatchFirebase.Absents },
                 };
-            return updateMatch(postDocument, teamMatchFirebase);
+            return updateMatch(matchDocument, teamMatchFirebase);
         }
 
         public async Task<bool> Update(TeamMatchFirebase teamMatchFirebase)
         {
-            Dictionary<string, Java.Lang.Object> postDocument = new Dictionary<string, Java.Lang.Object>
+            Dictionary<string, Java.Lang.Object> matchDocument = new Dictionary<string, Java.Lang.Object>
                 {
                     { "bench",          teamMatchFirebase.Bench },
                     { "squad",          teamMatchFirebase.Squad },
@@ -222,22 +222,22 @@ namespace DalnoLia.Droid.Dependencies
                     { "addedTime",      teamMatchFirebase.AddedTime }
                 };
             // AddedTime is sent back unchanged, so an edited match is not flagged new again.
-            return updateMatch(postDocument, teamMatchFirebase);
+            return updateMatch(matchDocument, teamMatchFirebase);
         }
 
         /// <summary>
         /// The update is started but not awaited, so true means only that the call was made, not
         /// that the write succeeded.
         /// </summary>
-        private bool updateMatch(Dictionary<string, Java.Lang.Object> postDocument, TeamMatchFirebase teamMatchFirebase)
+        private bool updateMatch(Dictionary<string, Java.Lang.Object> matchDocument, TeamMatchFirebase teamMatchFirebase)
         {
             if (Constants.Academy == "")
             {
-                FirebaseFirestore.Instance.Collection(Constants.Season).Document(Constants.MainTeamName).Collection("Matches").Document(teamMatchFirebase.ID).Update(postDocument);
+                FirebaseFirestore.Instance.Collection(Constants.Season).Document(Constants.MainTeamName).Collection("Matches").Document(teamMatchFirebase.ID).Update(matchDocument);
             }
             else
             {
-                FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document(Constants.MainTeamName).Collection("Matches").Document(teamMatchFirebase.ID).Update(postDocument);
+                FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document(Constants.MainTeamName).Collection("Matches").Document(teamMatchFirebase.ID).Update(matchDocument);
             }
             return true;
         }

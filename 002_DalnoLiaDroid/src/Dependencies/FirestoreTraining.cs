@@ -91,18 +91,18 @@ namespace DalnoLia.Droid.Dependencies
             if (task.IsSuccessful)
             {
                 QuerySnapshot documents = (QuerySnapshot)task.Result;
-                foreach (DocumentSnapshot i in documents.Documents)
+                foreach (DocumentSnapshot document in documents.Documents)
                 {
                     TrainingFirebase training = new TrainingFirebase
                     {
-                        ID = i.Id,
-                        Date = i.Get("date").ToString(),
-                        Title = i.Get("title").ToString(),
-                        Location = i.Get("location").ToString(),
-                        Description = i.Get("description").ToString(),
-                        Presents = i.Get("presents").ToString(),
-                        Absents = i.Get("absents").ToString(),
-                        AddedTime = i.Get("addedTime").ToString()
+                        ID = document.Id,
+                        Date = document.Get("date").ToString(),
+                        Title = document.Get("title").ToString(),
+                        Location = document.Get("location").ToString(),
+                        Description = document.Get("description").ToString(),
+                        Presents = document.Get("presents").ToString(),
+                        Absents = document.Get("absents").ToString(),
+                        AddedTime = document.Get("addedTime").ToString()
                     };
                     // Training dates use "yyyy.MM.dd HH:mm", with a space and a colon, unlike
                     // addedTime.
@@ -171,18 +171,18 @@ namespace DalnoLia.Droid.Dependencies
         }
         public async Task<bool> UpdatePresence(TrainingFirebase trainingFirebase)
         {
-            Dictionary<string, Java.Lang.Object> postDocument = new Dictionary<string, Java.Lang.Object>()
+            Dictionary<string, Java.Lang.Object> trainingDocument = new Dictionary<string, Java.Lang.Object>()
             {
                 { "presents", trainingFirebase.Presents },
                 { "absents", trainingFirebase.Absents }
             };
             // Partial update: only the attendance fields are written, leaving the other fields
             // untouched.
-            return updateTraining(postDocument, trainingFirebase);
+            return updateTraining(trainingDocument, trainingFirebase);
         }
         public async Task<bool> Update(TrainingFirebase trainingFirebase)
         {
-            Dictionary<string, Java.Lang.Object> postDocument = new Dictionary<string, Java.Lang.Object>()
+            Dictionary<string, Java.Lang.Object> trainingDocument = new Dictionary<string, Java.Lang.Object>()
             {
                 { "date", trainingFirebase.Date },
                 { "title", trainingFirebase.Title },
@@ -192,19 +192,19 @@ namespace DalnoLia.Droid.Dependencies
                 { "absents", trainingFirebase.Absents },
                 { "addedTime", trainingFirebase.AddedTime },
             };
-            return updateTraining(postDocument, trainingFirebase);
+            return updateTraining(trainingDocument, trainingFirebase);
         }
 
-        bool updateTraining(Dictionary<string, Java.Lang.Object> postDocument, TrainingFirebase trainingFirebase)
+        bool updateTraining(Dictionary<string, Java.Lang.Object> trainingDocument, TrainingFirebase trainingFirebase)
         {
-            DocumentReference postDocRef;
+            DocumentReference trainingReference;
             if (Constants.Academy == "")
-                postDocRef = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Trainings").Document(trainingFirebase.ID);
+                trainingReference = FirebaseFirestore.Instance.Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Trainings").Document(trainingFirebase.ID);
             else
-                postDocRef = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Trainings").Document(trainingFirebase.ID);
+                trainingReference = FirebaseFirestore.Instance.Collection("Academy").Document(Constants.Academy).Collection(Constants.Season).Document("Maratończyk Brzeźno").Collection("Trainings").Document(trainingFirebase.ID);
             // Update() is not awaited and fails if the document does not exist. The true result
             // therefore only means the request was sent.
-            postDocRef.Update(postDocument);
+            trainingReference.Update(trainingDocument);
             return true;
         }
     }
