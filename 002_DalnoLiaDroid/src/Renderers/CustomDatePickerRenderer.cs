@@ -21,15 +21,15 @@ namespace DalnoLia.Droid.Renderers
 
             // Copies the current layout params so only the margins change; the same object is then
             // given to both the renderer and the native control.
-            var my_params = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
-            my_params.SetMargins(0, 0, 0, 0);
-            GradientDrawable gd = new GradientDrawable();
+            var marginParams = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
+            marginParams.SetMargins(0, 0, 0, 0);
+            GradientDrawable background = new GradientDrawable();
             // A zero-width transparent stroke on an empty GradientDrawable replaces the default
             // underline background.
-            gd.SetStroke(0, Android.Graphics.Color.Transparent);
-            Control.SetBackground(gd);
-            this.LayoutParameters = my_params;
-            Control.LayoutParameters = my_params;
+            background.SetStroke(0, Android.Graphics.Color.Transparent);
+            Control.SetBackground(background);
+            this.LayoutParameters = marginParams;
+            Control.LayoutParameters = marginParams;
             Control.SetPadding(0, 0, 0, 0);
             Control.TextAlignment = Android.Views.TextAlignment.Center;
             this.SetPadding(0, 0, 0, 0);

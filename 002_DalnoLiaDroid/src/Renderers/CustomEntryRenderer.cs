@@ -89,13 +89,13 @@ namespace DalnoLia.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            var my_params = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
-            my_params.SetMargins(0, 0, 0, 0);
-            GradientDrawable gd = new GradientDrawable();
-            gd.SetStroke(0, Android.Graphics.Color.Transparent);
-            Control.SetBackground(gd);
-            this.LayoutParameters = my_params;
-            Control.LayoutParameters = my_params;
+            var marginParams = new ViewGroup.MarginLayoutParams(Control.LayoutParameters);
+            marginParams.SetMargins(0, 0, 0, 0);
+            GradientDrawable background = new GradientDrawable();
+            background.SetStroke(0, Android.Graphics.Color.Transparent);
+            Control.SetBackground(background);
+            this.LayoutParameters = marginParams;
+            Control.LayoutParameters = marginParams;
             Control.SetPadding(0, 0, 0, 0);
             Control.TextAlignment = Android.Views.TextAlignment.Center;
             this.SetPadding(0, 0, 0, 0);
@@ -164,13 +164,10 @@ namespace DalnoLia.Droid.Renderers
             if (bar != null)
                 return;
             var displayMetrics = bottomView.Resources.DisplayMetrics;
-            int width = displayMetrics.WidthPixels;
 
             bar = new Android.Widget.ImageView(bottomView.Context);
-            var layoutparams = new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
-            var layoutparams1 = new Android.Views.ViewGroup.LayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
-            var layoutparams2 = new Android.Views.ViewGroup.MarginLayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
-            bar.LayoutParameters = layoutparams2;
+            var layoutParams = new Android.Views.ViewGroup.MarginLayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent);
+            bar.LayoutParameters = layoutParams;
             bar.SetForegroundGravity(Android.Views.GravityFlags.Center);
             bar.SetPadding(0, 0, 0, 0);
             // The bar is at least the screen width in pixels and 10 pixels high.
