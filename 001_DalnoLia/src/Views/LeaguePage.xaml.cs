@@ -204,8 +204,9 @@ namespace DalnoLia.Views
                         try
                         {
                             // Keeps the heading up to the end of "kolejka" ("11. kolejka") as
-                            // the matchday key. Shorter text throws, and the untrimmed full text
-                            // is kept instead.
+                            // the matchday key. A heading without that word keeps its first six
+                            // characters; shorter text throws, and the untrimmed full text is
+                            // kept instead.
                             datePrevious = datePrevious.Substring(0, datePrevious.IndexOf("kolejka") + 7).Trim();
                         }
                         catch
