@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
@@ -78,27 +79,32 @@ namespace Xamarin.Forms
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
         }
 
-        // Application.Properties, kept in the app folder as the device keeps them.
+        // Application.Properties, kept in the app folder as the device keeps them. An app's
+        // properties go back to the store they were read from, also when a save lands after
+        // another device has started.
         class Deserializer : IDeserializer
         {
-            static string PropertyStore => Path.Combine(AppFolder, "PropertyStore.forms");
+            static readonly ConditionalWeakTable<IDictionary<string, object>, string> stores = new ConditionalWeakTable<IDictionary<string, object>, string>();
 
             public Task<IDictionary<string, object>> DeserializePropertiesAsync()
             {
-                IDictionary<string, object> properties = null;
-                if (File.Exists(PropertyStore))
+                var store = Path.Combine(AppFolder, "PropertyStore.forms");
+                IDictionary<string, object> properties = new Dictionary<string, object>();
+                if (File.Exists(store))
                 {
-                    using (var stream = File.OpenRead(PropertyStore))
+                    using (var stream = File.OpenRead(store))
                     {
                         properties = (IDictionary<string, object>)new DataContractSerializer(typeof(Dictionary<string, object>)).ReadObject(stream);
                     }
                 }
+                stores.Add(properties, store);
                 return Task.FromResult(properties);
             }
 
             public Task SerializePropertiesAsync(IDictionary<string, object> properties)
             {
-                using (var stream = File.Create(PropertyStore))
+                stores.TryGetValue(properties, out var store);
+                using (var stream = File.Create(store))
                 {
                     new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, new Dictionary<string, object>(properties));
                 }
